@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace ElneRen
+{
+    public partial class Custom : ResourceDictionary
+    {
+        public Custom()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ElneRen.UserControl
+{
+    /// <summary>
+    /// Lets custom controls carry an arbitrary tag object.
+    /// </summary>
+    public interface MyBaseControl
+    {
+        object Tag { get; set; }
+    }
+}
