@@ -1,0 +1,1 @@
+// Temporary: the package stand-ins land here (issue 3).
