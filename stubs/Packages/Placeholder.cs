@@ -1,1 +1,0 @@
-// Temporary: the package stand-ins land here (issue 3).
