@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ElneRen.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class HistoricalPage : PageBase
     {
         // Template delle stagioni della lista classifica

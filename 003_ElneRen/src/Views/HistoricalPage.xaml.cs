@@ -21,6 +21,8 @@ namespace ElneRen.Views
         public HistoricalPage()
         {
             InitializeComponent();
+            lsvStagioniClassifica.ItemTemplate = TemplateStagioneClassifica();
+            lsvStagioniTopScores.ItemTemplate = TemplateStagioneTopScores();
             this._model = App.HistoricalModel;
             // The model comes from App and outlives this page, so each new page takes over its
             // View reference.
@@ -36,8 +38,8 @@ namespace ElneRen.Views
             // keeps its default height and stays empty.
             if (!App.HideBannerForToday && App.ShowBanner && !Impostazioni.AdFreeVersion)
             {
-                // Any TipoBanner other than GMS gets the HMS view.
-                if (App.TipoBanner == Global.TipoBannerEnum.GMS)
+                // Any TipoBanner other than AdMob gets the HMS view.
+                if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                 {
                     ad1 = new Common.CustomAdGMSView();
                 }

@@ -7,18 +7,12 @@ using Xamarin.Forms.Xaml;
 
 namespace ElneRen.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SingleMatchListView : ContentView
     {
         /// <summary>
         /// Kept as a field so its Tag binding carries the match Id to the click handler.
         /// </summary>
         private CustomImage btnPushAltrePartite;
-
-        public SingleMatchListView()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Order matters: converters and styles are added to Resources before any element calls

@@ -6,11 +6,6 @@ using Xamarin.Forms.Xaml;
 
 using ElneRen.Entities;
 using ElneRen.ViewModel;
-using ElneRen.Common.Classes;
-using ElneRen.Common.Global;
-using ElneRen.Common.Classes.WebClient;
-using Plugin.DeviceOrientation;
-using Plugin.DeviceOrientation.Abstractions;
 using GalaSoft.MvvmLight.Command;
 using ElneRen.UserControl;
 

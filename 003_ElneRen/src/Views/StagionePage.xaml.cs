@@ -27,6 +27,7 @@ namespace ElneRen.Views
             // Named elements such as relBanner are only set after this call, so the banner code
             // below must stay after it.
             InitializeComponent();
+            lstNextMatchList.ItemTemplate = CreateNextMatchTemplate();
 
             _model = App.StagioneModel;
             // The model is shared through App.StagioneModel, so this back-reference always points
@@ -41,7 +42,7 @@ namespace ElneRen.Views
             // gets no child and keeps its default height.
             if (!App.HideBannerForToday && App.ShowBanner && !Impostazioni.AdFreeVersion)
             {
-                if (App.TipoBanner == AdmobType.Mobile)
+                if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                 {
                     ad1 = new Common.CustomAdGMSView();
                 }

@@ -1,7 +1,5 @@
 using FFImageLoading.Forms;
 using ElneRen.Common;
-using ElneRen.Languages;
-using ElneRen.Model;
 using ElneRen.UserControl;
 using ElneRen.ViewModel;
 using System;
@@ -11,30 +9,8 @@ using Xamarin.Forms.Xaml;
 
 namespace ElneRen.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class StoricoVideoPage : PageBase
     {
-        public void btnMostraVideo_Click(object sender, EventArgs e)
-        {
-            // When offline the handler only shows the alert and returns, so no activity message
-            // starts and the selection stays unchanged.
-            if (App.ConnessioneNonDisponibile())
-            {
-                DisplayAlert("", AppLanguage.message_devi_essere_connesso_a_internet, AppCultureInfo.CurrentCulture.TwoLetterISOLanguageName);
-                return;
-            }
-            // Uses the top page of the navigation stack when it is a PasswordPage, otherwise this
-            // page; if neither is a PasswordPage, rootPage is null and the next call throws.
-            var rootPage = (Application.Current?.MainPage?.Navigation?.NavigationStack?.Last() as PasswordPage) ?? this as PasswordPage;
-            rootPage.ActivityIniziaAttivita(string.Format("{0} {1}: {2}", AppLanguage.message_apri, AppLanguage.title_video, ((StoricoVideoViewModel)BindingContext).Title));
-            // The row grid, thumbnail and video icon all bind Tag to the whole row item, so
-            // whichever of them was tapped gives the same StoricoVideo.
-            LVMidia.SelectedItem = (sender as CustomElement).Tag as StoricoVideo;
-            // Reads the item back from SelectedItem after assigning it, so the selection the list
-            // holds is the one that gets opened.
-            OnVideoInformationSelezionata(LVMidia.SelectedItem as StoricoVideo);
-        }
-
         /// <summary>
         /// Looks in this page's resources first, then in the application's; returns null when
         /// neither has the key, so callers must accept a null result.

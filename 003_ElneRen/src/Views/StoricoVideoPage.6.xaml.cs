@@ -1,20 +1,12 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ElneRen.Models;
-using ElneRen.ViewModels;
 using ElneRen.Common;
 using ElneRen.UserControl;
 
 namespace ElneRen.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class StoricoVideoPage : PageBase
 	{
-		public StoricoVideoPage ()
-		{
-			InitializeComponent ();
-		}
-
 		/// <summary>
 		/// Builds one list row in code. Layout: column 0 stretches, column 1 is auto width for the
 		/// icon. Rows 0 to 2 hold header, score and count, and row 3 holds the separator.

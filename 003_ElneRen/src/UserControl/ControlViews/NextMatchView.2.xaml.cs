@@ -5,14 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace ElneRen.UserControl.ControlViews
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NextMatchView : ContentView
     {
-        public NextMatchView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Converters and styles must be added before the lookups below, which read them back by
         /// key.

@@ -1,20 +1,12 @@
 using System;
 using FFImageLoading.Forms;
-using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace ElneRen.UserControl.Stagione
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("UserControl\\ControlViews\\Stagione\\NextMatchSingleView.xaml")]
     public partial class NextMatchSingleView : ContentView
     {
-        public NextMatchSingleView ()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the card in code; Application.Current.Resources must hold "fontsmall" as a double
         /// and the three base styles, or the casts throw.

@@ -1,5 +1,4 @@
 using FFImageLoading.Forms;
-using ElneRen.Utilities;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
