@@ -25,6 +25,10 @@ namespace ElneRen.Views
             }
 
             InitializeComponent();
+            lsvVideoSquadra.ItemTemplate = new DataTemplate(CreaCellaStoricoVideo);
+            lsvAltriVideo.ItemTemplate = new DataTemplate(CreaCellaStoricoVideo);
+            lsvPartiteSquadra.ItemTemplate = new DataTemplate(CreateVideoCell);
+            lsvAltrePartite.ItemTemplate = new DataTemplate(CreateVideoCell);
 
             _model = App.StoricoVideoModel;
             
