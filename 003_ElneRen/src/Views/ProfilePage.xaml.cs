@@ -1,17 +1,16 @@
 using System;
 
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using System.Collections.Generic;
 
 using ElneRen.Common;
 using ElneRen.Entities;
 
-using ElneRen.Model;
 using ElneRen.ViewModel;
 using ElneRen.UserControl;
 using ElneRen.Resx;
 using ElneRen.Services;
-using ElneRen.Cloud.Login;
 using System.Net.Http;
 
 namespace ElneRen.Views

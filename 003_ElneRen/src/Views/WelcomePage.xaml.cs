@@ -1,6 +1,4 @@
 using System;
-using ElneRen.AdMob;
-using ElneRen.AmazonS3;
 using ElneRen.Common;
 using ElneRen.Services;
 using ElneRen.UserControl;
