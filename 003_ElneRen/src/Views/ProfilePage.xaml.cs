@@ -402,7 +402,7 @@ namespace ElneRen.Views
 
       if ( !App.HideBannerForToday && App.ShowBanner && !Entities.Impostazioni.AdFreeVersion )
       {
-        if ( App.TipoBanner == TipoBannerEnum.ForGmsCore )
+        if ( App.TipoBanner == App.TipoBannerEnum.AdMob )
         {
           ad1 = new Common.CustomAdGMSView();
         }
