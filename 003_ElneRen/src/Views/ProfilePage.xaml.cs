@@ -412,7 +412,7 @@ namespace ElneRen.Views
         }
         ad1.AdUnitSize = "medium";
         ad1.AdClicked += Ad_AdClicked;
-        gr.Children.Add(ad1);
+        gr.Children.Add((View)ad1);
       }
 
       slAllEvents.Children.Add(gr);

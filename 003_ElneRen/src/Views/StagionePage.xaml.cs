@@ -54,7 +54,7 @@ namespace ElneRen.Views
                 ad1.AdClicked += Ad_AdClicked;
 
                 this.relBanner.HeightRequest = Common.Global.BannerSmallHeight;
-                this.relBanner.Children.Add(ad1);
+                this.relBanner.Children.Add((View)ad1);
             }
         }
 
