@@ -1,17 +1,16 @@
 using System;
 
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using System.Collections.Generic;
 
 using ElneRen.Common;
 using ElneRen.Entities;
 
-using ElneRen.Model;
 using ElneRen.ViewModel;
 using ElneRen.UserControl;
 using ElneRen.Resx;
 using ElneRen.Services;
-using ElneRen.Cloud.Login;
 using System.Net.Http;
 
 namespace ElneRen.Views
@@ -403,7 +402,7 @@ namespace ElneRen.Views
 
       if ( !App.HideBannerForToday && App.ShowBanner && !Entities.Impostazioni.AdFreeVersion )
       {
-        if ( App.TipoBanner == TipoBannerEnum.ForGmsCore )
+        if ( App.TipoBanner == App.TipoBannerEnum.AdMob )
         {
           ad1 = new Common.CustomAdGMSView();
         }
@@ -413,7 +412,7 @@ namespace ElneRen.Views
         }
         ad1.AdUnitSize = "medium";
         ad1.AdClicked += Ad_AdClicked;
-        gr.Children.Add(ad1);
+        gr.Children.Add((View)ad1);
       }
 
       slAllEvents.Children.Add(gr);
