@@ -1,0 +1,22 @@
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace ElneRen
+{
+    /// <summary>
+    /// Visible when the team has a crest (HomeStemma/AwayStemma not null or empty).
+    /// </summary>
+    public class IsStemmaVisibleConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return IsVisibleConverter.HaValore(value as string);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return true;
+        }
+    }
+}
