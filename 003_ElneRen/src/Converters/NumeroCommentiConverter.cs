@@ -21,7 +21,8 @@ namespace ElneRen
                 return "";
             }
             var fonte = param[2];
-            var dataId = param[3];
+            // A title that holds ';' was split too: the rest of the tag is the title.
+            var dataId = string.Join(";", param.Skip(3));
             var numero = App.NotizieModel.CommentiEntNotizie.Count(l => l.Tipo == "news" && l.IsReply == false && l.DataId == dataId && l.Fonte == fonte);
             return numero > 0 ? numero.ToString(culture) : "";
         }
