@@ -8,7 +8,6 @@ using ElneRen.Common;
 using Xamarin.Forms;
 using ElneRen.ViewModel;
 using ElneRen.Views;
-using ElneRen.Interrogazioni;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using ElneRen.Resx;
@@ -1208,12 +1207,12 @@ namespace ElneRen
 				if (Global.OtherOptionsEnt.HomePage == false || Impostazioni.VisualizzaNotizieAvvio)
 				{
 					ContentPage iniziale = new InitialPage();
-					((FlyoutPage)MainModel.View).Detail = new NavigationPage(iniziale);
+					((Xamarin.Forms.FlyoutPage)MainModel.View).Detail = new NavigationPage(iniziale);
 					ActualPage = iniziale;
 				}
 				else
 				{
-					((FlyoutPage)MainModel.View).Detail = new NavigationPage(HomePage);
+					((Xamarin.Forms.FlyoutPage)MainModel.View).Detail = new NavigationPage(HomePage);
 				}
 			}
 			catch (Exception e)
@@ -1438,14 +1437,14 @@ namespace ElneRen
 
 				// When this first read succeeds, the app continues at once with the lists read
 				// here. A second round of reads with false then runs in the background below.
-				bool letturaTableSettings = await ParseServiceSettings.LetturaTableSettings();
+				bool letturaTableSettings = await ParseServiceSettings.LetturaTableSettings(true);
 				if (letturaTableSettings)
 				{
 					try
 					{
-						Global.SerieList = await ParseServiceSettings.LetturaSerie();
-						Global.SquadreList = await ParseServiceSettings.LetturaSquadrePaese(tipoLetturaSquadre);
-						Global.SoundList = await ParseServiceSettings.GetListLiveSound();
+						Global.SerieList = await ParseServiceSettings.LetturaSerie(true);
+						Global.SquadreList = await ParseServiceSettings.LetturaSquadrePaese(tipoLetturaSquadre, true);
+						Global.SoundList = await ParseServiceSettings.GetListLiveSound(true);
 					}
 					catch (System.Exception ex)
 					{

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Linq;
 using ElneRen.Entities;
-using ElneRen.Utility;
 using Xamarin.Forms;
 
 namespace ElneRen {

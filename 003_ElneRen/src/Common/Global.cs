@@ -76,11 +76,11 @@ namespace ElneRen.Common
         {
             get
             {
-                // The GSM banner type reads UnitId and any other type reads UnitHMSId; a null id
+                // The AdMob banner type reads UnitId and any other type reads UnitHMSId; a null id
                 // leaves adSpace unchanged, so the earlier id is returned again.
                 if (AdMonetizeBanner != null)
                 {
-                    if (App.TipoBanner == App.TipoBannerEnum.GSM)
+                    if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                     {
                         if (AdMonetizeBanner.UnitId != null)
                             adSpace = AdMonetizeBanner.UnitId;
@@ -477,7 +477,7 @@ namespace ElneRen.Common
 
         public static string GetResource(string resource)
         {
-            return L10n.Localize(resource);
+            return L10n.Localize(resource, resource);
         }
 
         /// <summary>

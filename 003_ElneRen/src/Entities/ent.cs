@@ -1279,6 +1279,8 @@ namespace ElneRen.Entities
         public List<string> VideoIds { get; set; }
     }
 
+    public enum TipoEvento { Goal = 0, CartelliniGiallo = 1, CartelliniRosso = 2, SostitutoEntra = 3, SostitutoEscie = 4, NPres = 99 }
+
     /// <summary>
     /// DataMatch and DataOra are independent, and neither is derived from the other. Goal counts
     /// and NumeroDiVideo default to 0.

@@ -13,7 +13,7 @@ namespace ElneRen.Services
         Task CloseApp();
         void ShowAdDialog();
         string CaricaPaginaHtml(string s);
-        void ShowToast(string testo, bool longLength);
+        void ShowToast(string testo, bool longLength = false);
         void ShowInAppReview();
         void ImmersiveView(bool immersive);
     }

@@ -75,8 +75,8 @@ namespace ElneRen.Services
         Task<List<PostItem>> ElencoSingoloPost(string postId);
         Task InserisciLog(Log log);
         Task SegnalaPost(PostItem postId);
-        Task<string> GetLiveScore(bool init);
-        Task<List<Commento>> GetListaCommenti(string id, string tipoCommento, string fonte, string dataId, bool init);
+        Task<string> GetLiveScore(bool init = false);
+        Task<List<Commento>> GetListaCommenti(string id, string tipoCommento, string fonte, string dataId, bool init = false);
         Task<int> InserisciCommento(Commento commento);
         Task<bool> SendPushCommenti(int commentoId, string userReply, bool isReply);
         /// <summary>
@@ -90,10 +90,10 @@ namespace ElneRen.Services
         Task<bool> InviaVotoSuCloud(string matchId, string teamIdPlayerHome, string playerHomeOld, string playerHomeNew, string teamIdPlayerAway, string playerAwayOld, string playerAwayNew);
         Task<bool> PulisciPushCommenti();
         Task<bool> SalvaPushAltrePartite(string matchId, string teamHome, string teamAway, bool attiva);
-        Task<string> GetCommentary(string paese, string matchId, bool init);
+        Task<string> GetCommentary(string paese, string matchId, bool init = false);
         Task<IList<Video>> GetStoricoVideo(SquadraEnt squadra, bool altreSquadre, bool init);
         Task<IList<Video>> GetStoricoVideoPerSerie(string serie, bool altreSerie, bool init);
-        Task<IList<Video>> GetVideoSquadra(string nomeSquadra, string type, bool init);
+        Task<IList<Video>> GetVideoSquadra(string nomeSquadra, string type, bool init = false);
         Task<string> SalvaAvatar(string nomeAvatar, MemoryStream avatar);
         Task<bool> InserisciEventoUser(UserEvent userEvent);
         /// <summary>

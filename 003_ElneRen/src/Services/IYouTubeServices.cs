@@ -15,7 +15,7 @@ namespace ElneRen.Services
         /// <summary>
         /// When pulisciEventi is set, the stored events are cleared first.
         /// </summary>
-        Task SalvaEventi(bool pulisciEventi, string key, FunzioneApp funz);
+        Task SalvaEventi(bool pulisciEventi, string key = "", FunzioneApp funz = null);
     }
 
     /// <summary>

@@ -1,4 +1,3 @@
-using GalaSoft.MvvmLight.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ElneRen.Common;

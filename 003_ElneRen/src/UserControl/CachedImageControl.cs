@@ -1,5 +1,5 @@
 using FFImageLoading.Forms;
-using ElneRen.Common.Global;
+using static ElneRen.Common.Global;
 using System;
 using Xamarin.Forms;
 

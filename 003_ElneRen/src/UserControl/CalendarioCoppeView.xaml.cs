@@ -1,5 +1,4 @@
 using ElneRen.Entities;
-using ElneRen.Model;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using FFImageLoading.Forms;
-using ElneRen.Common.Global;
+using static ElneRen.Common.Global;
 using Xamarin.Forms;
 
 namespace ElneRen.UserControl

@@ -13,9 +13,9 @@ namespace ElneRen.UserControl
         {
             // Adding an existing key throws, so only the first instance registers the shared view
             // model, before InitializeComponent runs.
-            if (!Application.Current.Resources.ContainsKey("LiveScoreViewModel"))
+            if (!Xamarin.Forms.Application.Current.Resources.ContainsKey("LiveScoreViewModel"))
             { 
-                Application.Current.Resources.Add("LiveScoreViewModel", App.LiveScoreModel);
+                Xamarin.Forms.Application.Current.Resources.Add("LiveScoreViewModel", App.LiveScoreModel);
             }
             InitializeComponent();
             

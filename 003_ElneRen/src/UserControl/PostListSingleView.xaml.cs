@@ -1,4 +1,4 @@
-using ElneRen.Common.Global;
+using static ElneRen.Common.Global;
 using ElneRen.Entities;
 using System;
 using Xamarin.Forms;

@@ -1,6 +1,6 @@
 using System;
 
-using ElneRen.Common.Global;
+using static ElneRen.Common.Global;
 using ElneRen.ViewModel;
 
 using Xamarin.Essentials;

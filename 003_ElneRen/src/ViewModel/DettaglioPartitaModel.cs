@@ -12,7 +12,6 @@ using ElneRen.Views;
 using GalaSoft.MvvmLight.Messaging;
 using Xamarin.Auth;
 using System.Linq.Expressions;
-using ElneRen.Util;
 using Newtonsoft.Json.Linq;
 
 namespace ElneRen.ViewModel

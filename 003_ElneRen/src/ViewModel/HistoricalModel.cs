@@ -1,11 +1,9 @@
 using GalaSoft.MvvmLight.Command;
 using Newtonsoft.Json;
 using ElneRen.Common;
-using ElneRen.Common.Helpers;
 using ElneRen.Entities;
 using ElneRen.Resx;
 using ElneRen.Services;
-using ElneRen.View;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -10,7 +10,6 @@ using ElneRen.Views;
 using Xamarin.Forms;
 using ElneRen.Services;
 using ElneRen.Resx;
-using ElneRen.Interfaces;
 
 namespace ElneRen.ViewModel
 {

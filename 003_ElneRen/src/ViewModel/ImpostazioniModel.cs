@@ -9,7 +9,6 @@ using GalaSoft.MvvmLight.Command;
 using Newtonsoft.Json;
 using Plugin.Settings;
 using ElneRen.Common;
-using ElneRen.Dictionaries;
 using ElneRen.Entities;
 using ElneRen.Services;
 using ElneRen.Resx;
@@ -1077,14 +1076,14 @@ namespace ElneRen.ViewModel
                 {
                     App.ResetPagine();
                     Page impostazioni = new ImpostazioniPage();
-                    await ((FlyoutPage)App.MainModel.View).Detail.Navigation.PushAsync(impostazioni);
+                    await ((Xamarin.Forms.FlyoutPage)App.MainModel.View).Detail.Navigation.PushAsync(impostazioni);
                 }
 
                 if (forzaResetDaWelcome)
                 {
                     App.ResetPagine();
                     Page welComePage = new WelcomePage();
-                    await ((FlyoutPage)App.MainModel.View).Detail.Navigation.PushAsync(welComePage);
+                    await ((Xamarin.Forms.FlyoutPage)App.MainModel.View).Detail.Navigation.PushAsync(welComePage);
                 }
             });
         }

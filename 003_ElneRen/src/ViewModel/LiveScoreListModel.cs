@@ -16,7 +16,6 @@ using Plugin.Settings;
 using Plugin.Settings.Abstractions;
 using ElneRen.Common;
 using ElneRen.Resx;
-using ElneRen.Util;
 
 namespace ElneRen.ViewModel
 {

@@ -819,7 +819,7 @@ namespace ElneRen.ViewModel
                             TimingPartita = (a.Minuto != null && a.Minuto != "") ? 
                                             (int.Parse(a.Minuto.Replace("\'", "").Replace("0+", "").Replace("5+", "")) < 46 ?
                                             EnumTimingPartita.PrimoTempo : EnumTimingPartita.SecondoTempo) :
-                                            EnumTimingPartita.NoEvent,
+                                            EnumTimingPartita.None,
                             Minuto = a.Minuto,
                             MinutoInt = int.Parse(a.Minuto.Replace("\'", "").Replace("0+", "").Replace("5+", "")),
                             Giocatore = a.Marcatore,
@@ -841,7 +841,7 @@ namespace ElneRen.ViewModel
 
                             TimingPartita = (a.Minuto != null && a.Minuto != "") ? 
                                             (int.Parse(a.Minuto.Replace("\'", "").Replace("0+", "").Replace("5+", "")) < 46 ?
-                                            EnumTimingPartita.PrimoTempo : EnumTimingPartita.SecondoTempo) : EnumTimingPartita.NoEvent,
+                                            EnumTimingPartita.PrimoTempo : EnumTimingPartita.SecondoTempo) : EnumTimingPartita.None,
                             Minuto = a.Minuto,
                             MinutoInt = int.Parse(a.Minuto.Replace("\'", "").Replace("0+", "").Replace("5+", "")),
                             Giocatore = a.Marcatore,
@@ -899,7 +899,7 @@ namespace ElneRen.ViewModel
                         {
                             TimingPartita = (a.Minuto != null && a.Minuto != "") ? 
                                             (int.Parse(a.Minuto.Replace("\'", "").Replace("0+", "").Replace("5+", "")) < 46 ?
-                                            EnumTimingPartita.PrimoTempo : EnumTimingPartita.SecondoTempo) : EnumTimingPartita.NoEvent,
+                                            EnumTimingPartita.PrimoTempo : EnumTimingPartita.SecondoTempo) : EnumTimingPartita.None,
                             Minuto = a.Minuto,
                             MinutoInt = int.Parse(a.Minuto.Replace("\'", "").Replace("0+", "").Replace("5+", "")),
                             Giocatore = a.Giocatore,
@@ -920,7 +920,7 @@ namespace ElneRen.ViewModel
                         {
                             TimingPartita = (a.Minuto != null && a.Minuto != "") ? 
                                             (int.Parse(a.Minuto.Replace("\'", "").Replace("0+", "").Replace("5+", "")) < 46 ?
-                                            EnumTimingPartita.PrimoTempo : EnumTimingPartita.SecondoTempo) : EnumTimingPartita.NoEvent,
+                                            EnumTimingPartita.PrimoTempo : EnumTimingPartita.SecondoTempo) : EnumTimingPartita.None,
                             Minuto = a.Minuto,
                             MinutoInt = int.Parse(a.Minuto.Replace("\'", "").Replace("0+", "").Replace("5+", "")),
                             Giocatore = a.Giocatore,
@@ -940,7 +940,7 @@ namespace ElneRen.ViewModel
                         {
                             TimingPartita = (a.Minuto != null && a.Minuto != "") ? 
                                             (int.Parse(a.Minuto.Replace("\'", "").Replace("0+", "").Replace("5+", "")) < 46 ?
-                                            EnumTimingPartita.PrimoTempo : EnumTimingPartita.SecondoTempo) : EnumTimingPartita.NoEvent,
+                                            EnumTimingPartita.PrimoTempo : EnumTimingPartita.SecondoTempo) : EnumTimingPartita.None,
                             Minuto = a.Minuto,
                             MinutoInt = int.Parse(a.Minuto.Replace("\'", "").Replace("0+", "").Replace("5+", "")),
                             Giocatore = a.Giocatore,
@@ -961,7 +961,7 @@ namespace ElneRen.ViewModel
                         {
                             TimingPartita = (a.Minuto != null && a.Minuto != "") ? 
                                             (int.Parse(a.Minuto.Replace("\'", "").Replace("0+", "").Replace("5+", "")) < 46 ?
-                                            EnumTimingPartita.PrimoTempo : EnumTimingPartita.SecondoTempo) : EnumTimingPartita.NoEvent,
+                                            EnumTimingPartita.PrimoTempo : EnumTimingPartita.SecondoTempo) : EnumTimingPartita.None,
                             Minuto = a.Minuto,
                             MinutoInt = int.Parse(a.Minuto.Replace("\'", "").Replace("0+", "").Replace("5+", "")),
                             Tipo = 2,
@@ -982,7 +982,7 @@ namespace ElneRen.ViewModel
                         {
                             TimingPartita = (a.Minuto != null && a.Minuto != "") ? 
                                             (int.Parse(a.Minuto.Replace("\'", "").Replace("0+", "").Replace("5+", "")) < 46 ?
-                                            EnumTimingPartita.PrimoTempo : EnumTimingPartita.SecondoTempo) : EnumTimingPartita.NoEvent,
+                                            EnumTimingPartita.PrimoTempo : EnumTimingPartita.SecondoTempo) : EnumTimingPartita.None,
                             Minuto = a.Minuto,
                             MinutoInt = int.Parse(a.Minuto.Replace("\'", "").Replace("0+", "").Replace("5+", "")),
                             Giocatore = a.Giocatore,
@@ -1001,7 +1001,7 @@ namespace ElneRen.ViewModel
                         {
                             TimingPartita = (a.Minuto != null) ? 
                                             (int.Parse(a.Minuto.Replace("\'", "").Replace("0+", "").Replace("5+", "")) < 46 ?
-                                            EnumTimingPartita.PrimoTempo : EnumTimingPartita.SecondoTempo) : EnumTimingPartita.NoEvent,
+                                            EnumTimingPartita.PrimoTempo : EnumTimingPartita.SecondoTempo) : EnumTimingPartita.None,
                             Minuto = a.Minuto,
                             MinutoInt = int.Parse(a.Minuto.Replace("\'", "").Replace("0+", "").Replace("5+", "")),
                             Giocatore = a.Giocatore,

@@ -142,8 +142,8 @@ namespace ElneRen.ViewModel
                     App.ImpostazioniModel.SettaTema(App.ImpostazioniModel.TemiList.Where(t => t.IsDefault).FirstOrDefault());
                     richiestaWelcomePage = false;
 
-                    Page detailView = ((FlyoutPage)(View)).Detail;
-                    ((FlyoutPage)(View)).Detail = new NavigationPage(App.WelcomePage);
+                    Page detailView = ((Xamarin.Forms.FlyoutPage)(View)).Detail;
+                    ((Xamarin.Forms.FlyoutPage)(View)).Detail = new NavigationPage(App.WelcomePage);
 
                     return;
                 }
@@ -163,15 +163,15 @@ namespace ElneRen.ViewModel
             try
             { await App.NotizieModel.CaricaFontiList(); } catch { }
 
-            Page view = ((FlyoutPage)(View)).Detail;
+            Page view = ((Xamarin.Forms.FlyoutPage)(View)).Detail;
 
 
             AggiornaAvatar();
  
             startDaNotifica = false;
-            // Start is not a real page, so it is mapped to the news page before anything reads
+            // Unknown is not a real page, so it is mapped to the news page before anything reads
             // paginaDiPartenza.
-            if (Global.paginaDiPartenza == Global.PagineAppEnum.Start) { Global.paginaDiPartenza = Global.PagineAppEnum.Notizie; }
+            if (Global.paginaDiPartenza == Global.PagineAppEnum.Unknown) { Global.paginaDiPartenza = Global.PagineAppEnum.Notizie; }
 
             // Navigation must wait for initialization; every *_task below waits on it as well.
             await Global.AttendiInizizializzazione();
@@ -229,10 +229,10 @@ namespace ElneRen.ViewModel
             else
             {
                 // Without a notification, the page saved in settings is restored. It falls back to
-                // Start when nothing is stored.
-                Global.paginaAttuale = (Global.PagineAppEnum)CrossSettings.Current.GetValueOrDefault("PaginaAttuale", (int)Global.PagineAppEnum.Start);
+                // Unknown when nothing is stored.
+                Global.paginaAttuale = (Global.PagineAppEnum)CrossSettings.Current.GetValueOrDefault("PaginaAttuale", (int)Global.PagineAppEnum.Unknown);
                 Global.paginaAttuale_funz = CrossSettings.Current.GetValueOrDefault("PaginaAttuale_Funzione", "");
-                if (Global.PaginaAttuale == Global.PagineAppEnum.Start)
+                if (Global.PaginaAttuale == Global.PagineAppEnum.Unknown)
                 {
                     // With news hidden from the menu, news still opens at start unless the
                     // home-page option is on and news-at-start is off.
@@ -471,11 +471,11 @@ namespace ElneRen.ViewModel
             {
                 case "ad_musicduello":
                     viewContentPage = new ViewsAd.AdMusicDuelloPage();
-                    await ((FlyoutPage)View).Detail.Navigation.PushAsync((Page)viewContentPage);
+                    await ((Xamarin.Forms.FlyoutPage)View).Detail.Navigation.PushAsync((Page)viewContentPage);
                     break;
                 case "ad_personalstock":
                     viewContentPage = new ViewsAd.AdPerosnalStockPage();
-                    await ((FlyoutPage)View).Detail.Navigation.PushAsync((Page)viewContentPage);
+                    await ((Xamarin.Forms.FlyoutPage)View).Detail.Navigation.PushAsync((Page)viewContentPage);
                     break;
                 default:
                     break;
@@ -1204,7 +1204,7 @@ namespace ElneRen.ViewModel
                 this.BusyRunning = true;
                 Global.PaginaAttuale = Global.PagineAppEnum.Commenti;
                 CommentiPage viewContentPage = new CommentiPage();
-                await ((FlyoutPage)View).Detail.Navigation.PushAsync((Page)viewContentPage);
+                await ((Xamarin.Forms.FlyoutPage)View).Detail.Navigation.PushAsync((Page)viewContentPage);
                 App.CommentiViewModel.VisualizzaCommentiCommand.Execute(arg);
                 this.BusyRunning = false;
             }
@@ -2233,19 +2233,19 @@ namespace ElneRen.ViewModel
             {
                 // ForzaNavigationBack is reset at the start of each call and set only on this
                 // path.
-                App.ForzaNavigationBack = true; await ((FlyoutPage)View).Detail.Navigation.PushAsync(page);
+                App.ForzaNavigationBack = true; await ((Xamarin.Forms.FlyoutPage)View).Detail.Navigation.PushAsync(page);
             }
             else
             {
-                Page detail = ((FlyoutPage)View).Detail;
+                Page detail = ((Xamarin.Forms.FlyoutPage)View).Detail;
                 if (page != null)
                 { 
                     // A failed push is retried once; a second failure reaches the caller.
-                    try { await ((FlyoutPage)View).Detail.Navigation.PushAsync(page); }
+                    try { await ((Xamarin.Forms.FlyoutPage)View).Detail.Navigation.PushAsync(page); }
                     catch (Exception ex)
                     {
                         ex.Message.ToString();
-                        await ((FlyoutPage)View).Detail.Navigation.PushAsync(page);
+                        await ((Xamarin.Forms.FlyoutPage)View).Detail.Navigation.PushAsync(page);
                     }
                 }
             }

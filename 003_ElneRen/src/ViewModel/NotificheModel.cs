@@ -12,7 +12,7 @@ namespace ElneRen.ViewModel
     /// <summary>
     /// View model for the notification list: loads it, counts unread items for the toolbar badge,
     /// opens a notification and deletes one or all. Every cloud call passes
-    /// modalitaOfflineAbilitata: false.
+    /// init: false.
     /// </summary>
     public class NotificheModel : ModelBase
     {
@@ -107,7 +107,7 @@ namespace ElneRen.ViewModel
         {
             // Writes the backing field directly, so no change notification is raised for the
             // count.
-            this.numeroNotifiche = await this.ParseServiceNotifiche.ContaNotifiche(modalitaOfflineAbilitata: false);
+            this.numeroNotifiche = await this.ParseServiceNotifiche.ContaNotifiche(init: false);
         }
 
         /// <summary>
@@ -139,7 +139,7 @@ namespace ElneRen.ViewModel
                 await Task.Delay(100);
                 // Assigned to the field, not the property, so the view is notified only once,
                 // after the descriptions below are filled in.
-                this.notificheList = await this.ParseServiceNotifiche.GetListNotifiche(modalitaOfflineAbilitata: false);
+                this.notificheList = await this.ParseServiceNotifiche.GetListNotifiche(init: false);
 
                 foreach (NotificheEnt notificaEnt in this.NotificheList)
                 {
@@ -282,7 +282,7 @@ namespace ElneRen.ViewModel
 
             // Marks the notification as seen on the cloud side. The local flag and badge below are
             // set after this call, not from its result.
-            this.ParseServiceNotifiche.AggiornaNotifica(notificaEnt, true, modalitaOfflineAbilitata: false);
+            this.ParseServiceNotifiche.AggiornaNotifica(notificaEnt, true, init: false);
 
             notificaEnt.Visualizzata = true;
             this.AggiornaContatoreNotifiche();
@@ -316,7 +316,7 @@ namespace ElneRen.ViewModel
             // DisabilitaNotifiche takes a List, so the single item is wrapped in a list of one.
             notificheList.Add(notificaEnt);
 
-            await this.ParseServiceNotifiche.DisabilitaNotifiche(notificheList, modalitaOfflineAbilitata: false);
+            await this.ParseServiceNotifiche.DisabilitaNotifiche(notificheList, init: false);
 
             // Remove changes the list in place without any notification.
             this.NotificheList.Remove(notificaEnt);
@@ -359,7 +359,7 @@ namespace ElneRen.ViewModel
 
             // The cast requires the stored list to be a List<NotificheEnt>; any other IList
             // implementation throws InvalidCastException here.
-            await this.ParseServiceNotifiche.DisabilitaNotifiche((List<NotificheEnt>)this.notificheList, modalitaOfflineAbilitata: false);
+            await this.ParseServiceNotifiche.DisabilitaNotifiche((List<NotificheEnt>)this.notificheList, init: false);
 
             this.NotificheList.Clear();
             // Reassigning an empty copy raises PropertyChanged. The badge update that follows then

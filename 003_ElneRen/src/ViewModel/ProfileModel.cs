@@ -6,7 +6,6 @@ namespace ElneRen.ViewModel
     using ElneRen.Entities;
     using ElneRen.Resx;
     using ElneRen.Services;
-    using ElneRen.Tools;
     using ElneRen.Views;
     using System.Collections.Generic;
     using System.Linq;

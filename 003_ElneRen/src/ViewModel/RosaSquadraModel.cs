@@ -8,7 +8,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using ElneRen.Common;
-using ElneRen.Tools;
 
 namespace ElneRen.ViewModel
 {

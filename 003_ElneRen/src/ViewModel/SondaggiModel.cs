@@ -9,7 +9,6 @@ using ElneRen.Views;
 using GalaSoft.MvvmLight.Command;
 using ElneRen.Common;
 using ElneRen.Services;
-using ElneRen.Controls;
 
 namespace ElneRen.ViewModel
 {

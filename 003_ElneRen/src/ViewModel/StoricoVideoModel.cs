@@ -164,7 +164,7 @@ namespace ElneRen.ViewModel
                     {
                             // Exactly one of the two banner flags can be true. AdMob sets the GMS
                             // flag, and any other banner type sets the HMS flag.
-                            if (App.TipoBanner == PubblicitaGoogle.TipoBanner.AdMob)
+                            if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                             {
                                 video.BannerGMSIsVisible = (videoIndex % 3 == 0);
                                 video.BannerHMSIsVisible = false;
@@ -225,7 +225,7 @@ namespace ElneRen.ViewModel
 
                         if (videoIndex <= 12)
                         {
-                                if (App.TipoBanner == PubblicitaGoogle.TipoBanner.AdMob)
+                                if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                                 {
                                     video.BannerGMSIsVisible = (videoIndex % 3 == 0);
                                     video.BannerHMSIsVisible = false;

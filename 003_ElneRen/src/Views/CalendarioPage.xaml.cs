@@ -34,7 +34,7 @@ namespace ElneRen.Views
             if (!App.HideBannerForToday && App.ShowBanner && !Impostazioni.AdFreeVersion)
             {
                 // Any banner type other than GMS gets the HMS view.
-                if (App.TipoBanner == Common.Global.TipoBanner.GMS)
+                if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                 {
                     ad1 = new CustomAdGMSView();
                 }

@@ -27,7 +27,7 @@ namespace ElneRen.Views
 			// version.
 			if (!App.HideBannerForToday && App.ShowBanner && !Impostazioni.AdFreeVersion)
 			{
-				if (App.TipoBanner == Global.TipiBannerEnum.Admob)
+				if (App.TipoBanner == App.TipoBannerEnum.AdMob)
 					ad1 = new CustomAdGMSView();
 				else
 					ad1 = new CustomAdHMSView();

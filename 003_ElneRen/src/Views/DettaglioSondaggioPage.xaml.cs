@@ -34,7 +34,7 @@ namespace ElneRen.Views
 
             if (!App.HideBannerForToday && App.ShowBanner && !Entities.Impostazioni.AdFreeVersion)
             {
-                if (App.TipoBanner == Global.TIPO_BANNER.GMS)
+                if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                     ad1 = new Common.CustomAdGMSView();
                 else
                     ad1 = new Common.CustomAdHMSView();

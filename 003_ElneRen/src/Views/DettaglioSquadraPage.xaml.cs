@@ -1,6 +1,5 @@
 using ElneRen.Common;
 using ElneRen.Entities;
-using ElneRen.Resources;
 using ElneRen.ViewModel;
 using System;
 using Xamarin.Forms;
@@ -31,7 +30,7 @@ namespace ElneRen.Views
             if (!App.HideBannerForToday && App.ShowBanner && !Impostazioni.AdFreeVersion)
             {
                 //Crero' l'adView a secondo del dispositivo utilizzato
-                if (App.TipoBanner == App.BannerTypeEnum.GMS)
+                if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                 {
                     ad1 = new CustomAdGMSView();
                 }

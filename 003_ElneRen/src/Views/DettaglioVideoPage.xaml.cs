@@ -1,5 +1,4 @@
 using ElneRen.Common;
-using ElneRen.Models;
 using ElneRen.ViewModel;
 using System;
 

@@ -38,7 +38,7 @@ namespace ElneRen.Views
             if (!App.HideBannerForToday && (App.ShowBanner && !Impostazioni.AdFreeVersion))
             {
                 // Any banner type other than ADMOB gets the HMS view.
-                if (App.TipoBanner == TipoBannerEnum.ADMOB)
+                if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                     ad1 = new Common.CustomAdGMSView();
                 else
                     ad1 = new Common.CustomAdHMSView();

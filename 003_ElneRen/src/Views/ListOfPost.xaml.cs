@@ -46,8 +46,8 @@ namespace ElneRen.Views
             // the version is not ad-free.
             if (!App.HideBannerForToday && App.ShowBanner && !Entities.Impostazioni.AdFreeVersion)
             {
-                // Any TipoBanner other than GoogleAd gets the HMS view.
-                if (App.TipoBanner == TipoBanner.GoogleAd)
+                // Any TipoBanner other than AdMob gets the HMS view.
+                if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                 {
                     ad1 = new CustomAdGMSView();
                 }

@@ -2,7 +2,6 @@ using System;
 using ElneRen.Common;
 using Xamarin.Forms;
 using ElneRen.Entities;
-using ElneRen.Common.Entities.Response;
 using ElneRen.UserControl.ControlViews;
 using ElneRen.ViewModel;
 
@@ -31,7 +30,7 @@ namespace ElneRen.Views
             // affect an existing page.
             if (!App.HideBannerForToday && App.ShowBanner && !Impostazioni.AdFreeVersion)
             {
-                if (App.TipoBanner == TipoBanner.GMS)
+                if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                 {
                     ad1 = new ElneRen.Common.CustomAdGMSView();
                 }

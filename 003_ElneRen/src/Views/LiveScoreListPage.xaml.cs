@@ -112,7 +112,7 @@ namespace ElneRen.Views
                 // again.
                 if (this.relBanner.Children.Count == 0)
                 {
-                    if (App.TipoBanner == Global.TipoBanner.GoogleAd)
+                    if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                     {
                         ad1 = new CustomAdGMSView();
                     }

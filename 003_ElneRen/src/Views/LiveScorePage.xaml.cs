@@ -87,7 +87,7 @@ namespace ElneRen.Views
                 if (relBanner.Children.Count == 0)
                 {
 
-                    if (App.TipoBanner == TipoBanner.GMS)
+                    if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                     {
                         ad1 = new ElneRen.Common.CustomAdGMSView();
                     }

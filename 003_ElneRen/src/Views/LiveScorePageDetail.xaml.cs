@@ -227,7 +227,7 @@ namespace ElneRen.Views
             // gridAd is added to it.
             if (!App.HideBannerForToday && App.ShowBanner && !Impostazioni.AdFreeVersion && relBanner.Children.Count == 0)
             {
-                if (App.TipoBanner == TipoBannerEnum.GoogleAdMob)
+                if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                     ad1 = new CustomAdGMSView();
                 else
                     ad1 = new CustomAdHMSView();

@@ -1,7 +1,6 @@
 using ElneRen.Entities;
 using System;
 using System.Linq;
-using ElneRen.BaseClasses;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

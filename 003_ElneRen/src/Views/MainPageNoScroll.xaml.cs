@@ -1,5 +1,4 @@
 using ElneRen.Entities;
-using ElneRen.Utility;
 using System;
 using System.Linq;
 using Xamarin.Forms;

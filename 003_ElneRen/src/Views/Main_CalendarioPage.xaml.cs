@@ -3,7 +3,7 @@ using ElneRen.UserControl;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ElneRen.UserControl;
-using ElneRen.Common.Global;
+using static ElneRen.Common.Global;
 
 namespace ElneRen.Views {
     [XamlCompilation(XamlCompilationOptions.Compile)]

@@ -1,6 +1,5 @@
 using ElneRen;
-using ElneRen.Common.Global;
-using ElneRen.Model.PostModel;
+using static ElneRen.Common.Global;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

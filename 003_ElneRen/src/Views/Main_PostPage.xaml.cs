@@ -1,7 +1,7 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ElneRen.Common.Global;
+using static ElneRen.Common.Global;
 
 namespace ElneRen.Views
 {

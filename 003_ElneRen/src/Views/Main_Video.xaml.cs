@@ -1,5 +1,5 @@
 using System;
-using ElneRen.Common.Global;
+using static ElneRen.Common.Global;
 using ElneRen.Entities;
 using ElneRen.UserControl;
 using Xamarin.Forms;

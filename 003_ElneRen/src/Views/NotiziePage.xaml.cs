@@ -173,7 +173,7 @@ namespace ElneRen.Views
             ToolbarItems.Add(toolbarItem);
 
 
-            if (_model.ModalitaNotizie == ModalitaNotiziaEnum.Visualizza)
+            if (_model.ModalitaNotizie == NotizieModel.ModalitaNotizieEnum.NotizieWeb)
             {
                 toolbarItem = new ToolbarItemControl
                 {
@@ -294,7 +294,7 @@ namespace ElneRen.Views
 
                             // The ad view type follows the banner platform, and the container
                             // height below uses the matching medium-banner height.
-                            if (App.TipoBanner == TipoBannerEnum.GMS)
+                            if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                             {
                                 adView = new CustomAdGMSView();
                             }
@@ -310,7 +310,7 @@ namespace ElneRen.Views
 
                             var bvAd = new Grid { Opacity = 0.5, BackgroundColor = (Color)Application.Current.Resources["notificationbackcolor"] };
                             var ctrlAd = new Grid();
-                            if (App.TipoBanner == TipoBannerEnum.GMS)
+                            if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                             {
                                 ctrlAd.HeightRequest = Global.BannerMediumHeightGSM;
                             }
@@ -361,7 +361,7 @@ namespace ElneRen.Views
                             numInizLike++;
                         }
 
-                        if (Global.OtherOptionsEnt.LikeNewsAbilitati && _model.ModalitaNotizie == ModalitaNotiziaEnum.Visualizza)
+                        if (Global.OtherOptionsEnt.LikeNewsAbilitati && _model.ModalitaNotizie == NotizieModel.ModalitaNotizieEnum.NotizieWeb)
                         {
                             numInizLike++;
                         }
@@ -442,7 +442,7 @@ namespace ElneRen.Views
                         rowIndex++;
 
 
-                        if (Global.OtherOptionsEnt.LikeNewsAbilitati && _model.ModalitaNotizie == ModalitaNotiziaEnum.Visualizza)
+                        if (Global.OtherOptionsEnt.LikeNewsAbilitati && _model.ModalitaNotizie == NotizieModel.ModalitaNotizieEnum.NotizieWeb)
                         {
                             // An extra Auto row is added for the like strip.
                             grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });

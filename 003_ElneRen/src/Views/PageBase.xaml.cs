@@ -22,7 +22,7 @@ namespace ElneRen.Views
 
         private void PageBase_Appearing(object sender, EventArgs e)
         {
-            if (App.TipoBanner == Common.Enum.TipoBanner.Google)
+            if (App.TipoBanner == App.TipoBannerEnum.AdMob)
             {
                 // A new ad view is built on each appearance.
                 adView = new Common.CustomAdGMSView();

@@ -43,7 +43,7 @@ namespace ElneRen.Views
 
             if (!App.HideBannerForToday && App.ShowBanner && !Impostazioni.AdFreeVersion)
             {
-                if (App.TipoBanner == ElneRen.Common.Global.TipiBanner.AdMob)
+                if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                 {
                     ad1 = new CustomAdGMSView();
                 }

@@ -41,7 +41,7 @@ namespace ElneRen.Views
 
             if (!App.HideBannerForToday && App.ShowBanner && !Impostazioni.AdFreeVersion)
             {
-                if (App.TipoBanner == BannerHelper.TipoBannerEnum.AdMob)
+                if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                 {
                     ad1 = new Common.CustomAdGMSView();
                 }

@@ -63,7 +63,7 @@ namespace ElneRen.ViewsAd
                 // Il banner non lo visualizzo più per 2 giorni
                 Plugin.Settings.CrossSettings.Current.AddOrUpdateValue("dataultimoadvideo", DateTime.Now.AddDays(2));
 
-                Common.App.ShowBanner = false;
+                App.ShowBanner = false;
                 App.NotizieModel.InserisciFakeBanner = false;
                 ((PageBase)App.ActualPage).CheckForBanner();
 
@@ -72,7 +72,7 @@ namespace ElneRen.ViewsAd
                 // fake banner.
                 if (Global.PaginaAttuale == Global.PagineAppEnum.Notizie)
                 {
-                    await ElneRen.Common.App.NotizieModel.CaricaNotizie();
+                    await App.NotizieModel.CaricaNotizie();
                 }
 
                 // Set only after the news reload is awaited, so the thank-you flyout on leaving

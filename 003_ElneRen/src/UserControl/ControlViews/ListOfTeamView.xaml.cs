@@ -1,5 +1,5 @@
 using System;
-using ElneRen.Common.Global;
+using static ElneRen.Common.Global;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,5 +1,4 @@
 using System;
-using ElneRen.Model.Stagione;
 using ElneRen.UserControl;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

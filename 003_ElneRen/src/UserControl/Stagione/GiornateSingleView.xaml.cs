@@ -2,7 +2,6 @@ using System;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ElneRen.FennotraServices.Entities;
 using ElneRen.UserControl;
 using ElneRen.UserControl.Stagione;
 

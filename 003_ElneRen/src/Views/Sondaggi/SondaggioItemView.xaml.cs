@@ -3,7 +3,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ElneRen.UserControl;
 using ElneRen.Entities;
-using ElneRen.Common.Global;
+using static ElneRen.Common.Global;
 using ElneRen.Common;
 
 namespace ElneRen.Views.Sondaggi
