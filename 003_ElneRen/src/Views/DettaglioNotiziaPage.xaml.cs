@@ -32,7 +32,7 @@ namespace ElneRen.Views
                     ad1 = new CustomAdHMSView();
                 ad1.AdClicked += Ad_AdClicked;
                 relBanner.HeightRequest = Global.BannerSmallHeight;
-                relBanner.Children.Add(ad1);
+                relBanner.Children.Add((View)ad1);
             }
             // A new page has no timer yet, so this block only matters if a timer was already
             // assigned.

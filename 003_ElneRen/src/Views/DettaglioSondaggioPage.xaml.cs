@@ -41,7 +41,7 @@ namespace ElneRen.Views
                 ad1.AdClicked += Ad_AdClicked;
 
                 relBanner.HeightRequest = Common.Global.BannerSmallHeight;
-                relBanner.Children.Add(ad1);
+                relBanner.Children.Add((View)ad1);
             }
                 
         }

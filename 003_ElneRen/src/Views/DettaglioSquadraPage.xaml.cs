@@ -42,7 +42,7 @@ namespace ElneRen.Views
                 ad1.AdUnitSize = "largebanner";
                 ad1.AdClicked += Ad_AdClicked;
                 // The banner row has auto height, so it collapses when no ad is added.
-                this.relBanner.Children.Add(ad1);
+                this.relBanner.Children.Add((View)ad1);
             }
         }
 

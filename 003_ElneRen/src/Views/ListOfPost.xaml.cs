@@ -57,7 +57,7 @@ namespace ElneRen.Views
                 }
                 ad1.AdClicked += Ad_AdClicked;
                 relBanner.HeightRequest = Global.BannerSmallHeight;
-                relBanner.Children.Add(ad1);
+                relBanner.Children.Add((View)ad1);
             }
 
 

@@ -39,7 +39,7 @@ namespace ElneRen.Views
                     ad1 = new ElneRen.Common.CustomAdHMSView();
                 }
                 ad1.AdClicked += Ad_AdClicked;
-                relBanner.Children.Add(ad1);
+                relBanner.Children.Add((View)ad1);
             }
         }
 

@@ -123,7 +123,7 @@ namespace ElneRen.Views
 
                     ad1.AdClicked += Ad_AdClicked;
                     this.relBanner.HeightRequest = Global.BannerSmallHeight;
-                    this.relBanner.Children.Add(ad1);
+                    this.relBanner.Children.Add((View)ad1);
                 }
 
                 this.relBanner.IsVisible = true;

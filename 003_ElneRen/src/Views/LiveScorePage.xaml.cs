@@ -97,7 +97,7 @@ namespace ElneRen.Views
                     }
                     ad1.AdClicked += Ad_AdClicked;
                     relBanner.HeightRequest = Global.BannerSmallHeight;
-                    relBanner.Children.Add(ad1);
+                    relBanner.Children.Add((View)ad1);
                     
                 }
                 // This runs on every call, including the first, so the container's height always

@@ -1,3 +1,4 @@
+using ElneRen.Common;
 using ElneRen.Entities;
 using ElneRen.UserControl;
 using ElneRen.ViewModel;
@@ -39,7 +40,7 @@ namespace ElneRen.Views
                 ad1.AdClicked += Ad_AdClicked;
 
                 relBanner.HeightRequest = Common.Global.BannerSmallHeight;
-                relBanner.Children.Add(ad1);
+                relBanner.Children.Add((View)ad1);
             }
 
             // Subscribed after the banner setup; each appearance refreshes back navigation and the

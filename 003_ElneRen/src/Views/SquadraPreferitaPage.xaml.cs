@@ -51,7 +51,7 @@ namespace ElneRen.Views
                 }
                 ad1.AdClicked += Ad_AdClicked;
                 
-                relBanner.Children.Add(ad1);
+                relBanner.Children.Add((View)ad1);
             }
         }
 
