@@ -196,7 +196,7 @@ namespace ElneRen.ViewModel
                         // The cast requires App.MainModel.View to be a FlyoutPage; any other type
                         // throws InvalidCastException.
                         Page newPage = new MainPage();
-                        ((FlyoutPage)App.MainModel.View).Detail = new NavigationPage(newPage);
+                        ((Xamarin.Forms.FlyoutPage)App.MainModel.View).Detail = new NavigationPage(newPage);
                     }
                     break;
             }
