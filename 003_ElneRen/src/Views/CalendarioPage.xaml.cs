@@ -34,7 +34,7 @@ namespace ElneRen.Views
             if (!App.HideBannerForToday && App.ShowBanner && !Impostazioni.AdFreeVersion)
             {
                 // Any banner type other than GMS gets the HMS view.
-                if (App.TipoBanner == Common.Global.TipoBanner.GMS)
+                if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                 {
                     ad1 = new CustomAdGMSView();
                 }
@@ -46,7 +46,7 @@ namespace ElneRen.Views
                 ad1.AdClicked += Ad_AdClicked;
 
                 relBanner.HeightRequest = Global.BannerSmallHeight;
-                relBanner.Children.Add(ad1);
+                relBanner.Children.Add((View)ad1);
 
             }
         }

@@ -38,7 +38,7 @@ namespace ElneRen.Views
 
             if (!App.HideBannerForToday && App.ShowBanner && !Impostazioni.AdFreeVersion)
             {
-                if (App.TipoBanner == Common.Global.TipoBanner.GMS)
+                if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                 {
                     ad1 = new CustomAdGMSView();
                 }
@@ -50,7 +50,7 @@ namespace ElneRen.Views
                 ad1.AdClicked += Ad_AdClicked;
 
                 relBanner.HeightRequest = Global.BannerSmallHeight;
-                relBanner.Children.Add(ad1);
+                relBanner.Children.Add((View)ad1);
 
             }
         }

@@ -43,13 +43,13 @@ namespace ElneRen.Views
             // VisualizzaBanner check for.
             if (!App.HideBannerForToday && App.ShowBanner && !Impostazioni.AdFreeVersion)
             {
-                if (App.TipoBanner == Global.TipiBannerEnum.Admob)
+                if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                     ad1 = new CustomAdGMSView();
                 else
                     ad1 = new CustomAdHMSView();
                 ad1.AdClicked += Ad_AdClicked;
                 relBanner.HeightRequest = Global.BannerSmallHeight;
-                relBanner.Children.Add(ad1);
+                relBanner.Children.Add((View)ad1);
             }
         }
 

@@ -26,13 +26,13 @@ namespace ElneRen.Views
             NavigationPage.SetHasBackButton(this, true);
             if (!App.HideBannerForToday && App.ShowBanner && !Impostazioni.AdFreeVersion)
             {
-                if (App.TipoBanner == Global.TipiBannerEnum.Admob)
+                if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                     ad1 = new CustomAdGMSView();
                 else
                     ad1 = new CustomAdHMSView();
                 ad1.AdClicked += Ad_AdClicked;
                 relBanner.HeightRequest = Global.BannerSmallHeight;
-                relBanner.Children.Add(ad1);
+                relBanner.Children.Add((View)ad1);
             }
             // A new page has no timer yet, so this block only matters if a timer was already
             // assigned.

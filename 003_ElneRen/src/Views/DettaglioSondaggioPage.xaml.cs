@@ -34,14 +34,14 @@ namespace ElneRen.Views
 
             if (!App.HideBannerForToday && App.ShowBanner && !Entities.Impostazioni.AdFreeVersion)
             {
-                if (App.TipoBanner == Global.TIPO_BANNER.GMS)
+                if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                     ad1 = new Common.CustomAdGMSView();
                 else
                     ad1 = new Common.CustomAdHMSView();
                 ad1.AdClicked += Ad_AdClicked;
 
                 relBanner.HeightRequest = Common.Global.BannerSmallHeight;
-                relBanner.Children.Add(ad1);
+                relBanner.Children.Add((View)ad1);
             }
                 
         }

@@ -38,7 +38,7 @@ namespace ElneRen.Views
             if (!App.HideBannerForToday && (App.ShowBanner && !Impostazioni.AdFreeVersion))
             {
                 // Any banner type other than ADMOB gets the HMS view.
-                if (App.TipoBanner == TipoBannerEnum.ADMOB)
+                if (App.TipoBanner == App.TipoBannerEnum.AdMob)
                     ad1 = new Common.CustomAdGMSView();
                 else
                     ad1 = new Common.CustomAdHMSView();
@@ -46,7 +46,7 @@ namespace ElneRen.Views
                 ad1.AdClicked += Ad_AdClicked;
 
                 relBanner.HeightRequest = Global.BannerSmallHeight;
-                relBanner.Children.Add(ad1);
+                relBanner.Children.Add((View)ad1);
             }
         }
 
