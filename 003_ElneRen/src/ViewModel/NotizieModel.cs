@@ -19,6 +19,7 @@ using System.Xml;
 using System.Xml.Linq;
 using Xamarin.Auth;
 using Xamarin.Forms;
+using WebClient = ElneRen.Common.Classes.WebClient;
 
 namespace ElneRen.ViewModel
 {
