@@ -1,0 +1,115 @@
+// Stand-in for Android.Graphics (Bitmap, BitmapFactory; decoding, scaling and encoding hand on to SkiaSharp)
+// and Android.Media.MediaPlayer (Mono.Android), which records what it plays in the device log.
+using System;
+using System.IO;
+using System.Net.Http;
+using Android.Content;
+using SkiaSharp;
+using Stubs.Android;
+
+namespace Android.Graphics
+{
+	public class Bitmap : Java.Lang.Object
+	{
+		readonly SKBitmap sk;
+		Bitmap (SKBitmap sk) { this.sk = sk; }
+		internal static Bitmap From (SKBitmap sk) => sk == null ? null : new Bitmap (sk);
+
+		public int Width => sk.Width;
+		public int Height => sk.Height;
+
+		public static Bitmap CreateScaledBitmap (Bitmap src, int dstWidth, int dstHeight, bool filter)
+			=> From (src.sk.Resize (new SKImageInfo (dstWidth, dstHeight), new SKSamplingOptions (filter ? SKFilterMode.Linear : SKFilterMode.Nearest)));
+
+		public bool Compress (CompressFormat format, int quality, Stream stream)
+		{
+			using (var image = SKImage.FromBitmap (sk))
+			using (var data = image.Encode (format.Format, quality)) {
+				if (data == null) return false;
+				data.SaveTo (stream);
+				return true;
+			}
+		}
+
+		public void Recycle () => sk.Dispose ();
+
+		public sealed class CompressFormat : Java.Lang.Object
+		{
+			internal readonly SKEncodedImageFormat Format;
+			CompressFormat (SKEncodedImageFormat f) { Format = f; }
+			public static readonly CompressFormat Jpeg = new CompressFormat (SKEncodedImageFormat.Jpeg);
+			public static readonly CompressFormat Png = new CompressFormat (SKEncodedImageFormat.Png);
+			public static readonly CompressFormat Webp = new CompressFormat (SKEncodedImageFormat.Webp);
+		}
+	}
+
+	/// <summary>Decodes images; null when the data is no image, as on Android.</summary>
+	public static class BitmapFactory
+	{
+		public static Bitmap DecodeStream (Stream stream) => Bitmap.From (SKBitmap.Decode (stream));
+		public static Bitmap DecodeByteArray (byte[] data, int offset, int length) => Bitmap.From (SKBitmap.Decode (new ReadOnlySpan<byte> (data, offset, length)));
+		public static Bitmap DecodeFile (string pathName) => Bitmap.From (SKBitmap.Decode (pathName));
+	}
+}
+
+namespace Android.Media
+{
+	/// <summary>The device's audio player. It checks that its source can be read (a file, an app
+	/// resource or an address that answers) and records start and stop in the device log.</summary>
+	public class MediaPlayer : Java.Lang.Object
+	{
+		static readonly HttpClient http = new HttpClient ();
+		string source;
+
+		public event EventHandler Prepared;
+		public event EventHandler Completion;
+		public event EventHandler<ErrorEventArgs> Error;
+
+		public bool IsPlaying { get; private set; }
+
+		public void SetDataSource (string path) => source = path;
+		public void SetDataSource (Context context, Android.Net.Uri uri) => source = uri.ToString ();
+
+		public void Prepare ()
+		{
+			if (!File.Exists (AppLauncher.LocalPath (source)))
+				throw new IOException ("cannot open " + source);
+		}
+
+		/// <summary>Checks the source off the main thread, then raises Prepared or Error on it.</summary>
+		public void PrepareAsync ()
+		{
+			var main = new Android.OS.Handler (Android.OS.Looper.MainLooper);
+			var src = source;
+			System.Threading.Tasks.Task.Run (async () => {
+				bool ok;
+				try {
+					if (src.StartsWith ("http", StringComparison.OrdinalIgnoreCase))
+						using (var r = await http.GetAsync (src, HttpCompletionOption.ResponseHeadersRead)) ok = r.IsSuccessStatusCode;
+					else
+						ok = File.Exists (AppLauncher.LocalPath (src));
+				} catch (Exception) {
+					ok = false;
+				}
+				main.Post (() => {
+					if (ok) Prepared?.Invoke (this, EventArgs.Empty);
+					else Error?.Invoke (this, new ErrorEventArgs { What = MediaError.Unknown });
+				});
+			});
+		}
+
+		public void Start () { IsPlaying = true; DeviceLog.Record ("media", "play " + source); }
+		public void Pause () { IsPlaying = false; DeviceLog.Record ("media", "pause " + source); }
+		public void Stop () { if (IsPlaying) DeviceLog.Record ("media", "stop " + source); IsPlaying = false; }
+		public void Reset () { Stop (); source = null; }
+		public void Release () => Reset ();
+
+		public class ErrorEventArgs : EventArgs
+		{
+			public MediaError What { get; set; }
+			public bool Handled { get; set; }
+		}
+	}
+
+	public enum MediaError { Unknown = 1, ServerDied = 100 }
+}
