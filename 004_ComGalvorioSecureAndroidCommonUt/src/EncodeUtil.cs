@@ -33,7 +33,7 @@ namespace Com.Galvorio.Secure.Android.Common.Util
 		}
 
 		[Register (".ctor", "()V", "")]
-		public EncodeUtil () : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
+		public unsafe EncodeUtil () : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
 		{
 			// Skips creating a Java object when a handle was already set during construction.
 			if (Handle != IntPtr.Zero)

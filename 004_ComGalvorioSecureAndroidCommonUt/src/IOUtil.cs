@@ -33,7 +33,7 @@ namespace Com.Galvorio.Secure.Android.Common.Util
 		}
 
 		[Register (".ctor", "()V", "")]
-		public IOUtil () : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
+		public unsafe IOUtil () : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
 		{
 			if (Handle != IntPtr.Zero)
 				return;

@@ -63,7 +63,7 @@ namespace Com.Galvorio.Secure.Android.Common.Util {
 				__args [0] = new Java.Interop.JniArgumentValue (native_p0);
 				// A null Throwable is sent as a null reference; no local reference is made, so
 				// only p0 needs deleting.
-				__args [1] = new Java.Interop.JniArgumentValue ((p1 == null) ? IntPtr.Zero : ((global::Java.Lang.Object) p1).Handle);
+				__args [1] = new Java.Interop.JniArgumentValue ((p1 == null) ? IntPtr.Zero : ((global::Java.Lang.Throwable) p1).Handle);
 				var __rm = _members.StaticMethods.InvokeObjectMethod (__id, __args);
 				return global::Android.Runtime.JNIEnv.GetString (__rm.Handle, global::Android.Runtime.JniHandleOwnership.TransferLocalRef);
 			} finally {
@@ -86,7 +86,7 @@ namespace Com.Galvorio.Secure.Android.Common.Util {
 				Java.Interop.JniArgumentValue* __args = stackalloc Java.Interop.JniArgumentValue [3];
 				__args [0] = new Java.Interop.JniArgumentValue (native_p0);
 				__args [1] = new Java.Interop.JniArgumentValue (native_p1);
-				__args [2] = new Java.Interop.JniArgumentValue ((p2 == null) ? IntPtr.Zero : ((global::Java.Lang.Object) p2).Handle);
+				__args [2] = new Java.Interop.JniArgumentValue ((p2 == null) ? IntPtr.Zero : ((global::Java.Lang.Throwable) p2).Handle);
 				// Nothing is returned; any output comes from the Java side.
 				_members.StaticMethods.InvokeVoidMethod (__id, __args);
 			} finally {

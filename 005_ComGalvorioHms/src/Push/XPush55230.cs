@@ -184,7 +184,7 @@ namespace Com.Galvorio.Hms.Push {
 			try {
 				var __args = stackalloc JniArgumentValue [2];
 				__args [0] = new JniArgumentValue (native_p0);
-				__args [1] = new JniArgumentValue ((p1 == null) ? IntPtr.Zero : ((global::Java.Lang.Object) p1).Handle);
+				__args [1] = new JniArgumentValue ((p1 == null) ? IntPtr.Zero : ((global::Java.Lang.Throwable) p1).Handle);
 				_members.InstanceMethods.InvokeVirtualVoidMethod (__id, this, __args);
 			} finally {
 				// Without this delete, every call would leak one local reference. Many calls on
@@ -325,7 +325,7 @@ namespace Com.Galvorio.Hms.Push {
 			try {
 				var __args = stackalloc JniArgumentValue [2];
 				__args [0] = new JniArgumentValue (native_p0);
-				__args [1] = new JniArgumentValue ((p1 == null) ? IntPtr.Zero : ((global::Java.Lang.Object) p1).Handle);
+				__args [1] = new JniArgumentValue ((p1 == null) ? IntPtr.Zero : ((global::Java.Lang.Throwable) p1).Handle);
 				_members.InstanceMethods.InvokeVirtualVoidMethod (__id, this, __args);
 			} finally {
 				JNIEnv.DeleteLocalRef (native_p0);
@@ -359,7 +359,7 @@ namespace Com.Galvorio.Hms.Push {
 			const string __id = "onTokenError.(Ljava/lang/Exception;)V";
 			try {
 				var __args = stackalloc JniArgumentValue [1];
-				__args [0] = new JniArgumentValue ((p0 == null) ? IntPtr.Zero : ((global::Java.Lang.Object) p0).Handle);
+				__args [0] = new JniArgumentValue ((p0 == null) ? IntPtr.Zero : ((global::Java.Lang.Throwable) p0).Handle);
 				_members.InstanceMethods.InvokeVirtualVoidMethod (__id, this, __args);
 			} finally {
 				GC.KeepAlive (p0);

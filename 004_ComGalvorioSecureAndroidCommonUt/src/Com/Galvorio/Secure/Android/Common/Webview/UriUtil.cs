@@ -42,7 +42,7 @@ namespace Com.Galvorio.Secure.Android.Common.Webview
 		}
 
 		[Register (".ctor", "()V", "")]
-		public UriUtil () : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
+		public unsafe UriUtil () : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
 		{
 			// A subclass created from Java may already have a handle, so a second Java instance
 			// must not be created.
