@@ -53,10 +53,11 @@ namespace Xamarin.Forms.Platform.Android
 			if (pages.Count == 0)
 				return;
 			var screen = new Rectangle (Point.Zero, Device.Info.ScaledScreenSize);
-			if (pages [0].Bounds != screen)
-				Try (() => pages [0].Layout (screen));
-			foreach (var p in pages)
+			foreach (var p in pages) {
+				if (p.Bounds.Width <= 0)
+					Try (() => p.Layout (screen));
 				Walk (p, null);
+			}
 		}
 
 		static void Try (Action a)
