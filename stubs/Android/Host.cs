@@ -93,6 +93,7 @@ namespace Stubs.Android
 			Manifest = AppManifest.Load (AppDir);
 			DataDir ??= Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.LocalApplicationData), "android-host", Manifest.Package);
 			Application.Context ??= new HostApplication ();
+			PackageHooks.Attach ();
 			var activity = new T { Intent = intent ?? new Intent (Intent.ActionMain) };
 			Activity = activity;
 			DeviceLog.Record ("activity", "start " + typeof (T).Name);
@@ -111,6 +112,20 @@ namespace Stubs.Android
 		public static void Back () => Activity.OnBackPressed ();
 		/// <summary>A new intent reaches the running activity (e.g. a notification tap).</summary>
 		public static void NewIntent (Intent intent) { Activity.Intent = intent; Activity.NewIntent (intent); }
+
+		/// <summary>The user turns the phone: the screen changes unless the activity holds an orientation.</summary>
+		public static void Rotate (Xamarin.Forms.Internals.DeviceOrientation orientation) => SetOrientation (orientation, false);
+
+		internal static void SetOrientation (Xamarin.Forms.Internals.DeviceOrientation orientation, bool byLock)
+		{
+			var info = Xamarin.Forms.Device.Info;
+			if (!byLock && Activity?.RequestedOrientation != global::Android.Content.PM.ScreenOrientation.Unspecified || info.CurrentOrientation == orientation)
+				return;
+			info.CurrentOrientation = orientation;
+			DeviceLog.Record ("orientation", orientation.ToString ());
+			Xamarin.Forms.Platform.Android.Platform.Relayout ();
+			PackageHooks.OrientationChanged (orientation);
+		}
 
 		/// <summary>Runs the main loop for the given time, creating renderers for what comes on screen.</summary>
 		public static void Pump (TimeSpan duration)

@@ -60,6 +60,14 @@ namespace Xamarin.Forms.Platform.Android
 			}
 		}
 
+		/// <summary>Lays the visible pages out again on the screen as it is now (after a rotation).</summary>
+		public static void Relayout ()
+		{
+			var screen = new Rectangle (Point.Zero, Device.Info.ScaledScreenSize);
+			foreach (var p in VisiblePages ())
+				Try (() => p.Layout (screen));
+		}
+
 		static void Try (Action a)
 		{
 			try { a (); } catch (Exception e) { Stubs.Android.DeviceLog.Record ("crash", e.ToString ()); Console.Error.WriteLine ("platform: " + e); }

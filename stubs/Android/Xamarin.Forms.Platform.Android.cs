@@ -237,11 +237,13 @@ namespace Xamarin.Forms.Platform.Android
 		protected override void DisableTimer () => on = false;
 	}
 
-	/// <summary>A 360x640 dp phone at density 3, in portrait.</summary>
+	/// <summary>A 360x640 dp phone at density 3; the sides swap in landscape.</summary>
 	sealed class AndroidDeviceInfo : DeviceInfo
 	{
-		public override Size PixelScreenSize => new Size (1080, 1920);
-		public override Size ScaledScreenSize => new Size (360, 640);
+		public AndroidDeviceInfo () { CurrentOrientation = DeviceOrientation.Portrait; }
+		bool Landscape => CurrentOrientation.IsLandscape ();
+		public override Size PixelScreenSize => Landscape ? new Size (1920, 1080) : new Size (1080, 1920);
+		public override Size ScaledScreenSize => Landscape ? new Size (640, 360) : new Size (360, 640);
 		public override double ScalingFactor => 3;
 	}
 
