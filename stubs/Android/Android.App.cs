@@ -42,7 +42,15 @@ namespace Android.App
 			else new Handler (Looper.MainLooper).Post (action);
 		}
 		public void StartActivityForResult (Intent intent, int requestCode) => AppLauncher.StartActivity (intent, requestCode);
-		public void Finish () { IsFinishing = true; DeviceLog.Record ("activity", "finish " + GetType ().Name); }
+		/// <summary>Closes the activity: OnPause, OnStop and OnDestroy follow on the main loop.</summary>
+		public void Finish ()
+		{
+			if (IsFinishing)
+				return;
+			IsFinishing = true;
+			DeviceLog.Record ("activity", "finish " + GetType ().Name);
+			new Handler (Looper.MainLooper).Post (() => { OnPause (); OnStop (); OnDestroy (); });
+		}
 		public void FinishAffinity () => Finish ();
 
 		// The host's entry points into the lifecycle.
@@ -83,14 +91,25 @@ namespace Android.App
 	public abstract class IntentService : Service
 	{
 		Task work = Task.CompletedTask;
+		int lastStartId;
 		protected IntentService (string name) { }
 		protected abstract void OnHandleIntent (Intent intent);
 		public override IBinder OnBind (Intent intent) => null;
 		public override StartCommandResult OnStartCommand (Intent intent, StartCommandFlags flags, int startId)
 		{
-			lock (this)
-				work = work.ContinueWith (_ => OnHandleIntent (intent), TaskScheduler.Default);
-			AppLauncher.AddBackgroundWork (work.ContinueWith (_ => StopSelf (), TaskScheduler.Default));
+			lock (this) {
+				lastStartId = startId;
+				work = work.ContinueWith (_ => {
+					try {
+						OnHandleIntent (intent);
+					} catch (Exception e) {
+						DeviceLog.Record ("crash", e.ToString ());
+					}
+					if (startId == lastStartId)
+						StopSelf ();
+				}, TaskScheduler.Default);
+				AppLauncher.AddBackgroundWork (work);
+			}
 			return StartCommandResult.NotSticky;
 		}
 	}

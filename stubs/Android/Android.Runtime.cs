@@ -90,7 +90,7 @@ namespace Android.Runtime
 		public static void DeleteLocalRef (IntPtr h)
 		{
 			lock (table) {
-				if (table.TryGetValue (h, out var v) && !(v is Java.Lang.Object))
+				if (table.TryGetValue (h, out var v) && !(v is IJavaObject))
 					table.Remove (h);
 			}
 		}

@@ -200,7 +200,7 @@ namespace Stubs.Android
 					return;
 			}
 			DeviceLog.Record ("service", "stop " + s.GetType ().Name);
-			OnMain (() => { s.OnDestroy (); return 0; });
+			new Handler (Looper.MainLooper).Post (s.OnDestroy);
 		}
 
 		static Type ServiceFor (string action)
@@ -221,13 +221,20 @@ namespace Stubs.Android
 		/// <summary>Background work of services (IntentService) that settling waits for.</summary>
 		internal static void AddBackgroundWork (Task t) { lock (background) background.Add (t); }
 
-		/// <summary>Waits until the services' background work is done; true when it finished in time.</summary>
+		/// <summary>Pumps the main loop until the services' background work is done; true when it finished in time.</summary>
 		public static bool WaitForServices (TimeSpan timeout)
 		{
-			Task[] all;
-			lock (background)
-				all = background.ToArray ();
-			return Task.WaitAll (all, timeout);
+			var end = DateTime.UtcNow + timeout;
+			while (true) {
+				lock (background) {
+					background.RemoveAll (t => t.IsCompleted);
+					if (background.Count == 0)
+						return true;
+				}
+				if (DateTime.UtcNow >= end)
+					return false;
+				Pump (TimeSpan.FromMilliseconds (20));
+			}
 		}
 
 		public static void RegisterReceiver (BroadcastReceiver receiver, IntentFilter filter)

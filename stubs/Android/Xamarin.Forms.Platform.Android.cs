@@ -65,7 +65,11 @@ namespace Xamarin.Forms.Platform.Android
 	public class FormsAppCompatActivity : global::Android.App.Activity
 	{
 		Application application;
-		bool started, paused;
+		bool started, stopped;
+
+		/// <summary>Layout resource ids the head's template sets; the stand-in keeps them only.</summary>
+		public static int TabLayoutResource { get; set; }
+		public static int ToolbarResource { get; set; }
 
 		protected void LoadApplication (Application app)
 		{
@@ -73,29 +77,26 @@ namespace Xamarin.Forms.Platform.Android
 			Application.Current = app;
 		}
 
+		/// <summary>As Xamarin.Forms does: Start on the first OnStart, Resume on a later one, Sleep on OnStop.</summary>
 		protected override void OnStart ()
 		{
 			base.OnStart ();
-			if (application != null && !started) {
+			if (application == null)
+				return;
+			if (!started) {
 				started = true;
 				application.SendStart ();
-			}
-		}
-
-		protected override void OnResume ()
-		{
-			base.OnResume ();
-			if (application != null && paused) {
-				paused = false;
+			} else if (stopped) {
+				stopped = false;
 				application.SendResume ();
 			}
 		}
 
-		protected override void OnPause ()
+		protected override void OnStop ()
 		{
-			base.OnPause ();
-			if (application != null && !paused) {
-				paused = true;
+			base.OnStop ();
+			if (application != null && !stopped) {
+				stopped = true;
 				application.SendSleep ();
 			}
 		}
