@@ -64,8 +64,8 @@ namespace Stubs.Android
 		}
 	}
 
-	/// <summary>Launches the app's activity and does Android's part for it. Call everything from the
-	/// main thread (the one that launched), except HandIn-style calls, which post to it.</summary>
+	/// <summary>Launches the app's activity and does Android's part for it. Call it from the main thread
+	/// (the one that launched); StartService, SendBroadcast, CompleteActivity and PickImage may come from any thread.</summary>
 	public static class AppLauncher
 	{
 		sealed class HostApplication : Application { }

@@ -186,7 +186,7 @@ namespace Xamarin.Forms.Platform.Android
 			case NamedSize.Header: return 96;
 			case NamedSize.Subtitle: return 16;
 			case NamedSize.Title: return 24;
-			default: return typeof (Button).IsAssignableFrom (targetElementType) ? 14 : 14;
+			default: return 14;
 			}
 		}
 
