@@ -12,7 +12,6 @@ using System.Text;
 
 
 using ElneRen.Services;
-using ElneRen.Datas;
 using ElneRen.Common;
 
 namespace ElneRen.Droid
@@ -50,7 +49,7 @@ namespace ElneRen.Droid
                     
                     Console.WriteLine("HMSService - OnHandleIntent");
                     // If reading the app id or fetching the token fails, this stays empty and is
-                    // still stored in App.Token and passed on.
+                    // still stored in Impostazioni.PushToken and passed on.
                     string serverToken = "";
                     try
                     {
@@ -68,7 +67,7 @@ namespace ElneRen.Droid
                     }
                         
                     
-                    App.Token = serverToken;
+                    Entities.Impostazioni.PushToken = serverToken;
                     SendRegistrationToAppServer(serverToken);
                 }
 
@@ -86,7 +85,7 @@ namespace ElneRen.Droid
             // normally.
             try
             {
-                App.ParseService.InizializzaCanalePush();
+                App.ParseServiceParse.InizializzaCanalePush(App.SquadraPreferita);
             }
             catch
             {

@@ -147,6 +147,8 @@ namespace ElneRen
 
             public static string HMSToken1 = "";
             public static string HMSToken2 = "";
+            public static bool ResumeFromBanner;
+            public static bool ResumeFromInterstitial;
         #endregion Huawey Push Notification
 
         #region Proprietà di servizi

@@ -12,7 +12,6 @@ using Newtonsoft.Json.Linq;
 using Android.OS;
 
 using ElneRen.Common;
-using ElneRen.Datas;
 using ElneRen.Services;
 
 
@@ -28,8 +27,6 @@ namespace ElneRen.Droid.PushNotifications
 		static readonly string TAG = "My Messaging Service";
 
 		static readonly string PUSHDEMO_ACTION = "com.dradaria.passionejuventus.action";
-
-		private PushNotificationService pushNotificationService;
 
 		public override void OnNewToken(string token)
 		{
@@ -59,7 +56,7 @@ namespace ElneRen.Droid.PushNotifications
         {
             try
             {
-                App.ParseService.InizializzaCanalePush();
+                App.ParseServiceParse.InizializzaCanalePush(App.SquadraPreferita);
             }
             catch
             {

@@ -54,10 +54,10 @@ namespace ElneRen.Droid.Services.Monetize
 
 
 		/// <summary>
-		/// Read once, when the instance is created; later changes to App.MainActivity are not seen
+		/// Read once, when the instance is created; later changes to Forms.Context are not seen
 		/// here.
 		/// </summary>
-		private Android.App.Activity currentActivity = App.MainActivity;
+		private Android.App.Activity currentActivity = (Android.App.Activity)Forms.Context;
 		Com.Galvorio.Hms.Ads.InterstitialAd _ad;
         InterstitialAdListener intlistener;
 
