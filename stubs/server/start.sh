@@ -1,0 +1,48 @@
+#!/bin/sh
+# Starts the local backend: PostgreSQL (private cluster in data/pg) and Parse Server at
+# http://127.0.0.1:1337/parse with the app id and .NET key of the "sashido" entry of DbApps.cs,
+# then loads the seed data (seed/*.json, sounds/*) idempotently. Safe to run again.
+set -e
+cd "$(dirname "$0")"
+HERE=$(pwd)
+PGPORT=5433
+MASTER_KEY=$(node -p 'require("./config.json").masterKey')
+URL=http://127.0.0.1:1337/parse
+
+if ! ls -d /usr/lib/postgresql/*/bin >/dev/null 2>&1; then
+  apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y postgresql
+fi
+PGBIN=$(ls -d /usr/lib/postgresql/*/bin | sort -V | tail -1)
+[ -d node_modules/parse-server ] || npm ci --no-audit --no-fund
+
+# run PostgreSQL tools as the postgres user when started as root
+as_pg() { if [ "$(id -u)" = 0 ]; then runuser -u postgres -- "$@"; else "$@"; fi; }
+
+mkdir -p data
+PGDATA=$HERE/data/pg
+if [ ! -f "$PGDATA/PG_VERSION" ]; then
+  mkdir -p "$PGDATA"
+  [ "$(id -u)" = 0 ] && chown postgres:postgres "$PGDATA"
+  as_pg "$PGBIN/initdb" -D "$PGDATA" -U postgres --auth=trust -E UTF8 >data/initdb.log
+fi
+if ! as_pg "$PGBIN/pg_ctl" -D "$PGDATA" status >/dev/null 2>&1; then
+  as_pg "$PGBIN/pg_ctl" -D "$PGDATA" -l "$PGDATA/server.log" -w \
+    -o "-p $PGPORT -k $PGDATA -c listen_addresses=127.0.0.1" start
+fi
+if ! as_pg "$PGBIN/psql" -h 127.0.0.1 -p $PGPORT -U postgres -tAc "select 1 from pg_database where datname='parse'" | grep -q 1; then
+  as_pg "$PGBIN/createdb" -h 127.0.0.1 -p $PGPORT -U postgres parse
+fi
+
+if ! curl -sf $URL/health >/dev/null 2>&1; then
+  mkdir -p data/files
+  (cd data && nohup "$HERE/node_modules/.bin/parse-server" "$HERE/config.json" >"$HERE/data/parse-server.log" 2>&1 &
+   echo $! >"$HERE/data/parse-server.pid")
+  i=0
+  until curl -sf $URL/health >/dev/null 2>&1; do
+    i=$((i+1)); [ $i -gt 120 ] && { tail -20 data/parse-server.log; exit 1; }
+    sleep 0.5
+  done
+fi
+
+node seed.js $URL "$MASTER_KEY"
+echo "Parse Server ready at $URL"
