@@ -237,7 +237,7 @@ namespace ElneRen.Droid.Services
             try
             {
                 object where = paese == "*all" ? null : new { Paese = paese };
-                var righe = await LeggiRighe("squadre_" + paese, init, Tabella("LetturaSquadrePaese", "CM_TeamDetailsAll"), where);
+                var righe = await LeggiRighe("squadre_" + paese.TrimStart('*'), init, Tabella("LetturaSquadrePaese", "CM_TeamDetailsAll"), where);
                 if (righe == null) return null;
                 var squadre = new Dictionary<string, SquadraEnt>();
                 int i = 0;
@@ -488,7 +488,7 @@ namespace ElneRen.Droid.Services
         /// <summary>The app's storage folder; a folder name "@x" is the subfolder x.</summary>
         static string Cartella(string nome)
         {
-            string cartella = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ElneRen", nome.TrimStart('@'));
+            string cartella = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "ElneRen", nome.TrimStart('@'));
             Directory.CreateDirectory(cartella);
             return cartella;
         }
