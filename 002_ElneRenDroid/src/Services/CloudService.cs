@@ -18,6 +18,7 @@ namespace ElneRen.Droid.Services
     /// ICloudService on the Parse REST API. Server address: setting "ParseServerUrl"; app id and
     /// .NET key: App.dbApps. Reads with init=true answer from the local copy of the last cloud
     /// read (null/false when there is none); init=false reads the cloud and refreshes that copy.
+    /// A failed cloud call throws, as the ParseServices wrapper expects.
     /// </summary>
     public class CloudService : ICloudService
     {
@@ -143,9 +144,9 @@ namespace ElneRen.Droid.Services
             return dati;
         }
 
-        async Task<JArray> LeggiRighe(string chiave, bool init, string classe, object where = null, int limit = 1000, string order = null)
+        async Task<JArray> LeggiRighe(string chiave, bool init, string classe, object where = null, int limit = 1000, string order = null, int skip = 0)
         {
-            string dati = await Leggi(chiave, init, async () => (await Query(classe, where, limit, 0, order)).ToString(Formatting.None));
+            string dati = await Leggi(chiave, init, async () => (await Query(classe, where, limit, skip, order)).ToString(Formatting.None));
             return dati == null ? null : JArray.Parse(dati);
         }
 
@@ -172,86 +173,65 @@ namespace ElneRen.Droid.Services
         #region Avvio: impostazioni, serie, squadre
         public async Task<bool> LetturaTableSettings(bool init)
         {
-            try
+            var righe = await LeggiRighe("settings", init, "CM_Settings");
+            if (righe == null || righe.Count == 0) return false;
+            var valori = righe.ToDictionary(r => ((string)r["Key"]).ToLower(), r => (string)r["Value"]);
+            // SourceFeedsInfo first: the team feeds and Twitter sources look it up
+            string[] ordine = { "otheroptions", "sourcefeedsinfo", "fontinewscloud", "admonetize", "products", "fullversionids", "soundsetting", "parolebloccate", "mediaevents", "twitter" };
+            int fase = 0;
+            foreach (string chiave in ordine)
             {
-                var righe = await LeggiRighe("settings", init, "CM_Settings");
-                if (righe == null || righe.Count == 0) return false;
-                var valori = righe.ToDictionary(r => ((string)r["Key"]).ToLower(), r => (string)r["Value"]);
-                // SourceFeedsInfo first: the team feeds and Twitter sources look it up
-                string[] ordine = { "otheroptions", "sourcefeedsinfo", "fontinewscloud", "admonetize", "products", "fullversionids", "soundsetting", "parolebloccate", "mediaevents", "twitter" };
-                int fase = 0;
-                foreach (string chiave in ordine)
+                Progresso(++fase, ordine.Length, "settings");
+                if (!valori.TryGetValue(chiave, out string json) || string.IsNullOrEmpty(json)) continue;
+                switch (chiave)
                 {
-                    Progresso(++fase, ordine.Length, "settings");
-                    if (!valori.TryGetValue(chiave, out string json) || string.IsNullOrEmpty(json)) continue;
-                    switch (chiave)
-                    {
-                        case "otheroptions": Global.OtherOptionsEnt.Load(json); break;
-                        case "sourcefeedsinfo": Global.SourceFeedsInfo.Load(json); break;
-                        case "fontinewscloud": Global.FontiNewsCloud = JsonConvert.DeserializeObject<List<NewsEnt>>(json); break;
-                        case "admonetize": Global.AdMonetize.Load(json); break;
-                        case "products": Global.Products.Load(json); break;
-                        case "fullversionids": Global.FullVersionIds.Load(json); break;
-                        case "soundsetting": Global.SoundSettingEnt.Load(json); break;
-                        case "parolebloccate": Global.ParoleBloccate.Load(json); break;
-                        case "mediaevents":
-                            Global.MediaEvents.Load(json);
-                            Global.GoalEvent = Global.MediaEvents.Values.FirstOrDefault(m => m.Key.ToLower() == "goal") ?? Global.GoalEvent;
-                            Global.SquadraEvent = Global.MediaEvents.Values.FirstOrDefault(m => m.Key.ToLower() == "squadra") ?? Global.SquadraEvent;
-                            break;
-                        case "twitter": Global.Twitter.Load(json); break;
-                    }
+                    case "otheroptions": Global.OtherOptionsEnt.Load(json); break;
+                    case "sourcefeedsinfo": Global.SourceFeedsInfo.Load(json); break;
+                    case "fontinewscloud": Global.FontiNewsCloud = JsonConvert.DeserializeObject<List<NewsEnt>>(json); break;
+                    case "admonetize": Global.AdMonetize.Load(json); break;
+                    case "products": Global.Products.Load(json); break;
+                    case "fullversionids": Global.FullVersionIds.Load(json); break;
+                    case "soundsetting": Global.SoundSettingEnt.Load(json); break;
+                    case "parolebloccate": Global.ParoleBloccate.Load(json); break;
+                    case "mediaevents":
+                        Global.MediaEvents.Load(json);
+                        Global.GoalEvent = Global.MediaEvents.Values.FirstOrDefault(m => m.Key.ToLower() == "goal") ?? Global.GoalEvent;
+                        Global.SquadraEvent = Global.MediaEvents.Values.FirstOrDefault(m => m.Key.ToLower() == "squadra") ?? Global.SquadraEvent;
+                        break;
+                    case "twitter": Global.Twitter.Load(json); break;
                 }
-                return true;
             }
-            catch (Exception)
-            {
-                return false;
-            }
+            return true;
         }
 
         public async Task<Dictionary<string, SerieAbilitate>> LetturaSerie(bool init)
         {
-            try
+            var righe = await LeggiRighe("serie", init, Tabella("LetturaSerie", "CM_Leagues"), null, 1000, "Ordine");
+            if (righe == null) return null;
+            var serie = new Dictionary<string, SerieAbilitate>();
+            int i = 0;
+            foreach (var riga in righe)
             {
-                var righe = await LeggiRighe("serie", init, Tabella("LetturaSerie", "CM_Leagues"), null, 1000, "Ordine");
-                if (righe == null) return null;
-                var serie = new Dictionary<string, SerieAbilitate>();
-                int i = 0;
-                foreach (var riga in righe)
-                {
-                    var s = A<SerieAbilitate>(riga);
-                    serie[s.Key] = s;
-                    Progresso(++i, righe.Count, "serie");
-                }
-                return serie;
+                var s = A<SerieAbilitate>(riga);
+                serie[s.Key] = s;
+                Progresso(++i, righe.Count, "serie");
             }
-            catch (Exception)
-            {
-                return null;
-            }
+            return serie;
         }
 
         public async Task<Dictionary<string, SquadraEnt>> LetturaSquadrePaese(string paese, bool init)
         {
-            try
+            object where = paese == "*all" ? null : new { Paese = paese };
+            var righe = await LeggiRighe("squadre_" + paese.TrimStart('*'), init, Tabella("LetturaSquadrePaese", "CM_TeamDetailsAll"), where);
+            if (righe == null) return null;
+            var squadre = new Dictionary<string, SquadraEnt>();
+            int i = 0;
+            foreach (JObject riga in righe)
             {
-                object where = paese == "*all" ? null : new { Paese = paese };
-                var righe = await LeggiRighe("squadre_" + paese.TrimStart('*'), init, Tabella("LetturaSquadrePaese", "CM_TeamDetailsAll"), where);
-                if (righe == null) return null;
-                var squadre = new Dictionary<string, SquadraEnt>();
-                int i = 0;
-                foreach (JObject riga in righe)
-                {
-                    squadre[(string)riga["Nome"]] = CreaSquadra(riga);
-                    Progresso(++i, righe.Count, "squadre");
-                }
-                return squadre;
+                squadre[(string)riga["Nome"]] = CreaSquadra(riga);
+                Progresso(++i, righe.Count, "squadre");
             }
-            catch (Exception)
-            {
-                return null;
-            }
+            return squadre;
         }
 
         static SquadraEnt CreaSquadra(JObject riga)
@@ -440,7 +420,7 @@ namespace ElneRen.Droid.Services
         #region Suoni live
         public async Task<IList<SoundEnt>> GetListLiveSound(bool init)
         {
-            return await LeggiLista<SoundEnt>("livesound", init, Tabella("Audio", "CM_Audio"), new { IsEnabled = true }, 1000, "Progr");
+            return await LeggiLista<SoundEnt>("livesound", init, Tabella("Audio", "CM_Audio"), new JObject { ["IsEnabled"] = true, ["Deleted"] = new JObject { ["$ne"] = true } }, 1000, "Progr");
         }
 
         /// <summary>Saves each sound's file in the storage folder as Categoria_NomeSuono_Progr.wav, the name it is played by.</summary>
@@ -499,7 +479,14 @@ namespace ElneRen.Droid.Services
         {
             string file = FileDati(key);
             if (!File.Exists(file)) return result;
-            return JsonConvert.DeserializeObject<T>(File.ReadAllText(file));
+            try
+            {
+                return JsonConvert.DeserializeObject<T>(File.ReadAllText(file));
+            }
+            catch (Exception)
+            {
+                return result;
+            }
         }
 
         public Task<T> LeggiDatiDaLocale<T>(string key, T result, FunzioneApp funz)
@@ -509,7 +496,10 @@ namespace ElneRen.Droid.Services
 
         public async Task SalvaDatiInLocale<T>(string key, T result)
         {
-            File.WriteAllText(FileDati(key), JsonConvert.SerializeObject(result, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore }));
+            // written aside and moved, so a concurrent read never sees half a file
+            string file = FileDati(key), temp = file + "." + Guid.NewGuid().ToString("N");
+            File.WriteAllText(temp, JsonConvert.SerializeObject(result, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore }));
+            File.Move(temp, file, true);
         }
 
         public Task SalvaDatiInLocale<T>(string key, T result, FunzioneApp funz)
@@ -714,10 +704,10 @@ namespace ElneRen.Droid.Services
 
         public async Task<List<PostItem>> ElencoPost(int fromPost, int maxReturnRows, List<PostItem> postList, bool welcomePost, bool init)
         {
-            var righe = await LeggiRighe($"post_{fromPost}_{maxReturnRows}_{welcomePost}", init, Tabella("Post", "CM_Post"), new { FromWelcome = welcomePost }, maxReturnRows, "-createdAt");
+            var righe = await LeggiRighe($"post_{fromPost}_{maxReturnRows}_{welcomePost}", init, Tabella("Post", "CM_Post"), new { FromWelcome = welcomePost }, maxReturnRows, "-createdAt", fromPost);
             if (righe == null) return null;
             int i = 0;
-            foreach (var riga in righe.Skip(fromPost))
+            foreach (var riga in righe)
             {
                 postList.Add(A<PostItem>(riga));
                 Progresso(++i, righe.Count, "post");
@@ -819,9 +809,9 @@ namespace ElneRen.Droid.Services
         {
             var where = new JObject { ["InstallationId"] = deviceId };
             if (!string.IsNullOrEmpty(tipoEvento)) where["TipoEvento"] = tipoEvento;
-            var righe = await LeggiRighe($"eventiuser_{tipoEvento}_{fromProgr}", init, "CM_EventiUser", where, fromProgr + numeroMaxEventi, "-DataOraEvento");
+            var righe = await LeggiRighe($"eventiuser_{tipoEvento}_{fromProgr}", init, "CM_EventiUser", where, numeroMaxEventi, "-DataOraEvento", fromProgr);
             if (righe == null) return false;
-            eventiUserList.AddRange(righe.Skip(fromProgr).Select(r => A<UserEvent>(r)));
+            eventiUserList.AddRange(righe.Select(r => A<UserEvent>(r)));
             return true;
         }
 
@@ -848,8 +838,8 @@ namespace ElneRen.Droid.Services
         {
             var where = new JObject { ["Abilitato"] = true };
             if (noSondaggiChiusi) where["SondaggioChiuso"] = new JObject { ["$ne"] = true };
-            var righe = await LeggiRighe($"sondaggi_{noSondaggiChiusi}_{numMaxSondaggi}_{pageNumber}", init, "CM_Sondaggi", where, numMaxSondaggi * (pageNumber + 1), "-ValidoDa");
-            return righe?.Skip(numMaxSondaggi * pageNumber).Select(r => A<SondaggioEnt>(r)).ToList();
+            var righe = await LeggiRighe($"sondaggi_{noSondaggiChiusi}_{numMaxSondaggi}_{pageNumber}", init, "CM_Sondaggi", where, numMaxSondaggi, "-ValidoDa", numMaxSondaggi * pageNumber);
+            return righe?.Select(r => A<SondaggioEnt>(r)).ToList();
         }
 
         public async Task<SondaggioEnt> GetSondaggio(string idSondaggio, bool init)
