@@ -894,12 +894,12 @@ namespace ElneRen.Droid.Services
             };
         }
 
-        /// <summary>Adds or removes one reaction of the given type on the news item's counters.</summary>
+        /// <summary>Stores the news item's counters as the caller has just updated them.</summary>
         public async Task<bool> AggiornaLikeNotizia(LikeEnt likeEnt, string tipoLike, bool aggiungiLike)
         {
-            await Salva("CM_LikeNotizie", new { likeEnt.Key, likeEnt.Fonte },
-                new JObject { [tipoLike] = new JObject { ["__op"] = "Increment", ["amount"] = aggiungiLike ? 1 : -1 } },
-                new { likeEnt.Data, likeEnt.DataId, likeEnt.Tipo });
+            var dati = PerParse(likeEnt);
+            dati["UltimoTipoLike"] = tipoLike;
+            await Salva("CM_LikeNotizie", new { likeEnt.Key, likeEnt.Fonte }, dati);
             return true;
         }
 
