@@ -40,8 +40,9 @@ fi
 
 if ! up; then
   mkdir -p data/files
-  (cd data && nohup "$HERE/node_modules/.bin/parse-server" "$HERE/config.json" >"$HERE/data/parse-server.log" 2>&1 &
-   echo $! >"$HERE/data/parse-server.pid")
+  (cd data && exec nohup "$HERE/node_modules/.bin/parse-server" "$HERE/config.json") \
+    >"$HERE/data/parse-server.log" 2>&1 </dev/null &
+  echo $! >"$HERE/data/parse-server.pid"
   i=0
   until up; do
     i=$((i+1)); [ $i -gt 120 ] && { tail -20 data/parse-server.log; exit 1; }
@@ -50,4 +51,5 @@ if ! up; then
 fi
 
 node seed.js $URL "$MASTER_KEY"
+sh "$HERE/web/start-web.sh"
 echo "Parse Server ready at $URL"

@@ -188,9 +188,9 @@ namespace ElneRen.Common
 
         //Oggetti Caricamento dati della App
         public static string Scope = "https://www.googleapis.com/auth/userinfo.profile";
-        public static string AuthorizeUrl = "https://accounts.google.com/o/oauth2/auth";
-        public static string AccessTokenUrl = "https://www.googleapis.com/oauth2/v4/token";
-        public static string UserInfoUrl = "https://www.googleapis.com/oauth2/v2/userinfo";
+        public static string AuthorizeUrl => CrossSettings.Current.GetValueOrDefault("GoogleAuthorizeUrl", "https://accounts.google.com/o/oauth2/auth");
+        public static string AccessTokenUrl => CrossSettings.Current.GetValueOrDefault("GoogleAccessTokenUrl", "https://www.googleapis.com/oauth2/v4/token");
+        public static string UserInfoUrl => CrossSettings.Current.GetValueOrDefault("GoogleUserInfoUrl", "https://www.googleapis.com/oauth2/v2/userinfo");
         public static UtilizzoAppList UtilizzoAppList = new UtilizzoAppList();
 
         public static OtherOptions OtherOptionsEnt = new OtherOptions();

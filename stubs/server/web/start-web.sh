@@ -5,7 +5,7 @@ cd "$(dirname "$0")"
 PORT=${WEB_PORT:-1338}
 URL=http://127.0.0.1:$PORT/health
 if ! curl -sf $URL >/dev/null 2>&1; then
-  nohup node server.js $PORT >web.log 2>&1 &
+  nohup node server.js $PORT >web.log 2>&1 </dev/null &
   echo $! >web.pid
   i=0
   until curl -sf $URL >/dev/null 2>&1; do
