@@ -20,7 +20,7 @@ namespace ElneRen.Droid.Services
     /// read (null/false when there is none); init=false reads the cloud and refreshes that copy.
     /// A failed cloud call throws, as the ParseServices wrapper expects.
     /// </summary>
-    public class CloudService : ICloudService
+    public partial class CloudService : ICloudService
     {
         // Parse .NET SDK default host, for the app id / .NET key pair in DbApps
         const string ServerUrlPredefinito = "https://api.parse.com/1";
@@ -359,11 +359,6 @@ namespace ElneRen.Droid.Services
             return true;
         }
 
-        public async Task<int> ContaUserOnline()
-        {
-            return await Conta(Tabella("NomeUtente", "CM_users2"), new { Status = "online" });
-        }
-
         public async Task<string> SalvaAvatar(string nomeAvatar, MemoryStream avatar)
         {
             var contenuto = new ByteArrayContent(avatar.ToArray());
@@ -695,106 +690,10 @@ namespace ElneRen.Droid.Services
         #endregion
 
         #region Post, commenti, notifiche
-        public async Task<string> InserisciPost(PostItem post)
-        {
-            string id = await Crea(Tabella("Post", "CM_Post"), post);
-            OnImmagineSalvata?.Invoke(this, new ImmagineSalvataEventArgs(this, 100) { Tag = id });
-            return id;
-        }
-
-        public async Task<List<PostItem>> ElencoPost(int fromPost, int maxReturnRows, List<PostItem> postList, bool welcomePost, bool init)
-        {
-            var righe = await LeggiRighe($"post_{fromPost}_{maxReturnRows}_{welcomePost}", init, Tabella("Post", "CM_Post"), new { FromWelcome = welcomePost }, maxReturnRows, "-createdAt", fromPost);
-            if (righe == null) return null;
-            int i = 0;
-            foreach (var riga in righe)
-            {
-                postList.Add(A<PostItem>(riga));
-                Progresso(++i, righe.Count, "post");
-            }
-            return postList;
-        }
-
-        public async Task<List<PostItem>> ElencoSingoloPost(string postId)
-        {
-            return (await Query(Tabella("Post", "CM_Post"), new { objectId = postId }, 1)).Select(r => A<PostItem>(r)).ToList();
-        }
-
-        public async Task SegnalaPost(PostItem postId)
-        {
-            await Crea("CM_Segnalazioni", new { Tipo = "post", Ref_ObjectId = postId.ObjectId, Impostazioni.UserName, InstallationId });
-        }
-
-        public async Task SegnalaCommento(Commento commento)
-        {
-            await Crea("CM_Segnalazioni", new { Tipo = "commento", Ref_ObjectId = commento.ObjectId, Impostazioni.UserName, InstallationId });
-        }
-
-        public Task<List<Commento>> GetListaCommenti(string id, string tipoCommento, string fonte, string dataId, bool init)
-        {
-            var where = new JObject { ["MatchId"] = id, ["TipoCommento"] = tipoCommento };
-            if (!string.IsNullOrEmpty(fonte)) where["FonteId"] = fonte;
-            if (!string.IsNullOrEmpty(dataId)) where["DataId"] = dataId;
-            return LeggiLista<Commento>($"commenti_{id}_{tipoCommento}_{fonte}_{dataId}", init, Tabella("Commenti", "CM_Comments"), where, 1000, "Progr");
-        }
-
-        /// <summary>The new comment's number: the count of comments on the same item.</summary>
-        public async Task<int> InserisciCommento(Commento commento)
-        {
-            string classe = Tabella("Commenti", "CM_Comments");
-            commento.Id = await Conta(classe, new { commento.MatchId, commento.TipoCommento }) + 1;
-            commento.Progr = commento.Id;
-            await Crea(classe, commento);
-            return commento.Id;
-        }
-
         public async Task<bool> SendPushCommenti(int commentoId, string userReply, bool isReply)
         {
             await Crea("CM_PushCommenti", new { CommentoId = commentoId, UserReply = userReply, IsReply = isReply, InstallationId });
             return true;
-        }
-
-        async Task<bool> AggiungiNotifica(string categoria, string refId, string destinatario, string descrizione, string avatarLink)
-        {
-            await Crea("CM_Notifiche", new NotificheEnt
-            {
-                Category = categoria, Ref_Id = refId, TipoEvento = categoria, OriginalUser = Impostazioni.UserName,
-                Descrizione1 = destinatario, Descrizione2 = descrizione, Avatar = avatarLink, DataOraEvento = DateTime.Now
-            });
-            return true;
-        }
-
-        public Task<bool> AddPostNotify(PostItem postItem, string avatarLink)
-        {
-            return AggiungiNotifica("post", postItem.PostId ?? postItem.ObjectId, postItem.ReplyUser, postItem.Text, avatarLink);
-        }
-
-        public Task<bool> AddCommentNotify(Commento commento, string avatarLink)
-        {
-            return AggiungiNotifica("comment", commento.MatchId, commento.User_Reply, commento.TestoCommento, avatarLink);
-        }
-
-        public async Task<bool> AggiornaNotifica(NotificheEnt notificaEnt, bool visualizzata, bool init)
-        {
-            await Aggiorna("CM_Notifiche", notificaEnt.ObjectId, new { Visualizzata = visualizzata, Aperta = true });
-            return true;
-        }
-
-        public async Task<bool> DisabilitaNotifiche(List<NotificheEnt> notificheList, bool init)
-        {
-            foreach (var n in notificheList)
-                await Aggiorna("CM_Notifiche", n.ObjectId, new { Visualizzata = true });
-            return true;
-        }
-
-        public async Task<int> ContaNotifiche(bool init)
-        {
-            return await Conta("CM_Notifiche", new { Descrizione1 = Impostazioni.UserName, Visualizzata = new JObject { ["$ne"] = true } });
-        }
-
-        public async Task<IList<NotificheEnt>> GetListNotifiche(bool init)
-        {
-            return await LeggiLista<NotificheEnt>("notifiche", init, "CM_Notifiche", new { Descrizione1 = Impostazioni.UserName }, 100, "-createdAt");
         }
         #endregion
 
@@ -804,114 +703,12 @@ namespace ElneRen.Droid.Services
             await Crea("CM_EventiUser", userEvent);
             return true;
         }
-
-        public async Task<bool> ElencoEventiUser(string deviceId, string tipoEvento, int fromProgr, List<UserEvent> eventiUserList, int numeroMaxEventi, bool init)
-        {
-            var where = new JObject { ["InstallationId"] = deviceId };
-            if (!string.IsNullOrEmpty(tipoEvento)) where["TipoEvento"] = tipoEvento;
-            var righe = await LeggiRighe($"eventiuser_{tipoEvento}_{fromProgr}", init, "CM_EventiUser", where, numeroMaxEventi, "-DataOraEvento", fromProgr);
-            if (righe == null) return false;
-            eventiUserList.AddRange(righe.Select(r => A<UserEvent>(r)));
-            return true;
-        }
-
-        public async Task<bool> UpdateVisibilityEventoUser(UserEvent eventoUser, string newVisibility)
-        {
-            await Aggiorna("CM_EventiUser", eventoUser.ObjectId, new { Visibilita = newVisibility });
-            return true;
-        }
-
-        public async Task<bool> DeleteEventoUser(UserEvent eventoUser)
-        {
-            await Chiamata(HttpMethod.Delete, "/classes/CM_EventiUser/" + eventoUser.ObjectId);
-            return true;
-        }
         #endregion
 
         #region Sondaggi
-        public Task<IList<SondaggioEnt>> GetListSondaggi(bool noSondaggiChiusi, int pageNumber, bool init)
-        {
-            return GetListSondaggi(noSondaggiChiusi, 10, pageNumber, init);
-        }
-
-        public async Task<IList<SondaggioEnt>> GetListSondaggi(bool noSondaggiChiusi, int numMaxSondaggi, int pageNumber, bool init)
-        {
-            var where = new JObject { ["Abilitato"] = true };
-            if (noSondaggiChiusi) where["SondaggioChiuso"] = new JObject { ["$ne"] = true };
-            var righe = await LeggiRighe($"sondaggi_{noSondaggiChiusi}_{numMaxSondaggi}_{pageNumber}", init, "CM_Sondaggi", where, numMaxSondaggi, "-ValidoDa", numMaxSondaggi * pageNumber);
-            return righe?.Select(r => A<SondaggioEnt>(r)).ToList();
-        }
-
-        public async Task<SondaggioEnt> GetSondaggio(string idSondaggio, bool init)
-        {
-            return (await LeggiLista<SondaggioEnt>("sondaggio_" + idSondaggio, init, "CM_Sondaggi", new { objectId = idSondaggio }, 1))?.FirstOrDefault();
-        }
-
-        async Task<bool> CambiaVoto(SondaggioEnt sondaggioEnt, int indexRisposta, int delta)
-        {
-            var riga = (await Query("CM_Sondaggi", new { objectId = sondaggioEnt.ObjectId }, 1)).FirstOrDefault();
-            var risposte = riga?["RisposteList"] as JArray;
-            if (risposte == null || indexRisposta < 0 || indexRisposta >= risposte.Count) return false;
-            risposte[indexRisposta]["NumeroVoti"] = Math.Max(0, ((int?)risposte[indexRisposta]["NumeroVoti"] ?? 0) + delta);
-            await Aggiorna("CM_Sondaggi", sondaggioEnt.ObjectId, new JObject { ["RisposteList"] = risposte });
-            return true;
-        }
-
-        public Task<bool> InviaVotoSondaggio(SondaggioEnt sondaggioEnt, int indexRisposta)
-        {
-            return CambiaVoto(sondaggioEnt, indexRisposta, 1);
-        }
-
-        public Task<bool> RimuoviVotoSondaggio(SondaggioEnt sondaggioEnt, int indexRisposta)
-        {
-            return CambiaVoto(sondaggioEnt, indexRisposta, -1);
-        }
-
-        public async Task<bool> InserisciVotoUserSondaggio(SondaggioEnt sondaggioEnt, int indexRisposta)
-        {
-            await Salva("CM_VotiSondaggi", new { IdSondaggio = sondaggioEnt.ObjectId, InstallationId }, new { IndexRisposta = indexRisposta, Impostazioni.UserName });
-            return true;
-        }
         #endregion
 
         #region Like notizie
-        public async Task<IList<LikeEnt>> GetLikeNotizie(string fonte, DateTime dataDa, DateTime dataA, bool init)
-        {
-            return await LeggiLista<LikeEnt>($"like_{fonte}", init, "CM_LikeNotizie", PeriodoFonte(fonte, dataDa, dataA));
-        }
-
-        public async Task<IList<LikeEnt>> GetCommentiNotizie(string fonte, DateTime dataDa, DateTime dataA, bool init)
-        {
-            return await LeggiLista<LikeEnt>($"commentinotizie_{fonte}", init, "CM_CommentiNotizie", PeriodoFonte(fonte, dataDa, dataA));
-        }
-
-        static JObject PeriodoFonte(string fonte, DateTime dataDa, DateTime dataA)
-        {
-            return new JObject
-            {
-                ["Fonte"] = fonte,
-                ["Data"] = new JObject { ["$gte"] = PerParse(new { d = dataDa })["d"], ["$lte"] = PerParse(new { d = dataA })["d"] }
-            };
-        }
-
-        /// <summary>Stores the news item's counters as the caller has just updated them.</summary>
-        public async Task<bool> AggiornaLikeNotizia(LikeEnt likeEnt, string tipoLike, bool aggiungiLike)
-        {
-            var dati = PerParse(likeEnt);
-            dati["UltimoTipoLike"] = tipoLike;
-            await Salva("CM_LikeNotizie", new { likeEnt.Key, likeEnt.Fonte }, dati);
-            return true;
-        }
-
-        public async Task<bool> AggiornaLikeUser(LikeEnt likeEnt, YourLikeEnt tipoLike, string tipoAzione)
-        {
-            await Crea("CM_LikeUser", new JObject
-            {
-                ["Key"] = likeEnt.Key, ["Fonte"] = likeEnt.Fonte, ["Azione"] = tipoAzione,
-                ["Like"] = JToken.FromObject(tipoLike, serializzatore), ["UserName"] = Impostazioni.UserName, ["InstallationId"] = InstallationId
-            });
-            return true;
-        }
         #endregion
     }
 }
