@@ -87,6 +87,7 @@ namespace ElneRen.Droid.Services
                 dati["AllegatiPresenti"] = link.Count > 0;
                 dati["TestoPresente"] = !string.IsNullOrEmpty(post.Text);
                 if (string.IsNullOrEmpty(post.InstallationId)) dati["InstallationId"] = InstallationId;
+                if (string.IsNullOrEmpty(post.Avatar)) dati["Avatar"] = Impostazioni.AvatarLink;
                 if (!post.IsReply)
                 {
                     var ultimo = (await Query(ClassePost, new { IsReply = false }, 1, 0, "-Numero")).FirstOrDefault();
@@ -106,7 +107,7 @@ namespace ElneRen.Droid.Services
             }
         }
 
-        static PostItem Post(JToken riga)
+        static PostItem CreaPost(JToken riga)
         {
             var link = (riga["Allegati"] as JArray)?.Select(l => (string)l).ToList() ?? new List<string>();
             ((JObject)riga).Remove("Allegati");
@@ -128,7 +129,7 @@ namespace ElneRen.Droid.Services
             int i = 0;
             foreach (var riga in righe)
             {
-                postList.Add(Post(riga));
+                postList.Add(CreaPost(riga));
                 Progresso(++i, righe.Count, "post");
             }
             return postList;
@@ -137,7 +138,7 @@ namespace ElneRen.Droid.Services
         /// <summary>A thread: its first post, then the replies newest first, numbered by Progr.</summary>
         public async Task<List<PostItem>> ElencoSingoloPost(string postId)
         {
-            var lista = (await Query(ClassePost, new { PostId = postId, IsEnabled = true })).Select(Post)
+            var lista = (await Query(ClassePost, new { PostId = postId, IsEnabled = true })).Select(CreaPost)
                 .OrderBy(p => p.IsReply).ThenByDescending(p => p.DataOraIns).ToList();
             for (int i = 0; i < lista.Count; i++) lista[i].Progr = i;
             return lista;
@@ -165,7 +166,7 @@ namespace ElneRen.Droid.Services
                 : new JObject { ["TipoCommento"] = tipoCommento, ["MatchId"] = id };
         }
 
-        static Commento Commento(JToken riga)
+        static Commento CreaCommento(JToken riga)
         {
             var c = A<Commento>(riga);
             c.ProfiloEnt = new ProfiloEnt { UserName = c.User, InstallationId = c.InstallationId, DeviceId = c.DeviceId, Avatar = c.Avatar };
@@ -176,7 +177,7 @@ namespace ElneRen.Droid.Services
         public async Task<List<Commento>> GetListaCommenti(string id, string tipoCommento, string fonte, string dataId, bool init)
         {
             var righe = await LeggiRighe($"commenti_{tipoCommento}_{id}_{fonte}_{dataId}", init, ClasseCommenti, DoveCommenti(id, tipoCommento, fonte, dataId));
-            return righe?.Select(Commento).OrderByDescending(c => c.Id).ThenBy(c => c.Id_Reply).ThenBy(c => c.DataOra).ToList();
+            return righe?.Select(CreaCommento).OrderByDescending(c => c.Id).ThenBy(c => c.Id_Reply).ThenBy(c => c.DataOra).ToList();
         }
 
         /// <summary>A new comment takes the next number on its item; a reply (Id_Reply set) takes its parent's. Returns that number.</summary>
@@ -306,7 +307,7 @@ namespace ElneRen.Droid.Services
 
         #region Sondaggi
         /// <summary>The poll with each answer's Index and share of the votes; past its ValidoA it is closed.</summary>
-        static SondaggioEnt Sondaggio(JToken riga)
+        static SondaggioEnt CreaSondaggio(JToken riga)
         {
             var s = A<SondaggioEnt>(riga);
             s.Id = s.Id ?? s.ObjectId;
@@ -359,7 +360,7 @@ namespace ElneRen.Droid.Services
             var sondaggi = new List<SondaggioEnt>();
             foreach (var riga in righe)
             {
-                sondaggi.Add(Sondaggio(riga));
+                sondaggi.Add(CreaSondaggio(riga));
                 Progresso(sondaggi.Count, righe.Count, "sondaggi");
             }
             if (!init) await TuoiVoti(sondaggi);
@@ -370,7 +371,7 @@ namespace ElneRen.Droid.Services
         {
             var riga = (await LeggiRighe("sondaggio_" + idSondaggio, init, ClasseSondaggi, new { Id = idSondaggio }, 1))?.FirstOrDefault();
             if (riga == null) return null;
-            var sondaggio = Sondaggio(riga);
+            var sondaggio = CreaSondaggio(riga);
             Progresso(1, 1, "sondaggio");
             if (!init) await TuoiVoti(new[] { sondaggio });
             return sondaggio;
@@ -430,7 +431,7 @@ namespace ElneRen.Droid.Services
             where["FonteId"] = fonte;
             where["TipoCommento"] = "news";
             var righe = await LeggiRighe("commentinotizie_" + fonte, init, ClasseCommenti, where, 1000, "DataOra");
-            var commenti = righe?.Select(Commento).ToList();
+            var commenti = righe?.Select(CreaCommento).ToList();
             return commenti?.Select(c => new LikeEnt
             {
                 Tipo = "news", Fonte = c.FonteId, DataId = c.DataId, Key = c.DataId, Data = Locale(c.DataOra), ObjectId = c.ObjectId,
