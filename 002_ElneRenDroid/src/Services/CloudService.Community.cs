@@ -176,7 +176,8 @@ namespace ElneRen.Droid.Services
         /// <summary>Newest comment first, each followed by its replies (they carry its Id) in time order.</summary>
         public async Task<List<Commento>> GetListaCommenti(string id, string tipoCommento, string fonte, string dataId, bool init)
         {
-            var righe = await LeggiRighe($"commenti_{tipoCommento}_{id}_{fonte}_{dataId}", init, ClasseCommenti, DoveCommenti(id, tipoCommento, fonte, dataId));
+            string chiave = Uri.EscapeDataString($"commenti_{tipoCommento}_" + (tipoCommento == "news" ? fonte + "_" + dataId : id));
+            var righe = await LeggiRighe(chiave, init, ClasseCommenti, DoveCommenti(id, tipoCommento, fonte, dataId));
             return righe?.Select(CreaCommento).OrderByDescending(c => c.Id).ThenBy(c => c.Id_Reply).ThenBy(c => c.DataOra).ToList();
         }
 
@@ -418,7 +419,7 @@ namespace ElneRen.Droid.Services
         /// <summary>The reaction counters of the source's news items.</summary>
         public async Task<IList<LikeEnt>> GetLikeNotizie(string fonte, DateTime dataDa, DateTime dataA, bool init)
         {
-            var lista = await LeggiLista<LikeEnt>("like_" + fonte, init, ClasseLikeNotizie, PeriodoFonte(fonte, "Data", dataDa, dataA));
+            var lista = await LeggiLista<LikeEnt>(Uri.EscapeDataString("like_" + fonte), init, ClasseLikeNotizie, PeriodoFonte(fonte, "Data", dataDa, dataA));
             lista?.ForEach(l => l.Data = Locale(l.Data));
             return lista;
         }
@@ -430,7 +431,7 @@ namespace ElneRen.Droid.Services
             where.Remove("Fonte");
             where["FonteId"] = fonte;
             where["TipoCommento"] = "news";
-            var righe = await LeggiRighe("commentinotizie_" + fonte, init, ClasseCommenti, where, 1000, "DataOra");
+            var righe = await LeggiRighe(Uri.EscapeDataString("commentinotizie_" + fonte), init, ClasseCommenti, where, 1000, "DataOra");
             var commenti = righe?.Select(CreaCommento).ToList();
             return commenti?.Select(c => new LikeEnt
             {
