@@ -44,8 +44,6 @@ namespace ElneRen.Droid.Services
 
         static JToken DataParse(DateTime data) => PerParse(new { d = data })["d"];
 
-        static DateTime Locale(DateTime data) => data.Kind == DateTimeKind.Utc ? data.ToLocalTime() : data;
-
         /// <summary>A user event of this device, as the profile page lists it; a failure leaves the main action done.</summary>
         async Task EventoUtente(string tipoEvento, string data1, string data2, string refUser = null, string refInstallationId = null, List<string> allegati = null)
         {
@@ -416,12 +414,10 @@ namespace ElneRen.Droid.Services
             return new JObject { [campoData] = new JObject { ["$gte"] = DataParse(dataDa), ["$lte"] = DataParse(dataA) }, ["Fonte"] = fonte };
         }
 
-        /// <summary>The reaction counters of the source's news items.</summary>
+        /// <summary>The reaction counters of the source's news items. An item's Data is its UTC publication time, as the news page's buttons carry it.</summary>
         public async Task<IList<LikeEnt>> GetLikeNotizie(string fonte, DateTime dataDa, DateTime dataA, bool init)
         {
-            var lista = await LeggiLista<LikeEnt>(Uri.EscapeDataString("like_" + fonte), init, ClasseLikeNotizie, PeriodoFonte(fonte, "Data", dataDa, dataA));
-            lista?.ForEach(l => l.Data = Locale(l.Data));
-            return lista;
+            return await LeggiLista<LikeEnt>(Uri.EscapeDataString("like_" + fonte), init, ClasseLikeNotizie, PeriodoFonte(fonte, "Data", dataDa, dataA));
         }
 
         /// <summary>The comments written on the source's news items in the period, oldest first, as the news page shows them.</summary>
@@ -435,7 +431,7 @@ namespace ElneRen.Droid.Services
             var commenti = righe?.Select(CreaCommento).ToList();
             return commenti?.Select(c => new LikeEnt
             {
-                Tipo = "news", Fonte = c.FonteId, DataId = c.DataId, Key = c.DataId, Data = Locale(c.DataOra), ObjectId = c.ObjectId,
+                Tipo = "news", Fonte = c.FonteId, DataId = c.DataId, Key = c.DataId, Data = c.DataOra, ObjectId = c.ObjectId,
                 Commento = c.TestoCommento, IsReply = c.IsReply, UserNameCommento = c.User, AvatarCommento = c.Avatar, CommentoId = c.Id,
                 InstallationIdUserCommento = c.InstallationId, UserName = Impostazioni.UserName, Avatar = Impostazioni.AvatarLink,
                 NumCommenti = commenti.Count(a => a.DataId == c.DataId)
@@ -445,6 +441,7 @@ namespace ElneRen.Droid.Services
         /// <summary>Stores the news item's counters as the caller has just updated them; the item is its source and date.</summary>
         public async Task<bool> AggiornaLikeNotizia(LikeEnt likeEnt, string tipoLike, bool aggiungiLike)
         {
+            if (likeEnt.Data.Kind == DateTimeKind.Unspecified) likeEnt.Data = DateTime.SpecifyKind(likeEnt.Data, DateTimeKind.Utc);
             var dati = Campi(likeEnt);
             dati["UltimoTipoLike"] = tipoLike;
             if (!string.IsNullOrEmpty(likeEnt.ObjectId))
