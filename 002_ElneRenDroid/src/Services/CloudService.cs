@@ -20,7 +20,7 @@ namespace ElneRen.Droid.Services
     /// read (null/false when there is none); init=false reads the cloud and refreshes that copy.
     /// A failed cloud call throws, as the ParseServices wrapper expects.
     /// </summary>
-    public class CloudService : ICloudService
+    public partial class CloudService : ICloudService
     {
         // Parse .NET SDK default host, for the app id / .NET key pair in DbApps
         const string ServerUrlPredefinito = "https://api.parse.com/1";
@@ -528,26 +528,6 @@ namespace ElneRen.Droid.Services
         #endregion
 
         #region Stagione, partite, giocatori
-        public Task<string> GetMatchByMatchId(string matchId)
-        {
-            return LeggiDati("match_" + matchId, false, Tabella("Calendario", "CM_Fixtures"), new { MatchId = matchId });
-        }
-
-        public Task<string> GetCalendario(string XmlSoccerTeamID, bool init)
-        {
-            return LeggiDati("calendario_" + XmlSoccerTeamID, init, Tabella("Calendario", "CM_Fixtures"), new { TeamId = XmlSoccerTeamID, Tipo = "Calendario" });
-        }
-
-        public Task<string> GetLeaderBoard(string serie, bool init)
-        {
-            return LeggiDati("classifica_" + serie, init, Tabella("Classifica", "CM_Statistics"), new { Serie = serie, Tipo = "Classifica" });
-        }
-
-        public Task<string> GetStoricoLeaderBoard(string serie, string stagione, bool init)
-        {
-            return LeggiDati("classifica_" + serie + "_" + stagione, init, Tabella("Classifica", "CM_Statistics"), new { Serie = serie, Stagione = stagione, Tipo = "Classifica" });
-        }
-
         public Task<string> GetLeaderBoard(bool init)
         {
             return GetLeaderBoard(Global.SeriePreferita?.Key, init);
@@ -558,105 +538,14 @@ namespace ElneRen.Droid.Services
             return GetTopScorers(Global.SeriePreferita?.Key, init);
         }
 
-        public Task<string> GetTopScorers(string serie, bool init)
-        {
-            return LeggiDati("marcatori_" + serie, init, Tabella("Marcatori", "CM_Statistics"), new { Serie = serie, Tipo = "Marcatori" });
-        }
-
-        public Task<string> GetStoricoTopScores(string serie, string stagione, bool init)
-        {
-            return LeggiDati("marcatori_" + serie + "_" + stagione, init, Tabella("Marcatori", "CM_Statistics"), new { Serie = serie, Stagione = stagione, Tipo = "Marcatori" });
-        }
-
         public Task<Dictionary<string, string>> GetNextMatchesItalia(bool init)
         {
             return GetNextMatches("Italia", "", init);
         }
 
-        /// <summary>Next matches by league: league name to its XML.</summary>
-        public async Task<Dictionary<string, string>> GetNextMatches(string paese, string league, bool init)
-        {
-            var where = new JObject { ["Tipo"] = "ProssimePartite" };
-            if (!string.IsNullOrEmpty(paese)) where["Paese"] = paese;
-            if (!string.IsNullOrEmpty(league)) where["League"] = league;
-            var righe = await LeggiRighe("prossimepartite_" + paese + "_" + league, init, Tabella("ProssimePartite", "CM_Fixtures"), where);
-            return righe?.ToDictionary(r => (string)r["League"], r => (string)r["Dati"]);
-        }
-
-        public async Task<GiornataInfoEnt> GetGiornata(string serie, string giornata, bool init)
-        {
-            return (await LeggiLista<GiornataInfoEnt>("giornata_" + serie + "_" + giornata, init, "CM_Giornate", new { Serie = serie, Giornata = giornata }, 1))?.FirstOrDefault();
-        }
-
-        public async Task<GiornataInfoEnt> GetUltimaGiornata(string serie, bool init)
-        {
-            return (await LeggiLista<GiornataInfoEnt>("ultimagiornata_" + serie, init, "CM_Giornate", new { Serie = serie, UltimaGiornata = true }, 1))?.FirstOrDefault();
-        }
-
-        public Task<List<GiocatoreEnt>> GetGiocatori(string squadraId, bool init)
-        {
-            return LeggiLista<GiocatoreEnt>("giocatori_" + squadraId, init, Tabella("RosaSquadra", "CM_Team"), new { TeamId = squadraId }, 1000, "Numero");
-        }
-
-        public Task<List<GiocatoreEnt>> GetGiocatori(SquadraEnt squadra, bool init)
-        {
-            return GetGiocatori(squadra.XmlSoccerTeamID, init);
-        }
-
-        /// <summary>Sets each player's MediaVoto from the votes stored for the team.</summary>
-        public async Task<List<GiocatoreEnt>> GetVotiGiocatori(SquadraEnt squadra, List<GiocatoreEnt> rosaSquadraList, bool init, bool forzaLettura)
-        {
-            var voti = await LeggiRighe("voti_" + squadra.XmlSoccerTeamID, init && !forzaLettura, Tabella("VotazioneRosaSquadra", "CM_PlayerVotes"), new { TeamId = squadra.XmlSoccerTeamID });
-            if (voti == null) return null;
-            foreach (var g in rosaSquadraList)
-            {
-                var suoi = voti.Where(v => (string)v["PlayerId"] == g.PlayerId).Select(v => (double)v["Voto"]).ToList();
-                if (suoi.Count > 0) g.MediaVoto = suoi.Average();
-            }
-            return rosaSquadraList;
-        }
-
-        public async Task<bool> InviaVotoGiocatoreSuCloud(SquadraEnt squadra, string playerId, string playerName, double voto)
-        {
-            await Salva(Tabella("VotazioneRosaSquadra", "CM_PlayerVotes"), new { TeamId = squadra.XmlSoccerTeamID, PlayerId = playerId, InstallationId },
-                new { PlayerName = playerName, Voto = voto });
-            return true;
-        }
-
-        public async Task<Dictionary<int, IList<Odds>>> GetListOdds(IList<int> matches, bool init)
-        {
-            var righe = await LeggiRighe("odds_" + string.Join("_", matches), init, Tabella("Odds", "CM_Odds"),
-                new JObject { ["MatchId"] = new JObject { ["$in"] = new JArray(matches) } });
-            return righe?.Select(r => A<Odds>(r)).GroupBy(o => o.MatchId).ToDictionary(g => g.Key, g => (IList<Odds>)g.OrderBy(o => o.Priority).ToList());
-        }
-
         public async Task<IList<Odds>> GetOddsDetail(int match, bool init)
         {
             return await LeggiLista<Odds>("odds_" + match, init, Tabella("Odds", "CM_Odds"), new { MatchId = match }, 1000, "Priority");
-        }
-
-        public Task<string> GetLiveScore(bool init)
-        {
-            return LeggiDati("livescore", init, Tabella("LiveScore", "CM_LiveResults"), new { });
-        }
-
-        public Task<string> GetCommentary(string paese, string matchId, bool init)
-        {
-            return LeggiDati("commentary_" + matchId, init, Tabella("Commentary", "CM_Commentary"), new { MatchId = matchId });
-        }
-
-        /// <summary>Sets each listed player's vote count, and Votato for this device's own vote.</summary>
-        public async Task<bool> LeggiVotiDaCloud(string matchId, List<Voto> VotazioneHomeList, List<Voto> VotazioneAwayList)
-        {
-            var righe = await Query(Tabella("VotazionePartita", "CM_Vote"), new { MatchId = matchId });
-            foreach (var (lista, campo) in new[] { (VotazioneHomeList, "PlayerHome"), (VotazioneAwayList, "PlayerAway") })
-                foreach (var v in lista)
-                {
-                    var suoi = righe.Where(r => ((string)r[campo] ?? "").Trim().ToLower() == (v.Giocatore ?? "").Trim().ToLower()).ToList();
-                    v.NumeroVoti = suoi.Count;
-                    v.Votato = suoi.Any(r => (string)r["InstallationId"] == InstallationId);
-                }
-            return true;
         }
 
         public async Task<bool> InviaVotoSuCloud(string matchId, string teamIdPlayerHome, string playerHomeOld, string playerHomeNew, string teamIdPlayerAway, string playerAwayOld, string playerAwayNew)
@@ -665,33 +554,9 @@ namespace ElneRen.Droid.Services
                 new { TeamIdHome = teamIdPlayerHome, PlayerHome = playerHomeNew, TeamIdAway = teamIdPlayerAway, PlayerAway = playerAwayNew });
             return true;
         }
-
-        public Task<bool> SalvaPushAltrePartite(string matchId, string teamHome, string teamAway, bool attiva)
-        {
-            return CanalePush("match-" + matchId, attiva);
-        }
-
-        public Task<bool> PulisciPushCommenti()
-        {
-            return CanalePush("comments", false);
-        }
         #endregion
 
         #region Video
-        public async Task<IList<Video>> GetStoricoVideo(SquadraEnt squadra, bool altreSquadre, bool init)
-        {
-            return await LeggiLista<Video>("video_" + squadra.Nome, init, Tabella("VideoSquadra", "CM_VideoSquadra"), new { Squadra = squadra.Nome }, 1000, "-createdAt");
-        }
-
-        public async Task<IList<Video>> GetStoricoVideoPerSerie(string serie, bool altreSerie, bool init)
-        {
-            return await LeggiLista<Video>("videoserie_" + serie, init, Tabella("VideoSquadra", "CM_VideoSquadra"), new { Serie = serie }, 1000, "-createdAt");
-        }
-
-        public async Task<IList<Video>> GetVideoSquadra(string nomeSquadra, string type, bool init)
-        {
-            return await LeggiLista<Video>("video_" + nomeSquadra + "_" + type, init, Tabella("VideoSquadra", "CM_VideoSquadra"), new { Squadra = nomeSquadra, Tipo = type }, 1000, "-createdAt");
-        }
         #endregion
 
         #region Post, commenti, notifiche
