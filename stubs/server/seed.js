@@ -3,6 +3,8 @@
 // field already holds the same value, so running it twice duplicates nothing.
 // Fields named in jsonFields are stored as JSON text; a row's "_file" (a path in this folder)
 // is uploaded through the Files API and stored in its "File" field.
+// "@today", "@today+N" or "@today-N" in a text field becomes that local date (YYYY-MM-DD) at
+// load time, so dated data (live matches, next matches) stays current.
 const fs = require('fs');
 const path = require('path');
 const [url, masterKey] = process.argv.slice(2);
@@ -20,6 +22,13 @@ async function call(method, route, body, type) {
   return json;
 }
 
+const pad = n => String(n).padStart(2, '0');
+const dated = v => typeof v !== 'string' ? v : v.replace(/@today([+-]\d+)?/g, (_, n) => {
+  const d = new Date();
+  d.setDate(d.getDate() + Number(n || 0));
+  return `${d.getFullYear()}-${pad(d.getMonth() + 1)}-${pad(d.getDate())}`;
+});
+
 async function main() {
   const dir = path.join(__dirname, 'seed');
   for (const name of fs.readdirSync(dir).filter(f => f.endsWith('.json')).sort()) {
@@ -28,6 +37,7 @@ async function main() {
     for (const row of seed.rows) {
       const obj = { ...row };
       delete obj._file;
+      for (const f in obj) obj[f] = dated(obj[f]);
       for (const f of seed.jsonFields || []) if (obj[f] !== undefined) obj[f] = JSON.stringify(obj[f]);
       const where = encodeURIComponent(JSON.stringify({ [seed.key]: row[seed.key] }));
       const found = (await call('GET', `/classes/${seed.className}?where=${where}&limit=1`)).results[0];
