@@ -6,6 +6,9 @@ using Stubs.Android;
 using ElneRen.Droid;
 
 CrossSettings.Current.AddOrUpdateValue("ParseServerUrl", "http://127.0.0.1:1337/parse");
+CrossSettings.Current.AddOrUpdateValue("YouTubeApiUrl", "http://127.0.0.1:1338/youtube/v3/");
+CrossSettings.Current.AddOrUpdateValue("TwitterApiUrl", "http://127.0.0.1:1338/twitter/");
+CrossSettings.Current.AddOrUpdateValue("GoogleUserInfoUrl", "http://127.0.0.1:1338/google/oauth2/v2/userinfo");
 
 AppLauncher.Launch<MainActivity>();
 bool settled = AppLauncher.PumpUntilSettled(TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(90));
