@@ -19,6 +19,7 @@ PGBIN=$(ls -d /usr/lib/postgresql/*/bin | sort -V | tail -1)
 # run PostgreSQL tools as the postgres user when started as root
 as_pg() { if [ "$(id -u)" = 0 ]; then runuser -u postgres -- "$@"; else "$@"; fi; }
 
+if ! up; then  # a Parse Server that already answers is used as it is
 mkdir -p data
 PGDATA=$HERE/data/pg
 # as root the cluster belongs to the postgres user, who may not reach this folder
@@ -48,6 +49,7 @@ if ! up; then
     i=$((i+1)); [ $i -gt 120 ] && { tail -20 data/parse-server.log; exit 1; }
     sleep 0.5
   done
+fi
 fi
 
 node seed.js $URL "$MASTER_KEY"
