@@ -167,7 +167,8 @@ namespace ElneRen.Droid.Services
             DownloadProgress?.Invoke(this, new DownloadProgressEventArgs { Progr = progr, Totale = totale == 0 ? 1 : totale, Tag = tag });
         }
 
-        static string InstallationId => Impostazioni.InstallationId ?? Impostazioni.DeviceId ?? "";
+        // before CaricaImpostazioni loads it (the push registration runs at launch), the saved one
+        static string InstallationId => Impostazioni.InstallationId ?? CrossSettings.Current.GetValueOrDefault("InstallationId", Impostazioni.DeviceId ?? "");
         #endregion
 
         #region Avvio: impostazioni, serie, squadre
