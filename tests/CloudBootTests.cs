@@ -56,6 +56,7 @@ namespace ElneRen.Tests
                 Assert.True(AppHost.Run(() => cloud.LetturaTableSettings(true)));
                 Global.SquadraPreferita = null;
                 AppHost.Run(() => App.ImpostazioniIniziali(true));
+                AppHost.Settle(); // the background refresh fails too, and leaves the copies' lists
                 Assert.Equal("Sassuolo", Global.SquadraPreferita.Nome);
                 Assert.Equal("seriea", Global.SeriePreferita.Key);
                 Assert.True(Global.SquadreList.Count >= 20);

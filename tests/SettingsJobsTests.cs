@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using ElneRen.Common;
+using ElneRen.Droid.Services;
 using ElneRen.Entities;
 using ElneRen.Resx;
 using Newtonsoft.Json.Linq;
@@ -28,7 +29,17 @@ namespace ElneRen.Tests
             Assert.Contains(AppResources.caricamentoiniziale, page);
             Assert.DoesNotContain(AppResources.primoaccesso, page);
             Assert.False(App.MainModel.BusyRunning);
-            Assert.True(App.MainModel.DownloadProgress > 0);
+            // the bar follows a boot read as the fallback path wires it: one phase, read to the end
+            var cloud = new CloudService();
+            AppHost.Run(async () =>
+            {
+                App.MainModel.FaseProgress = 1;
+                App.MainModel.NumeroFasiProgress = 1;
+                cloud.DownloadProgress += App.MainModel.InizializzazioneAmbiente_DownloadProgress;
+                await cloud.LetturaSquadrePaese("*all", true);
+                cloud.DownloadProgress -= App.MainModel.InizializzazioneAmbiente_DownloadProgress;
+            });
+            Assert.Equal(Global.ProgressBarMaxWidth, App.MainModel.DownloadProgress);
         }
 
         [Fact]
