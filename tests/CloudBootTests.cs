@@ -109,6 +109,7 @@ namespace ElneRen.Tests
             AppHost.Settle();
             AppHost.Run(async () =>
             {
+                Global.OtherOptionsEnt = new OtherOptions();
                 Global.FontiNewsCloud = null;
                 Global.ParoleBloccate.Clear();
                 Global.Products.Clear();
@@ -127,7 +128,7 @@ namespace ElneRen.Tests
             Assert.Equal("goal", Global.GoalEvent.Key);
             Assert.True(Global.SoundSettingEnt.LiveSoundIsEnabled);
             Assert.Equal("latest", Global.Twitter.SearchOrderBy);
-            Assert.True(Global.OtherOptionsEnt.HomePage);
+            Assert.Contains("hms", Global.OtherOptionsEnt.PushNotifications.Keys);
         }
 
         [Fact]
