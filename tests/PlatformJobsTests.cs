@@ -35,5 +35,61 @@ namespace ElneRen.Tests
             Assert.Equal(inviati + 1, inviato.Count);
             Assert.Contains(inviato, s => (string)s["HomeTeam"] == "Sassuolo" && (string)s["AwayTeam"] == "Inter" && (string)s["SoundName"] == suono.NomeSuono);
         }
+            [Fact]
+        public void AboutShowsTheVersionRatesTheAppAndNeverSellsTheAdFreeVersion()
+        {
+            AppHost.Settle();
+            AppHost.Run(() => App.MainModel.AboutCommand.Execute(""));
+            var pagina = AppHost.Settle();
+            Assert.Contains("400356", pagina);
+
+            AppHost.Run(() => App.AboutModel.ValutaAppCommand.Execute(null));
+            Assert.Contains(App.StoreName, DeviceLog.Last("activity"));
+            // The debug log is for test users only; an ordinary fan does not see it.
+            Assert.False(App.AboutModel.VisualizzaLogIsVisible);
+            Assert.Empty(Global.ReadCurrentDebugInformation());
+
+            AppHost.Run(() => App.AboutModel.AcquistaVersioneAdFreeCommand.Execute(null));
+            AppHost.Settle(500);
+            Assert.False(Impostazioni.AdFreeVersion);
+            Assert.True(App.AboutModel.AcquistaVersioneAdFreeCommand.CanExecute(null));
+        }
+
+        [Fact]
+        public void InterstitialIsShownAndItsClickHidesTheBannersWithoutFullVersion()
+        {
+            AppHost.Settle();
+            string tabella = App.funzionalitaApp["Log"].NomeTabella;
+            int clic = Server.Query(tabella, new { TipoLog = "AdVideo" }).Count;
+            AppHost.Run(() => App.MainModel.MostraProssimoVideoAd(true));
+            AppHost.Settle(1000);
+            Assert.Contains("interstitial shown", DeviceLog.Last("ad"));
+
+            AppHost.Run(() => Stubs.Hms.AdHost.ClickInterstitial());
+            AppHost.Run(() => Stubs.Hms.AdHost.CloseInterstitial());
+            AppHost.Settle(1000);
+            Assert.False(App.ShowBanner);
+            Assert.True(App.ResumeFromInterstitial);
+            Assert.Equal(clic + 1, Server.Query(tabella, new { TipoLog = "AdVideo" }).Count);
+            // An ad watched is never a purchase: the device stays on the free version.
+            Assert.False(Impostazioni.AdFreeVersion);
+            Assert.False(App.InfoDeviceEnt?.IsFullVersion ?? false);
+        }
+
+        [Fact]
+        public void BackTwiceAtTheNewsRootClosesTheApp()
+        {
+            AppHost.Settle();
+            AppHost.Run(() => App.MainModel.NotizieSquadraCommand.Execute(""));
+            AppHost.Settle();
+            AppHost.Run(() => AppLauncher.Back());
+            Assert.Equal(Resx.AppResources.confermauscita, DeviceLog.Last("toast"));
+            AppHost.Run(() => AppLauncher.Back());
+            AppHost.Settle(1000);
+            Assert.Equal("finish MainActivity", DeviceLog.Last("activity"));
+            // The user opens the app again, for the tests that follow.
+            AppHost.Run(() => AppLauncher.Resume());
+            AppHost.Settle();
+        }
     }
 }
