@@ -82,8 +82,15 @@ namespace ElneRen.Tests
             AppHost.Settle();
             AppHost.Run(() => App.MainModel.NotizieSquadraCommand.Execute(""));
             AppHost.Settle();
-            AppHost.Run(() => AppLauncher.Back());
+            // Back leads down to the first news page, where the app asks to confirm the exit.
+            int avvisi = DeviceLog.Entries("toast").Count;
+            for (int i = 0; i < 10 && DeviceLog.Entries("toast").Count == avvisi; i++)
+            {
+                AppHost.Run(() => AppLauncher.Back());
+                AppHost.Settle(300);
+            }
             Assert.Equal(Resx.AppResources.confermauscita, DeviceLog.Last("toast"));
+            Assert.DoesNotContain("finish MainActivity", DeviceLog.Entries("activity").Last());
             AppHost.Run(() => AppLauncher.Back());
             AppHost.Settle(1000);
             Assert.Equal("finish MainActivity", DeviceLog.Last("activity"));
