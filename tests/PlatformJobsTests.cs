@@ -94,9 +94,12 @@ namespace ElneRen.Tests
             AppHost.Run(() => AppLauncher.Back());
             AppHost.Settle(1000);
             Assert.Equal("finish MainActivity", DeviceLog.Last("activity"));
+            string Stato() => (string)Server.Query("CM_users2", new { InstallationId = AppHost.InstallationId })[0]["Status"];
+            Assert.Equal("offline", Stato());
             // The user opens the app again, for the tests that follow.
             AppHost.Run(() => AppLauncher.Resume());
             AppHost.Settle();
+            Assert.Equal("online", Stato());
         }
     }
 }
