@@ -45,6 +45,8 @@ namespace ElneRen.Tests
 
             AppHost.Run(() => App.AboutModel.ValutaAppCommand.Execute(null));
             Assert.Contains(App.StoreName, DeviceLog.Last("activity"));
+            AppHost.Run(() => App.AboutModel.VisualizzaPolicyCommand.Execute(null));
+            Assert.Contains(Global.OtherOptionsEnt.PolicyPrivacy, DeviceLog.Last("activity"));
             // The debug log is for test users only; an ordinary fan does not see it.
             Assert.False(App.AboutModel.VisualizzaLogIsVisible);
             Assert.Empty(Global.ReadCurrentDebugInformation());
