@@ -1,0 +1,107 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using ElneRen.Common;
+using ElneRen.Entities;
+using Stubs.Android;
+using Xunit;
+
+namespace ElneRen.Tests
+{
+    // The jobs that end on the device: live sounds, About, ads, closing the app; each from the app's start.
+    public class PlatformJobsTests
+    {
+        [Fact]
+        public void LiveSoundIsPlayedAndSentDuringTheMatch()
+        {
+            AppHost.Settle();
+            int inviati = Server.Query("CM_LiveSound", new { UserName = AppHost.UserName }).Count;
+            AppHost.Run(() => App.ImpostazioniModel.ShowLiveSound = true);
+            for (int i = 0; i < 50 && !Impostazioni.ShowLiveSound; i++) AppHost.Settle(200, 5);
+            Assert.True(Impostazioni.ShowLiveSound);
+
+            AppHost.Run(() => App.MainModel.LiveScoreCommand.Execute("900106"));
+            var pagina = AppHost.Settle();
+            Assert.Contains("Inter", pagina);
+
+            var suono = Global.SoundList.First();
+            AppHost.Run(async () =>
+            {
+                App.LiveScoreDetailModel.CurrentSound = suono;
+                await App.LiveScoreDetailModel.SendSoundCommand.Execute(null);
+            });
+            Assert.Contains(suono.Categoria + "_" + suono.NomeSuono + "_" + suono.Progr + ".wav", DeviceLog.Last("media"));
+            var inviato = Server.Query("CM_LiveSound", new { UserName = AppHost.UserName });
+            Assert.Equal(inviati + 1, inviato.Count);
+            Assert.Contains(inviato, s => (string)s["HomeTeam"] == "Sassuolo" && (string)s["AwayTeam"] == "Inter" && (string)s["SoundName"] == suono.NomeSuono);
+        }
+            [Fact]
+        public void AboutShowsTheVersionRatesTheAppAndNeverSellsTheAdFreeVersion()
+        {
+            AppHost.Settle();
+            AppHost.Run(() => App.MainModel.AboutCommand.Execute(""));
+            var pagina = AppHost.Settle();
+            Assert.Contains("400356", pagina);
+
+            AppHost.Run(() => App.AboutModel.ValutaAppCommand.Execute(null));
+            Assert.Contains(App.StoreName, DeviceLog.Last("activity"));
+            AppHost.Run(() => App.AboutModel.VisualizzaPolicyCommand.Execute(null));
+            Assert.Contains(Global.OtherOptionsEnt.PolicyPrivacy, DeviceLog.Last("activity"));
+            // The debug log is for test users only; an ordinary fan does not see it.
+            Assert.False(App.AboutModel.VisualizzaLogIsVisible);
+            Assert.Empty(Global.ReadCurrentDebugInformation());
+
+            AppHost.Run(() => App.AboutModel.AcquistaVersioneAdFreeCommand.Execute(null));
+            AppHost.Settle(500);
+            Assert.False(Impostazioni.AdFreeVersion);
+            Assert.True(App.AboutModel.AcquistaVersioneAdFreeCommand.CanExecute(null));
+        }
+
+        [Fact]
+        public void InterstitialIsShownAndItsClickHidesTheBannersWithoutFullVersion()
+        {
+            AppHost.Settle();
+            string tabella = App.funzionalitaApp["Log"].NomeTabella;
+            int clic = Server.Query(tabella, new { TipoLog = "AdVideo" }).Count;
+            AppHost.Run(() => App.MainModel.MostraProssimoVideoAd(true));
+            AppHost.Settle(1000);
+            Assert.Contains("interstitial shown", DeviceLog.Last("ad"));
+
+            AppHost.Run(() => Stubs.Hms.AdHost.ClickInterstitial());
+            AppHost.Run(() => Stubs.Hms.AdHost.CloseInterstitial());
+            AppHost.Settle(1000);
+            Assert.False(App.ShowBanner);
+            Assert.True(App.ResumeFromInterstitial);
+            Assert.Equal(clic + 1, Server.Query(tabella, new { TipoLog = "AdVideo" }).Count);
+            // An ad watched is never a purchase: the device stays on the free version.
+            Assert.False(Impostazioni.AdFreeVersion);
+            Assert.False(App.InfoDeviceEnt?.IsFullVersion ?? false);
+        }
+
+        [Fact]
+        public void BackTwiceAtTheNewsRootClosesTheApp()
+        {
+            AppHost.Settle();
+            AppHost.Run(() => App.MainModel.NotizieSquadraCommand.Execute(""));
+            AppHost.Settle();
+            // Back leads down to the first news page, where the app asks to confirm the exit.
+            int avvisi = DeviceLog.Entries("toast").Count;
+            for (int i = 0; i < 10 && DeviceLog.Entries("toast").Count == avvisi; i++)
+            {
+                AppHost.Run(() => AppLauncher.Back());
+                AppHost.Settle(300);
+            }
+            Assert.Equal(Resx.AppResources.confermauscita, DeviceLog.Last("toast"));
+            Assert.DoesNotContain("finish MainActivity", DeviceLog.Entries("activity").Last());
+            AppHost.Run(() => AppLauncher.Back());
+            AppHost.Settle(1000);
+            Assert.Equal("finish MainActivity", DeviceLog.Last("activity"));
+            string Stato() => (string)Server.Query("CM_users2", new { InstallationId = AppHost.InstallationId })[0]["Status"];
+            Assert.Equal("offline", Stato());
+            // The user opens the app again, for the tests that follow.
+            AppHost.Run(() => AppLauncher.Resume());
+            AppHost.Settle();
+            Assert.Equal("online", Stato());
+        }
+    }
+}
