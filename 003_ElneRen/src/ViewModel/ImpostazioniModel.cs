@@ -1365,7 +1365,7 @@ namespace ElneRen.ViewModel
         public void Authenticate()
         {
             var clientId = "YOUR_GOOGLE_CLIENT_ID.apps.googleusercontent.com";
-            var redirectUrl = "com.googleusercontent.apps.YOUR_GOOGLE_CLIENT_ID:/oauth2redirect";
+            var redirectUrl = "com.googleusercontent.apps.YOUR-GOOGLE-CLIENT-ID:/oauth2redirect";
 
             store = AccountStore.Create();
             account = store.FindAccountsForService("Passion for Sassuolo").FirstOrDefault();

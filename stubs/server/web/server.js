@@ -15,8 +15,9 @@ const load = (name) => JSON.parse(fs.readFileSync(path.join(DATA, name), 'utf8')
 const xml = (s) => String(s).replace(/&/g, '&amp;').replace(/</g, '&lt;').replace(/>/g, '&gt;').replace(/"/g, '&quot;');
 const html = (s) => xml(s).replace(/'/g, '&#39;');
 
-// A time is ISO 8601, or relative to now: "-30m", "-3h", "-2d".
+// A time is ISO 8601, or relative to now: "-30m", "-3h", "-2d", or on today's UTC date: "@todayT14:26:00Z".
 function time(s) {
+  s = String(s).replace(/^@today/, new Date().toISOString().slice(0, 10));
   const m = /^-(\d+)([mhd])$/.exec(s);
   if (!m) return new Date(s);
   return new Date(Date.now() - Number(m[1]) * { m: 60e3, h: 3600e3, d: 86400e3 }[m[2]]);

@@ -1,0 +1,194 @@
+using System.Linq;
+using ElneRen.Common;
+using ElneRen.Entities;
+using ElneRen.Resx;
+using Plugin.Settings;
+using Xunit;
+
+namespace ElneRen.Tests
+{
+    // News from the team's RSS feeds and from Twitter, the news detail, the choice of sources, the video lists and
+    // goal videos from YouTube, and login with Google: from the app's start, on the web stand-ins of stubs/server/web.
+    public class NewsJobsTests
+    {
+        static string News(string fonte = "")
+        {
+            AppHost.Settle();
+            AppHost.Run(() => App.MainModel.NotizieSquadraCommand.Execute(fonte));
+            return AppHost.Settle();
+        }
+
+        [Fact]
+        public void J3_TheNewsPageListsTheItemsOfEachFeedOfTheTeam()
+        {
+            var page = News();
+            Assert.Contains("Sassuolo, vittoria convincente al Mapei Stadium", page);
+            Assert.All(App.NotizieModel.NotizieList, n => Assert.Equal("Sassuolo News", n.Fonte));
+            AppHost.Run(() => App.NotizieModel.VisualizzaNotizieCommand.Execute("Calcio News Sassuolo"));
+            page = AppHost.Settle();
+            Assert.Contains("Serie A, i risultati della giornata: bene il Sassuolo", page);
+            Assert.DoesNotContain("Torino, rinnovo in arrivo per il capitano", page);
+            Assert.All(App.NotizieModel.NotizieList, n => Assert.Equal("Calcio News Sassuolo", n.Fonte));
+        }
+
+        [Fact]
+        public void J5_ANewsItemOpensItsDetail()
+        {
+            News("Sassuolo News");
+            var notizia = App.NotizieModel.NotizieList.First();
+            AppHost.Run(() => App.NotizieModel.ApriDettaglioNotiziaCommand.Execute(notizia));
+            AppHost.Settle();
+            Assert.Equal("http://127.0.0.1:1338/news/sassuolonews/101", App.NotizieModel.DettaglioNotiziaLink);
+            Assert.Same(notizia, App.NotizieModel.DettaglioNotiziaEnt);
+            Assert.Equal("https://sassuolonews.example", App.NotizieModel.DettaglioNotiziaEnt.ContactSite);
+        }
+
+        [Fact]
+        public void J8_ChoosingTheSourcesGroupsTheFeedsAndSetsTheirNotifications()
+        {
+            News("Sassuolo News");
+            AppHost.Run(() => App.NotizieModel.ScegliNotizieCommand.Execute(null));
+            AppHost.Settle();
+            var scelte = App.SceltaNotizieModel;
+            Assert.Contains(scelte.SceltaNotizieList, s => s.Descrizione == "Calcio News Sassuolo");
+            var calcio = scelte.SceltaNotizieList.First(s => s.Descrizione == "Calcio News Sassuolo");
+            bool push = calcio.Selezionato;
+            try
+            {
+                AppHost.Run(() =>
+                {
+                    calcio.Selezionato = !push;
+                    scelte.SceltaNotizia(calcio);
+                    scelte.NotizieRaggruppate = true;
+                });
+                Assert.Equal(!push, App.NotizieModel.FontiList.First(f => f.Key == "Calcio News Sassuolo").PushNotification);
+                AppHost.Run(() => App.NotizieModel.View.Navigation.PopAsync());
+                AppHost.Settle();
+                var fonti = App.NotizieModel.NotizieList.Select(n => n.Fonte).Distinct().ToList();
+                Assert.Contains("Sassuolo News", fonti);
+                Assert.Contains("Calcio News Sassuolo", fonti);
+            }
+            finally
+            {
+                AppHost.Run(() =>
+                {
+                    calcio.Selezionato = push;
+                    scelte.SceltaNotizia(calcio);
+                    scelte.NotizieRaggruppate = false;
+                });
+            }
+        }
+
+        [Fact]
+        public void J4_TheTwitterModeListsTheTweetsOfTheTeamsSources()
+        {
+            AppHost.Settle();
+            AppHost.Run(() => App.MainModel.NotizieTwitterSquadraCommand.Execute(""));
+            var page = AppHost.Settle();
+            Assert.Contains("Buongiorno tifosi neroverdi! Oggi allenamento a porte aperte.", page);
+            var tweets = App.NotizieModel.NotizieList;
+            Assert.Equal("https://twitter.com/SassuoloNews/status/1860000000000000103", tweets.Last().Link);
+            Assert.Equal("http://127.0.0.1:1338/news/sassuolonews/101", tweets.First().Link);
+            Assert.True(tweets.First().DateTimePubblicazione > tweets.Last().DateTimePubblicazione);
+            AppHost.Run(() => App.MainModel.NotizieSquadraCommand.Execute(""));
+            AppHost.Settle();
+        }
+
+        [Fact]
+        public void AFeedThatCannotBeReadLeavesTheDownloadErrorMessage()
+        {
+            AppHost.Settle();
+            var atalanta = Global.SquadreList.Values.First(s => s.Nome == "Atalanta");
+            AppHost.Run(() => App.MainModel.NotizieAltraSquadraCommand.Execute(atalanta));
+            var page = AppHost.Settle();
+            Assert.Equal("Atalanta News", App.NotizieModel.FonteAttuale);
+            Assert.Empty(App.NotizieModel.NotizieList);
+            Assert.Equal(AppResources.dwnloaderror, App.NotizieModel.StatusBarText);
+            Assert.Contains(AppResources.dwnloaderror, page);
+        }
+
+        [Fact]
+        public void J16_TheTeamsVideoListComesFromYouTube()
+        {
+            AppHost.Settle();
+            AppHost.Run(() => App.MainModel.MostraVideoCommand.Execute(""));
+            var page = AppHost.Settle();
+            // "Calcio Sassuolo" in the last week, newest first, from the stand-in's videos.
+            Assert.Equal(new[] { "ssl00000001", "ssl00000002", "sra00000001", "ssl00000003" },
+                App.StoricoVideoModel.VideoSquadraList.Select(v => v.Url));
+            Assert.Contains("Calcio Sassuolo: gli highlights della vittoria", page);
+        }
+
+        [Fact]
+        public void J10_TheLiveMatchsGoalsGetTheirVideosFromYouTube()
+        {
+            AppHost.Settle();
+            AppHost.Run(() => App.MainModel.LiveScore_task("900106"));
+            AppHost.Settle();
+            AppHost.Run(() => App.LiveScoreDetailModel.AbilitaLiveMatchCommand.Execute(null));
+            AppHost.Run(() => App.LiveScoreDetailModel.UpdateLiveScoreTimerCommand.Execute(null));
+            AppHost.Settle(3000);
+            var gol = App.LiveScoreDetailModel.EventiPartita.Where(e => e.Tipo == (int)TipoEvento.Goal).ToDictionary(e => e.Giocatore.Trim());
+            Assert.Equal(new[] { "gol00000001", "gol00000002" }, gol["Berardi"].VideoIds.OrderBy(v => v));
+            Assert.Equal(new[] { "gol00000003" }, gol["Lautaro"].VideoIds);
+            Assert.Equal("http://127.0.0.1:1338/img/video.png", gol["Lautaro"].ThumbnailGoal);
+        }
+
+        [Fact]
+        public void J28_LoginWithGoogleShowsTheUsersNameAndDisconnectEndsIt()
+        {
+            AppHost.Settle();
+            var impostazioni = App.ImpostazioniModel;
+            try
+            {
+                AppHost.Run(() => impostazioni.AuthenticateCommand.Execute(null));
+                AppHost.Settle();
+                Assert.Equal("Mario Rossi", impostazioni.UserName);
+                Assert.True(impostazioni.GoogleLogin);
+                Assert.False(impostazioni.UserNameEnabled);
+                Assert.Equal("108000000000000000001", CrossSettings.Current.GetValueOrDefault("userid", ""));
+                AppHost.Run(() => impostazioni.DisconnettiCommand.Execute(null));
+                AppHost.Settle();
+                Assert.False(impostazioni.GoogleLogin);
+                Assert.True(impostazioni.UserNameEnabled);
+                Assert.Equal("", CrossSettings.Current.GetValueOrDefault("userid", "x"));
+                Assert.False(CrossSettings.Current.GetValueOrDefault("googlelogin", true));
+            }
+            finally
+            {
+                // The device's own name again, as the user would type it back.
+                AppHost.Run(() => { Impostazioni.UserName = AppHost.UserName; impostazioni.DisconnettiCommand.Execute(null); });
+                AppHost.Settle();
+            }
+        }
+
+        // The feed parsing rules: the syndication reader (Sassuolo News), the RSS "item" reader (Calcio News), and
+        // the HTML cleaning of titles and descriptions.
+        [Fact]
+        public void FeedItemsAreReadByTheirSourcesModeAndCleanedOfHtml()
+        {
+            News("Sassuolo News");
+            var sindacato = App.NotizieModel.NotizieList;
+            Assert.Equal(4, sindacato.Count);
+            Assert.Equal(sindacato.OrderByDescending(n => n.DateTimePubblicazione), sindacato);
+            var n101 = sindacato[0];
+            Assert.Equal("http://127.0.0.1:1338/news/sassuolonews/101", n101.Link);
+            Assert.Equal("http://127.0.0.1:1338/img/news-green.png", n101.ImageLink);
+            Assert.EndsWith("+00:00", n101.DataPubblicazione);
+            Assert.Equal("I neroverdi vincono 2-0 davanti al proprio pubblico.", n101.Descrizione);
+            Assert.Equal("Due recuperi importanti per il tecnico.Out ancora un difensore.", sindacato[1].Descrizione);
+            Assert.Equal("La società valuta diversi profili – nessuna trattativa chiusa.", sindacato[2].Descrizione);
+            Assert.Equal("Quinta vittoria di fila per la Primavera neroverde.", sindacato[3].Descrizione);
+
+            AppHost.Run(() => App.NotizieModel.VisualizzaNotizieCommand.Execute("Calcio News Sassuolo"));
+            AppHost.Settle();
+            var rss = App.NotizieModel.NotizieList;
+            Assert.Equal(new[] { "http://127.0.0.1:1338/news/calcionews/201", "http://127.0.0.1:1338/news/calcionews/202" }, rss.Select(n => n.Link));
+            Assert.Equal("http://127.0.0.1:1338/img/news-blue.png", rss[0].ImageLink);
+            Assert.StartsWith("Sun, 13 Dec 2026 19:05:00", rss[0].DataPubblicazione);
+            Assert.Equal("Tutti i risultati e la classifica aggiornata.", rss[0].Descrizione);
+            // Heading tags go without a space between; "è" becomes "é" as the cleaning writes it.
+            Assert.Equal("Numeri da recordIl reparto offensivo é tra i più prolifici.", rss[1].Descrizione);
+        }
+    }
+}
