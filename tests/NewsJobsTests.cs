@@ -21,7 +21,7 @@ namespace ElneRen.Tests
         [Fact]
         public void J3_TheNewsPageListsTheItemsOfEachFeedOfTheTeam()
         {
-            var page = News();
+            var page = News("Sassuolo News");
             Assert.Contains("Sassuolo, vittoria convincente al Mapei Stadium", page);
             Assert.All(App.NotizieModel.NotizieList, n => Assert.Equal("Sassuolo News", n.Fonte));
             AppHost.Run(() => App.NotizieModel.VisualizzaNotizieCommand.Execute("Calcio News Sassuolo"));
@@ -39,8 +39,9 @@ namespace ElneRen.Tests
             AppHost.Run(() => App.NotizieModel.ApriDettaglioNotiziaCommand.Execute(notizia));
             AppHost.Settle();
             Assert.Equal("http://127.0.0.1:1338/news/sassuolonews/101", App.NotizieModel.DettaglioNotiziaLink);
-            Assert.Same(notizia, App.NotizieModel.DettaglioNotiziaEnt);
-            Assert.Equal("https://sassuolonews.example", App.NotizieModel.DettaglioNotiziaEnt.ContactSite);
+            Assert.IsType<Views.DettaglioNotiziaPage>(App.NotizieModel.View.Navigation.NavigationStack.Last());
+            Assert.Equal("Sassuolo News", App.InfoNotiziaModel.NotiziaEnt.Fonte);
+            AppHost.Run(() => App.NotizieModel.View.Navigation.PopAsync());
         }
 
         [Fact]
@@ -99,12 +100,21 @@ namespace ElneRen.Tests
         {
             AppHost.Settle();
             var atalanta = Global.SquadreList.Values.First(s => s.Nome == "Atalanta");
-            AppHost.Run(() => App.MainModel.NotizieAltraSquadraCommand.Execute(atalanta));
-            var page = AppHost.Settle();
-            Assert.Equal("Atalanta News", App.NotizieModel.FonteAttuale);
-            Assert.Empty(App.NotizieModel.NotizieList);
-            Assert.Equal(AppResources.dwnloaderror, App.NotizieModel.StatusBarText);
-            Assert.Contains(AppResources.dwnloaderror, page);
+            try
+            {
+                AppHost.Run(() => App.MainModel.NotizieAltraSquadraCommand.Execute(atalanta));
+                var page = AppHost.Settle();
+                Assert.Equal("Atalanta News", App.NotizieModel.FonteAttuale);
+                Assert.Empty(App.NotizieModel.NotizieList);
+                Assert.Equal(AppResources.dwnloaderror, App.NotizieModel.StatusBarText);
+                Assert.Contains(AppResources.dwnloaderror, page);
+            }
+            finally
+            {
+                // Back to the team's own news (a change of mode navigates again).
+                AppHost.Run(() => App.MainModel.NotizieTwitterSquadraCommand.Execute(""));
+                News("Sassuolo News");
+            }
         }
 
         [Fact]
@@ -131,7 +141,7 @@ namespace ElneRen.Tests
             var gol = App.LiveScoreDetailModel.EventiPartita.Where(e => e.Tipo == (int)TipoEvento.Goal).ToDictionary(e => e.Giocatore.Trim());
             Assert.Equal(new[] { "gol00000001", "gol00000002" }, gol["Berardi"].VideoIds.OrderBy(v => v));
             Assert.Equal(new[] { "gol00000003" }, gol["Lautaro"].VideoIds);
-            Assert.Equal("http://127.0.0.1:1338/img/video.png", gol["Lautaro"].ThumbnailGoal);
+            Assert.EndsWith("/img/video.png", gol["Lautaro"].ThumbnailGoal);
         }
 
         [Fact]

@@ -490,6 +490,7 @@ namespace ElneRen.ViewModel
             foreach(NewsEnt news in newsEnts)
             {
                 idx++;
+                notiziaList = null;
                 // Progress is scaled to 340 and split over the sources with integer division. Five
                 // sources give 68, 136, 204, 272, 340; three give 113, 226, 340; one gives 340 at
                 // once.
@@ -823,7 +824,8 @@ namespace ElneRen.ViewModel
                                     stringaCacheEsistente = chiavePerCache;
                                     streamData = StringToStream(chiavePerCache);
                                 }
-                                notiziaList = GetBlogList(streamData, null, news);
+                                notiziaList = App.CreateService.TwitterServices().ElencoTweetsToList(stringaCacheEsistente, _url);
+                                _notizieList.AddRange(notiziaList);
                                 var task = new Task(async () =>
                                 {
                                     if (await Global.InternetIsAvailable())
