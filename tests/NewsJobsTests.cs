@@ -123,7 +123,8 @@ namespace ElneRen.Tests
             AppHost.Settle();
             AppHost.Run(() => App.MainModel.MostraVideoCommand.Execute(""));
             var page = AppHost.Settle();
-            // "Calcio Sassuolo" in the last week, newest first, from the stand-in's videos.
+            // "Calcio Sassuolo" in the last week, newest first, from the stand-in's videos (the cloud is read first:
+            // the seed must hold no "team" rows in CM_VideoSquadra).
             Assert.Equal(new[] { "ssl00000001", "ssl00000002", "sra00000001", "ssl00000003" },
                 App.StoricoVideoModel.VideoSquadraList.Select(v => v.Url));
             Assert.Contains("Calcio Sassuolo: gli highlights della vittoria", page);
