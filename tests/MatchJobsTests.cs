@@ -6,8 +6,11 @@ using Xunit;
 namespace ElneRen.Tests
 {
     // Season, history, calendar, live scores, roster and videos, opened from the menu as the app opens them.
-    public class MatchJobsTests
+    public class MatchJobsTests : System.IDisposable
     {
+        // back on the team's news, the page the app starts on, for the tests that follow
+        public void Dispose() => Apri(() => App.MainModel.NotizieSquadraCommand.Execute(""));
+
         internal static string Apri(System.Action tap)
         {
             AppHost.Run(tap);
@@ -77,6 +80,7 @@ namespace ElneRen.Tests
             Assert.Contains("Berardi", page);
             Apri(() => d.AbilitaCronacaPartitaCommand.Execute(""));
             Assert.True(d.CommentaryList.Count > 1);
+            Assert.Equal(("67'", "1T"), (d.CommentaryList.First().Minuto, d.CommentaryList.Last().Minuto));
         }
 
         [Fact]
@@ -114,8 +118,10 @@ namespace ElneRen.Tests
     }
 
     // The rules the match pages rest on: state and minute, goals and cards, table order, odds per match.
-    public class MatchRulesTests
+    public class MatchRulesTests : System.IDisposable
     {
+        public void Dispose() => MatchJobsTests.Apri(() => App.MainModel.NotizieSquadraCommand.Execute(""));
+
         [Fact]
         public void LiveMatchesTakeTheirStateMinuteAndScoreFromTheFeed()
         {
