@@ -58,6 +58,9 @@ namespace ElneRen.Tests
             Assert.True(App.DettaglioPartitaModel.EventiList.Count > 1);
             Assert.Contains("Bologna", page);
             Assert.Contains("2 - 1", page);
+            Apri(() => App.DettaglioPartitaModel.AbilitaBestPlayerCommand.Execute(null));
+            var voti = App.DettaglioPartitaModel.VotazioneHomeList.ToDictionary(v => v.Giocatore.Trim(), v => v.NumeroVoti);
+            Assert.Equal((2, 1), (voti["Berardi"], voti["Pinamonti"]));
         }
 
         [Fact]
