@@ -159,6 +159,18 @@ namespace ElneRen.Tests
         }
 
         [Fact]
+        public void OnlyAFinishedMatchOfTheCalendarOpensItsDetail()
+        {
+            MatchJobsTests.Apri(() => App.MainModel.CalendarioCommand.Execute(""));
+            var m = App.CalendarioModel;
+            var page = MatchJobsTests.Apri(() => m.DettaglioPartitaCommand.Execute(m.CalendarioRitornoList.First(c => c.Id == "900106")));
+            Assert.StartsWith("== Calendario ==", page);
+            page = MatchJobsTests.Apri(() => m.DettaglioPartitaCommand.Execute(m.CalendarioAndataList.First(c => c.Id == "900102")));
+            Assert.StartsWith("== Dettaglio partita ==", page);
+            Assert.Contains("Torino", page);
+        }
+
+        [Fact]
         public void TablesRankByPointsThenGoalDifferenceAndTiesShareThePlace()
         {
             MatchJobsTests.Apri(() => App.MainModel.ClassificaCommand.Execute(""));
