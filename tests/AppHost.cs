@@ -25,6 +25,9 @@ namespace ElneRen.Tests
 
         public static MainActivity Activity => activity.Value;
 
+        /// <summary>The visible page once start-up settled.</summary>
+        public static string FirstPage { get; private set; }
+
         static MainActivity Start()
         {
             var home = Path.Combine(Path.GetTempPath(), "elneren-tests-" + Guid.NewGuid().ToString("N"));
@@ -49,6 +52,7 @@ namespace ElneRen.Tests
                 {
                     launched = AppLauncher.Launch<MainActivity>();
                     AppLauncher.PumpUntilSettled(TimeSpan.FromSeconds(3), TimeSpan.FromSeconds(90));
+                    FirstPage = AppLauncher.PrintPage();
                 }
                 catch (Exception e) { error = e; }
                 ready.Set();

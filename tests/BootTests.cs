@@ -10,7 +10,8 @@ namespace ElneRen.Tests
         [Fact]
         public void StartReadsTheBootDataAndShowsTheTeamsNews()
         {
-            var page = AppHost.Settle();
+            _ = AppHost.Activity;
+            var page = AppHost.FirstPage;
             Assert.Contains("Notizie", page);
             Assert.Contains("Sassuolo", page);
             Assert.Equal("Sassuolo", Global.SquadraPreferita.Nome);
