@@ -86,7 +86,7 @@ namespace ElneRen.Tests
             AppHost.Settle();
             // Back leads down to the first news page, where the app asks to confirm the exit.
             int avvisi = DeviceLog.Entries("toast").Count;
-            for (int i = 0; i < 10 && DeviceLog.Entries("toast").Count == avvisi; i++)
+            for (int i = 0; i < 40 && (DeviceLog.Entries("toast").Count == avvisi || DeviceLog.Last("toast") != Resx.AppResources.confermauscita); i++)
             {
                 AppHost.Run(() => AppLauncher.Back());
                 AppHost.Settle(300);
@@ -97,10 +97,12 @@ namespace ElneRen.Tests
             AppHost.Settle(1000);
             Assert.Equal("finish MainActivity", DeviceLog.Last("activity"));
             string Stato() => (string)Server.Query("CM_users2", new { InstallationId = AppHost.InstallationId })[0]["Status"];
+            for (int i = 0; i < 20 && Stato() != "offline"; i++) AppHost.Settle(200, 2);
             Assert.Equal("offline", Stato());
             // The user opens the app again, for the tests that follow.
             AppHost.Run(() => AppLauncher.Resume());
             AppHost.Settle();
+            for (int i = 0; i < 20 && Stato() != "online"; i++) AppHost.Settle(200, 2);
             Assert.Equal("online", Stato());
         }
     }

@@ -98,7 +98,37 @@ namespace Android.Media
 			});
 		}
 
-		public void Start () { IsPlaying = true; DeviceLog.Record ("media", "play " + source); }
+		/// <summary>Plays: a local WAV file ends after its length, and then Completion is raised on the main thread.</summary>
+		public void Start ()
+		{
+			IsPlaying = true;
+			DeviceLog.Record ("media", "play " + source);
+			var playing = source;
+			var path = playing == null || playing.StartsWith ("http", StringComparison.OrdinalIgnoreCase) ? null : AppLauncher.LocalPath (playing);
+			if (path == null || !File.Exists (path))
+				return;
+			var main = new Android.OS.Handler (Android.OS.Looper.MainLooper);
+			System.Threading.Tasks.Task.Delay (WavLength (path)).ContinueWith (_ => main.Post (() => {
+				if (!IsPlaying || source != playing)
+					return;
+				IsPlaying = false;
+				DeviceLog.Record ("media", "completed " + playing);
+				Completion?.Invoke (this, EventArgs.Empty);
+			}));
+		}
+
+		static TimeSpan WavLength (string path)
+		{
+			try {
+				using (var f = File.OpenRead (path)) {
+					var header = new byte [44];
+					int byteRate = f.Read (header, 0, 44) == 44 ? BitConverter.ToInt32 (header, 28) : 0;
+					return byteRate > 0 ? TimeSpan.FromSeconds ((double) (f.Length - 44) / byteRate) : TimeSpan.Zero;
+				}
+			} catch (IOException) {
+				return TimeSpan.Zero;
+			}
+		}
 		public void Pause () { IsPlaying = false; DeviceLog.Record ("media", "pause " + source); }
 		public void Stop () { if (IsPlaying) DeviceLog.Record ("media", "stop " + source); IsPlaying = false; }
 		public void Reset () { Stop (); source = null; }
