@@ -28,6 +28,11 @@ namespace ElneRen.Views
             // below must stay after it.
             InitializeComponent();
             lstNextMatchList.ItemTemplate = CreateNextMatchTemplate();
+            lstGiornataList.ItemTemplate = CreateGiornataTemplate();
+            lstGruppiList.ItemTemplate = CreateClassificaGruppoTemplate();
+            lstClassificaList.ItemTemplate = CreateClassificaTemplate();
+            lstTopScoresList.ItemTemplate = CreateTopScoresTemplate();
+            lstSerieList.ItemTemplate = new DataTemplate(new RichiestaSerieCellTemplate().LoadDataTemplate);
 
             _model = App.StagioneModel;
             // The model is shared through App.StagioneModel, so this back-reference always points
