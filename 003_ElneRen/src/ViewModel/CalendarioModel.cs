@@ -256,7 +256,7 @@ namespace ElneRen.ViewModel
             // the view update is posted to the UI thread. View must be assigned before any load.
             Device.BeginInvokeOnMainThread(() =>
             {
-                View.CreaCalendario();
+                View?.CreaCalendario();
             });
         }
 

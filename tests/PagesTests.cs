@@ -1,0 +1,230 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using ElneRen.Common;
+using ElneRen.Entities;
+using ElneRen.Views;
+using Stubs.Android;
+using Xamarin.Forms;
+using Xunit;
+
+namespace ElneRen.Tests
+{
+    // The pages of issues 8-10 as the app opens them (menu commands, App.<X>Page, the view models' own pushes):
+    // each is built from its XAML with the app resources and shows its model's data; and the jobs J1, J24, J30.
+    public class PagesTests
+    {
+        static Page Shown => OnMain(() => ((Xamarin.Forms.FlyoutPage)App.MainModel.View).Detail.Navigation.NavigationStack.Last());
+
+        static T OnMain<T>(Func<T> f) => AppHost.Run(() => Task.FromResult(f()));
+
+        // Taps, lets the screen settle and gives it as text; a page whose XAML or resources fail crashes the tap.
+        static string Open(Action tap)
+        {
+            var crashes = DeviceLog.Entries("crash").Count;
+            AppHost.Run(tap);
+            var text = AppHost.Settle();
+            Assert.Empty(DeviceLog.Entries("crash").Skip(crashes));
+            return text;
+        }
+
+        static T Find<T>(Element e) where T : Element
+            => e as T ?? ((IElementController)e).LogicalChildren.Select(Find<T>).FirstOrDefault(x => x != null);
+
+        // What a tappable view of a row carries (MyBaseControl.Tag), as the page's handlers read it.
+        static T Tag<T>(Element e) where T : class
+            => (e as ElneRen.UserControl.MyBaseControl)?.Tag as T ?? ((IElementController)e).LogicalChildren.Select(Tag<T>).FirstOrDefault(x => x != null);
+
+        [Fact]
+        public void ShellAndNewsPagesShowTheirData()
+        {
+            var menu = Open(() => App.MainModel.IsMasterVisible = true);
+            AppHost.Run(() => App.MainModel.IsMasterVisible = false);
+            Assert.Contains("[menu]", menu);
+            foreach (var entry in new[] { "Notizie", "Live", "Stagione", "Rosa", "Post", "Altre squadre", "Impostazioni", "Sito ufficiale" })
+                Assert.Contains("  " + entry + Environment.NewLine, menu);
+
+            Assert.Contains("Caricamento iniziale", Open(() => App.MainModel.InitialPageCommand.Execute("")));
+
+            var news = Open(() => App.MainModel.NotizieSquadraCommand.Execute(""));
+            var newsPage = Assert.IsType<NotiziePage>(Shown);
+            var shown = OnMain(() => ((System.Collections.Generic.IEnumerable<View>)newsPage.FindByName<CollectionView>("lsvNotizie").ItemsSource)
+                .Select(Tag<NotiziaEnt>).Where(n => n != null).ToList());
+            Assert.NotEmpty(shown);
+            Assert.All(shown, n => Assert.Contains(n.Titolo, news));
+            Assert.All(App.NotizieModel.FontiList, f => Assert.Contains(f.NomeNews, news));
+            var first = shown[0];
+
+            Open(() => App.NotizieModel.ApriDettaglioNotiziaCommand.Execute(first));
+            var detail = Assert.IsType<DettaglioNotiziaPage>(Shown);
+            Assert.Equal(first.Link, OnMain(() => ((UrlWebViewSource)Find<WebView>(detail).Source).Url));
+
+            var info = Open(() => App.NotizieModel.InfoNotiziaCommand.Execute(""));
+            Assert.IsType<InfoNotiziaPage>(Shown);
+            Assert.Contains(App.InfoNotiziaModel.NotiziaEnt.ContactMail, info);
+
+            // The comment button of a news row (NotiziePage.BtnCommenti_Clicked) opens its comments.
+            var comments = Open(() => App.MainModel.CommentiCommand.Execute(new CommentiEventArgs
+            {
+                Tipo = "news", Fonte = first.Fonte, Id = first.DateTimePubblicazione.Ticks.ToString(),
+                DataId = first.Titolo.Length > 40 ? first.Titolo.Substring(0, 40) : first.Titolo
+            }));
+            Assert.IsType<CommentiPage>(Shown);
+            Assert.NotEmpty(App.CommentiViewModel.CommentiList);
+            Assert.All(App.CommentiViewModel.CommentiList.Take(20), c => Assert.Contains("- " + c.User + " | " + c.TestoCommento + " | " + c.DataOraShort, comments));
+
+            var sources = Open(() => App.NotizieModel.ScegliNotizieCommand.Execute(null));
+            Assert.IsType<SceltaNotiziePage>(Shown);
+            Assert.All(App.SceltaNotizieModel.SceltaNotizieList, s => Assert.Contains("- " + s.Descrizione + " |", sources));
+
+            var about = Open(() => App.MainModel.AboutCommand.Execute(""));
+            Assert.IsType<AboutPage>(Shown);
+            Assert.Contains(App.AboutModel.DbVersion, about);
+        }
+
+        [Fact]
+        public void MatchSeasonAndTeamPagesShowTheirData()
+        {
+            var live = Open(() => App.MainModel.LiveScoreCommand.Execute(""));
+            Assert.IsType<LiveScoreListPage>(Shown);
+            Assert.NotEmpty(App.LiveScoreListModel.ElencoLiveScoreList);
+            Assert.All(App.LiveScoreListModel.ElencoLiveScoreList, m => Assert.Contains(m.SquadraHome + Environment.NewLine + m.SquadraAway, live));
+
+            var match = App.LiveScoreListModel.ElencoLiveScoreList[0];
+            var liveDetail = Open(() => { App.LiveScoreListModel.PartitaId = match.Id; App.LiveScoreListModel.VisualizzaDettaglioLiveScoreCommand.Execute(""); });
+            Assert.IsType<LiveScoreDetailPage>(Shown);
+            Assert.Contains(App.LiveScoreDetailModel.DettaglioPartitaLive.Stadio, liveDetail);
+            Assert.Contains(match.SquadraAway, liveDetail);
+
+            var table = Open(() => App.MainModel.ClassificaCommand.Execute(""));
+            Assert.IsType<StagionePage>(Shown);
+            Assert.All(App.StagioneModel.ClassificaList, r => Assert.Contains("- " + r.NomeSquadra + " | " + r.Punti + " |", table));
+            var scorers = Open(() => App.MainModel.MarcatoriCommand.Execute(""));
+            Assert.All(App.StagioneModel.TopScoresList, r => Assert.Contains("| " + r.Name + " | " + r.TeamName + " | " + r.Goals, scorers));
+            var round = Open(() => App.StagioneModel.AbilitaGiornata());
+            Assert.All(App.StagioneModel.GiornataList, r => Assert.Contains("- " + r.SquadraHome + " | " + r.SquadraAway + " |", round));
+
+            var history = Open(() => App.MainModel.StoricoStagioniCommand.Execute(""));
+            Assert.IsType<HistoricalPage>(Shown);
+            Assert.Contains("Napoli" + Environment.NewLine + "82", history);
+
+            var calendar = Open(() => App.MainModel.CalendarioCommand.Execute(""));
+            Assert.IsType<CalendarioPage>(Shown);
+            var played = App.CalendarioModel.CalendarioAndataList.First(c => c.Risultato != null && c.Risultato.Contains(":"));
+            Assert.Contains(played.SquadraHome + Environment.NewLine + played.SquadraAway + Environment.NewLine + played.Risultato, calendar);
+            var matchDetail = Open(() => App.CalendarioModel.DettaglioPartitaCommand.Execute(played));
+            Assert.IsType<DettaglioPartitaPage>(Shown);
+            Assert.Contains(played.Risultato.Replace(":", " - "), matchDetail);
+
+            var roster = Open(() => App.MainModel.RosaSquadraCommand.Execute(""));
+            Assert.IsType<RosaSquadraPage>(Shown);
+            Assert.All(App.RosaSquadraModel.RosaSquadraList, g => Assert.Contains(g.Nome, roster));
+            var player = App.RosaSquadraModel.RosaSquadraList[0];
+            var playerPage = Open(() => App.RosaSquadraModel.DettaglioGiocatoriCommand.Execute(player.Nome));
+            Assert.IsType<DettaglioGiocatorePage>(Shown);
+            Assert.Contains(player.Nome + Environment.NewLine, playerPage);
+            Assert.Contains(player.Nazione, playerPage);
+
+            var favourite = Open(() => App.MainModel.ImpostaSquadraPreferitaCommand.Execute(null));
+            Assert.IsType<SquadraPreferitaPage>(Shown);
+            Assert.All(App.SquadraPreferitaModel.SquadreList, s => Assert.Contains("- " + s.Nome, favourite));
+        }
+
+        [Fact]
+        public void PostsProfileSettingsAndWelcomePagesShowTheirData()
+        {
+            var posts = Open(() => App.MainModel.PostCommand.Execute(""));
+            Assert.IsType<ListOfPostPage>(Shown);
+            Assert.All(App.PostViewModel.PostList, p => Assert.Contains(p.UserName + " | " + p.DataOraInsShort, posts));
+            var post = App.PostViewModel.PostList.Last();
+            var thread = Open(() => App.PostViewModel.DettaglioPostCommand.Execute(post.PostId));
+            Assert.IsType<DetailOfPostPage>(Shown);
+            Assert.Contains(post.Text, thread);
+
+            var profile = Open(() => App.MainModel.ProfiloUserCommand.Execute(null));
+            Assert.IsType<ProfilePage>(Shown);
+            Assert.Contains(AppHost.UserName + " Hai", profile);
+
+            var settings = Open(() => App.MainModel.ImpostazioniCommand.Execute(""));
+            Assert.IsType<ImpostazioniPage>(Shown);
+            Assert.Contains("Notifiche push" + Environment.NewLine + (Impostazioni.PushNotification ? "[on]" : "[off]"), settings);
+            Assert.Contains("Mostra notizie all'avvio" + Environment.NewLine + (Impostazioni.VisualizzaNotizieAvvio ? "[on]" : "[off]"), settings);
+
+            var welcome = Open(() => ((Xamarin.Forms.FlyoutPage)App.MainModel.View).Detail.Navigation.PushAsync(App.WelcomePage));
+            Assert.IsType<WelcomePage>(Shown);
+            Assert.Contains(App.WelcomePageModel.Intro_1, welcome);
+            var welcomePage = Shown;
+            var next = OnMain(() => Find<Grid>(welcomePage).Children.OfType<Grid>().SelectMany(g => g.Children).OfType<Button>().First(b => b.Text == "Avanti"));
+            Assert.Contains(AppHost.UserName, Open(() => ((IButtonController)next).SendClicked()));
+            AppHost.Run(() => ((Xamarin.Forms.FlyoutPage)App.MainModel.View).Detail.Navigation.PopAsync());
+        }
+
+        // J1: with the home option on and news not at start, the menu's home entry opens the dashboard of every section.
+        [Fact]
+        public void HomeDashboardShowsEverySection()
+        {
+            var (home, newsAtStart) = (Global.OtherOptionsEnt.HomePage, Impostazioni.VisualizzaNotizieAvvio);
+            try
+            {
+                AppHost.Run(() => { Global.OtherOptionsEnt.HomePage = true; Impostazioni.VisualizzaNotizieAvvio = false; });
+                Open(() => App.MainModel.NotizieSquadraCommand.Execute(""));
+                var dashboard = Open(() => App.MainModel.HomePageCommand.Execute(""));
+                Assert.IsType<MainPage>(Shown);
+                Assert.True(App.MainModel.HomePageMenuIsVisible);
+                Assert.Contains(App.NotizieModel.NotizieList[0].Titolo, dashboard);
+                Assert.Contains(App.LiveScoreModel.ElencoLiveScoreList[0].SquadraHome, dashboard);
+                Assert.Contains(App.PostViewModel.PostList[0].Text, dashboard);
+                foreach (var section in new[] { "Tutte le notizie", "Tutti i live", "Tutta la classifica", "Tutto il calendario", "Tutti i post" })
+                    Assert.Contains(section, dashboard);
+                // A section opened from the dashboard goes onto the dashboard's own stack.
+                Open(() => App.MainModel.RosaSquadraCommand.Execute(""));
+                Assert.IsType<RosaSquadraPage>(OnMain(() => App.HomePageModel.View.Navigation.NavigationStack.Last()));
+            }
+            finally
+            {
+                AppHost.Run(() => { Global.OtherOptionsEnt.HomePage = home; Impostazioni.VisualizzaNotizieAvvio = newsAtStart; });
+                Open(() => App.MainModel.NotizieSquadraCommand.Execute(""));
+                // The news page opened after the dashboard shows a download error until it is refreshed (see report).
+                Open(() => App.NotizieModel.AggiornaNotizieFonteCommand.Execute(null));
+            }
+        }
+
+        // J24: the other teams of the league, and a team's news, calendar and roster from its row.
+        [Fact]
+        public void OtherTeamsOpenTheirNewsCalendarAndRoster()
+        {
+            var teams = Open(() => App.MainModel.AltreSquadreCommand.Execute(""));
+            Assert.IsType<ListOfTeamPage>(Shown);
+            var league = App.ListOfTeamModel.SquadreList;
+            Assert.DoesNotContain(league, s => s.Nome == Global.SquadraPreferita.Nome);
+            Assert.All(league, s => Assert.Contains(s.Nome + Environment.NewLine + "Notizie", teams));
+            var other = league.First(s => s.Nome == "Inter");
+
+            Open(() => App.ListOfTeamModel.VisualizzaRosaSquadraCommand.Execute(other));
+            Assert.IsType<RosaSquadraPage>(Shown);
+            Assert.Equal("Inter", App.RosaSquadraModel.SquadraDaVisualizzare.Nome);
+            Assert.DoesNotContain(App.RosaSquadraModel.RosaSquadraList, g => g.Nome == "Berardi");
+
+            var calendar = Open(() => App.ListOfTeamModel.VisualizzaCalendarioCommand.Execute(other));
+            Assert.IsType<CalendarioPage>(Shown);
+            Assert.All(App.CalendarioModel.CalendarioAndataList, c => Assert.True(c.SquadraHome == "Inter" || c.SquadraAway == "Inter"));
+
+            var news = Open(() => App.ListOfTeamModel.VisualizzaNotizieSquadraCommand.Execute(other));
+            Assert.IsType<NotiziePage>(Shown);
+            Assert.Equal("Inter", Global.SquadraSelezionata.Nome);
+            Assert.Contains(App.NotizieModel.FontiList[0].NomeNews, news);
+            Open(() => App.MainModel.NotizieSquadraCommand.Execute(""));
+        }
+
+        // J30: the menu's official site entry shows the favourite team's site in the app.
+        [Fact]
+        public void OfficialSiteShowsTheTeamsHomePage()
+        {
+            Open(() => App.MainModel.NotizieSquadraCommand.Execute(""));
+            Assert.Contains("Sito ufficiale", Open(() => App.MainModel.SitoUfficialeCommand.Execute("")));
+            var site = Assert.IsType<SitoUfficialePage>(Shown);
+            Assert.False(string.IsNullOrEmpty(Global.SquadraPreferita.HomePageUrl));
+            Assert.Equal(Global.SquadraPreferita.HomePageUrl, OnMain(() => ((UrlWebViewSource)Find<WebView>(site).Source).Url));
+        }
+    }
+}
