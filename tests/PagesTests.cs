@@ -176,6 +176,12 @@ namespace ElneRen.Tests
                 Assert.Contains(App.PostViewModel.PostList[0].Text, dashboard);
                 foreach (var section in new[] { "Tutte le notizie", "Tutti i live", "Tutta la classifica", "Tutto il calendario", "Tutti i post" })
                     Assert.Contains(section, dashboard);
+                // A live card opens that match on the combined live page (LiveScorePage, reached only from here).
+                var other = App.LiveScoreModel.ElencoLiveScoreList.First(m => m.SquadraHome != Global.SquadraPreferita.Nome && m.SquadraAway != Global.SquadraPreferita.Nome);
+                var live = Open(() => App.HomePageModel.DettaglioLiveCommand.Execute(other.Id));
+                Assert.IsType<LiveScorePage>(OnMain(() => App.HomePageModel.View.Navigation.NavigationStack.Last()));
+                Assert.Contains(other.SquadraHome + Environment.NewLine + other.Risultato, live);
+                Assert.Contains(other.Stadio, live);
                 // A section opened from the dashboard goes onto the dashboard's own stack.
                 Open(() => App.MainModel.RosaSquadraCommand.Execute(""));
                 Assert.IsType<RosaSquadraPage>(OnMain(() => App.HomePageModel.View.Navigation.NavigationStack.Last()));
