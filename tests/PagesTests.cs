@@ -103,6 +103,11 @@ namespace ElneRen.Tests
             Assert.All(App.StagioneModel.TopScoresList, r => Assert.Contains("| " + r.Name + " | " + r.TeamName + " | " + r.Goals, scorers));
             var round = Open(() => App.StagioneModel.AbilitaGiornata());
             Assert.All(App.StagioneModel.GiornataList, r => Assert.Contains("- " + r.SquadraHome + " | " + r.SquadraAway + " |", round));
+            // The toolbar's series filter opens the series chooser over the next matches; a second tap closes it.
+            var series = Open(() => App.StagioneModel.SceltaSerieCommand.Execute(null));
+            AppHost.Run(() => App.StagioneModel.SceltaSerieCommand.Execute(null));
+            Assert.NotEmpty(App.StagioneModel.SerieList);
+            Assert.All(App.StagioneModel.SerieList, r => Assert.Contains("- " + r.Descrizione, series));
 
             var history = Open(() => App.MainModel.StoricoStagioniCommand.Execute(""));
             Assert.IsType<HistoricalPage>(Shown);
