@@ -12,8 +12,15 @@ namespace ElneRen.Tests
 {
     // The pages of issues 8-10 as the app opens them (menu commands, App.<X>Page, the view models' own pushes):
     // each is built from its XAML with the app resources and shows its model's data; and the jobs J1, J24, J30.
-    public class PagesTests
+    public class PagesTests : IDisposable
     {
+        // Each test leaves the app on the team's news, the screen it starts on.
+        public void Dispose()
+        {
+            AppHost.Run(() => App.MainModel.NotizieSquadraCommand.Execute(""));
+            AppHost.Settle();
+        }
+
         static Page Shown => OnMain(() => ((Xamarin.Forms.FlyoutPage)App.MainModel.View).Detail.Navigation.NavigationStack.Last());
 
         static T OnMain<T>(Func<T> f) => AppHost.Run(() => Task.FromResult(f()));
@@ -224,7 +231,6 @@ namespace ElneRen.Tests
             Assert.IsType<NotiziePage>(Shown);
             Assert.Equal("Inter", Global.SquadraSelezionata.Nome);
             Assert.Contains(App.NotizieModel.FontiList[0].NomeNews, news);
-            Open(() => App.MainModel.NotizieSquadraCommand.Execute(""));
         }
 
         // J30: the menu's official site entry shows the favourite team's site in the app.
