@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ElneRen.Common;
+using ElneRen.Entities;
 using Stubs.Android;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xunit;
 
 namespace ElneRen.Tests
@@ -17,6 +21,21 @@ namespace ElneRen.Tests
             AppHost.Run(menu);
             return AppHost.Settle();
         }
+
+        static string Nuovo(string testo) => testo + " " + Guid.NewGuid().ToString("N").Substring(0, 6);
+
+        /// <summary>The alerts the app shows while work runs, each answered with its button.</summary>
+        static List<string> Avvisi(Action work)
+        {
+            var avvisi = new List<string>();
+            MessagingCenter.Subscribe<Page, AlertArguments>(avvisi, Page.AlertSignalName, (p, a) => { avvisi.Add(a.Message); a.SetResult(true); });
+            try { AppHost.Run(work); AppHost.Settle(); }
+            finally { MessagingCenter.Unsubscribe<Page, AlertArguments>(avvisi, Page.AlertSignalName); }
+            return avvisi;
+        }
+
+        static int Notifiche(string destinatario, string categoria) =>
+            Server.Query("CM_Notifiche", new { Destinatario = destinatario, Category = categoria }).Count;
 
         [Fact]
         public void PostsBoardListThreadNewPostWithImageReplyAndReport()
@@ -33,13 +52,13 @@ namespace ElneRen.Tests
             Assert.True(m.SinglePostList.Count >= 3);
             Assert.False(m.SinglePostList[0].IsReply);
 
-            int notifiche = Server.Query("CM_Notifiche", new { Destinatario = Marco, Category = "post" }).Count;
+            int notifiche = Notifiche(Marco, "post");
             AppHost.Run(() => m.ReplicaPostCommand.Execute(null));
-            var risposta = "Risposta di prova " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var risposta = Nuovo("Risposta di prova");
             AppHost.Run(() => { m.NewPostItem.Text = risposta; m.ConfermaPostCommand.Execute(null); });
             AppHost.Settle();
             Assert.NotEmpty(Server.Query("CM_Post", new { PostId = "1", Text = risposta, IsReply = true }));
-            Assert.Equal(notifiche + 1, Server.Query("CM_Notifiche", new { Destinatario = Marco, Category = "post" }).Count);
+            Assert.Equal(notifiche + 1, Notifiche(Marco, "post"));
 
             Apri(() => App.MainModel.PostCommand.Execute(""));
             AppHost.Run(() => m.NuovoPostCommand.Execute(null));
@@ -47,7 +66,7 @@ namespace ElneRen.Tests
             AppLauncher.PickImage(Path.Combine(Repo.Root, "stubs", "server", "web", "data", "img", "news-red.png"));
             AppHost.Settle();
             Assert.Single(m.NewPostItem.Allegati);
-            var testo = "Nuovo post " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var testo = Nuovo("Nuovo post");
             AppHost.Run(() => { m.NewPostItem.Text = testo; m.ConfermaPostCommand.Execute(null); });
             AppHost.Settle();
             var primo = m.PostList.First();
@@ -59,6 +78,41 @@ namespace ElneRen.Tests
             AppHost.Run(() => m.SegnalaPostCommand.Execute(null));
             AppHost.Settle();
             Assert.True((bool)Server.Query("CM_Post", new { objectId = primo.ObjectId })[0]["Warning"]);
+        }
+
+        [Fact]
+        public void CommentsOnANewsItemAndOnALiveMatch()
+        {
+            var notizia = new CommentiEventArgs { Tipo = "news", Fonte = "sassuolonews.example", DataId = "Sassuolo, vittoria convincente al Mapei " };
+            Apri(() => App.MainModel.CommentiCommand.Execute(notizia));
+            var c = App.CommentiViewModel;
+            int prima = c.CommentiList.Count;
+            Assert.Contains(c.CommentiList, x => x.TestoCommento == "Grande vittoria, meritata!");
+            int aMarco = Notifiche(Marco, "news");
+            var testo = Nuovo("Bel commento");
+            AppHost.Run(() => c.AggiungiCommentoCommand.Execute(null));
+            AppHost.Run(() => { c.TestoCommento = testo; c.ConfermaCommentoCommand.Execute(null); });
+            AppHost.Settle();
+            Assert.Equal(testo, c.CommentiList[0].TestoCommento);
+            AppHost.Run(() => c.VisualizzaCommentiCommand.Execute(null));
+            AppHost.Settle();
+            Assert.Equal(prima + 1, c.CommentiList.Count);
+            Assert.Equal(testo, c.CommentiList[0].TestoCommento);
+            Assert.Equal(aMarco + 1, Notifiche(Marco, "news"));
+
+            Apri(() => App.MainModel.LiveScoreCommand.Execute(""));
+            App.LiveScoreListModel.PartitaId = "900106";
+            AppHost.Run(() => App.LiveScoreListModel.VisualizzaDettaglioLiveScoreCommand.Execute(""));
+            AppHost.Settle();
+            var d = App.LiveScoreDetailModel;
+            AppHost.Run(() => d.AggiungiCommentoCommand.Execute(null));
+            AppHost.Settle();
+            Assert.Contains(d.CommentiList, x => x.TestoCommento == "Che gol! Forza neroverdi!");
+            testo = Nuovo("Forza ragazzi");
+            AppHost.Run(() => { d.TestoCommento = testo; d.ConfermaCommentoCommand.Execute(null); });
+            AppHost.Settle();
+            Assert.Equal(testo, d.CommentiList[0].TestoCommento);
+            Assert.NotEmpty(Server.Query("CM_Comments", new { TipoCommento = "match", MatchId = "900106", TestoCommento = testo }));
         }
     }
 }
