@@ -34,6 +34,13 @@ namespace ElneRen.Tests
             return avvisi;
         }
 
+        /// <summary>The team's news page, and the seeded item on it that has likes and comments.</summary>
+        static NotiziaEnt Notizia()
+        {
+            Apri(() => App.MainModel.NotizieSquadraCommand.Execute(""));
+            return App.NotizieModel.NotizieList.First(x => x.Titolo.StartsWith("Sassuolo, vittoria convincente"));
+        }
+
         static int Notifiche(string destinatario, string categoria) =>
             Server.Query("CM_Notifiche", new { Destinatario = destinatario, Category = categoria }).Count;
 
@@ -83,8 +90,8 @@ namespace ElneRen.Tests
         [Fact]
         public void CommentsOnANewsItemAndOnALiveMatch()
         {
-            var notizia = new CommentiEventArgs { Tipo = "news", Fonte = "sassuolonews.example", DataId = "Sassuolo, vittoria convincente al Mapei " };
-            Apri(() => App.MainModel.CommentiCommand.Execute(notizia));
+            var notizia = Notizia();
+            Apri(() => App.MainModel.CommentiCommand.Execute(new CommentiEventArgs { Tipo = "news", Fonte = notizia.Fonte, DataId = notizia.Titolo.Substring(0, 40) }));
             var c = App.CommentiViewModel;
             int prima = c.CommentiList.Count;
             Assert.Contains(c.CommentiList, x => x.TestoCommento == "Grande vittoria, meritata!");
@@ -113,6 +120,25 @@ namespace ElneRen.Tests
             AppHost.Settle();
             Assert.Equal(testo, d.CommentiList[0].TestoCommento);
             Assert.NotEmpty(Server.Query("CM_Comments", new { TipoCommento = "match", MatchId = "900106", TestoCommento = testo }));
+        }
+
+        [Fact]
+        public void LikeOnANewsItemCountsAndASecondTapTakesItBack()
+        {
+            var notizia = Notizia();
+            var n = App.NotizieModel;
+            var data = notizia.DateTimePubblicazione.ToUniversalTime();
+            Func<int> cuori = () => (int)Server.Query("CM_LikeNotizie", new { SeedId = "like-101" })[0]["NumCuore"];
+            AppHost.Run(() => n.AggiornaLikeNotizie(notizia.Fonte));
+            int prima = n.LikeEntNotizie.Single(l => l.Data == data).NumCuore;
+            Assert.Equal(cuori(), prima);
+            var tag = "cuore;" + data + ";" + notizia.Fonte;
+            AppHost.Run(() => n.AggiungiLikeCommand.Execute(tag));
+            AppHost.Settle();
+            Assert.Equal(prima + 1, cuori());
+            AppHost.Run(() => n.AggiungiLikeCommand.Execute(tag));
+            AppHost.Settle();
+            Assert.Equal(prima, cuori());
         }
     }
 }
