@@ -140,5 +140,59 @@ namespace ElneRen.Tests
             AppHost.Settle();
             Assert.Equal(prima, cuori());
         }
+
+        static int[] Voti(string id) =>
+            Server.Query("CM_Sondaggi", new { Id = id })[0]["RisposteList"].Select(r => (int)r["NumeroVoti"]).ToArray();
+
+        /// <summary>Opens a poll of the polls page, picks an answer and sends the vote; gives the poll as the detail page shows it.</summary>
+        static SondaggioEnt Vota(string id, int risposta)
+        {
+            var s = App.SondaggiModel;
+            AppHost.Run(() => s.ParticipaSondaggioCommand.Execute(s.SondaggiList.First(x => x.Id == id)));
+            AppHost.Settle();
+            var d = App.DettaglioSondaggiModel;
+            AppHost.Run(() => d.SettaRisposta(d.SondaggioEnt.RisposteList[risposta]));
+            AppHost.Run(() => d.InviaVotoCommand.Execute(null));
+            AppHost.Settle();
+            return d.SondaggioEnt;
+        }
+
+        [Fact]
+        public void PollsListFiltersClosedPollsAndAVoteShowsTheNewCounts()
+        {
+            Apri(() => App.MainModel.SondaggiCommand.Execute(""));
+            var s = App.SondaggiModel;
+            Assert.Equal(new[] { "1", "2", "3" }, s.SondaggiList.Select(x => x.Id).OrderBy(x => x));
+            Assert.True(s.SondaggiList.Single(x => x.Id == "3").SondaggioChiuso);
+            AppHost.Run(() => s.NoSondaggiChiusi = true);
+            AppHost.Settle();
+            Assert.Equal(new[] { "1", "2" }, s.SondaggiList.Select(x => x.Id).OrderBy(x => x));
+            AppHost.Run(() => s.NoSondaggiChiusi = false);
+            AppHost.Settle();
+
+            var prima = Voti("2");
+            var sondaggio = Vota("2", 1);
+            var dopo = Voti("2");
+            Assert.Equal(prima[1] + 1, dopo[1]);
+            Assert.Equal(prima[0], dopo[0]);
+            Assert.Equal(dopo[1], sondaggio.RisposteList[1].NumeroVoti);
+            Assert.Equal("A metà classifica", sondaggio.TuoVoto);
+            Assert.Equal(dopo[1], s.SondaggiList.Single(x => x.Id == "2").RisposteList[1].NumeroVoti);
+        }
+
+        [Fact]
+        public void ChangingAVoteMovesOneVoteAndTheSameAnswerCannotBeSentAgain()
+        {
+            Apri(() => App.MainModel.SondaggiCommand.Execute(""));
+            var prima = Voti("1");
+            Vota("1", 0);
+            var sondaggio = Vota("1", 2);
+            var dopo = Voti("1");
+            Assert.Equal(new[] { prima[0], prima[1], prima[2] + 1 }, dopo);
+            Assert.Equal(dopo, sondaggio.RisposteList.Select(r => r.NumeroVoti));
+            Assert.Equal(2, (int)Server.Query("CM_VotiSondaggi", new { IdSondaggio = "1", InstallationId = AppHost.InstallationId })[0]["IndexRisposta"]);
+            AppHost.Run(() => App.DettaglioSondaggiModel.SettaRisposta(sondaggio.RisposteList[2]));
+            Assert.False(App.DettaglioSondaggiModel.InviaVotoCommand.CanExecute(null));
+        }
     }
 }
