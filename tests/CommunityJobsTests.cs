@@ -2,8 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
 using ElneRen.Common;
 using ElneRen.Entities;
+using ElneRen.Resx;
+using Newtonsoft.Json.Linq;
 using Stubs.Android;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -39,6 +43,18 @@ namespace ElneRen.Tests
         {
             Apri(() => App.MainModel.NotizieSquadraCommand.Execute(""));
             return App.NotizieModel.NotizieList.First(x => x.Titolo.StartsWith("Sassuolo, vittoria convincente"));
+        }
+
+        /// <summary>A row another user's app leaves on the server (here written with the master key).</summary>
+        static string Inserisci(string className, object row)
+        {
+            var config = JObject.Parse(File.ReadAllText(Path.Combine(Repo.Root, "stubs", "server", "config.json")));
+            using var http = new HttpClient();
+            var request = new HttpRequestMessage(HttpMethod.Post, $"{config["serverURL"]}/classes/{className}")
+            { Content = new StringContent(JObject.FromObject(row).ToString(), Encoding.UTF8, "application/json") };
+            request.Headers.Add("X-Parse-Application-Id", (string)config["appId"]);
+            request.Headers.Add("X-Parse-Master-Key", (string)config["masterKey"]);
+            return (string)JObject.Parse(http.SendAsync(request).Result.Content.ReadAsStringAsync().Result)["objectId"];
         }
 
         static int Notifiche(string destinatario, string categoria) =>
@@ -193,6 +209,37 @@ namespace ElneRen.Tests
             Assert.Equal(2, (int)Server.Query("CM_VotiSondaggi", new { IdSondaggio = "1", InstallationId = AppHost.InstallationId })[0]["IndexRisposta"]);
             AppHost.Run(() => App.DettaglioSondaggiModel.SettaRisposta(sondaggio.RisposteList[2]));
             Assert.False(App.DettaglioSondaggiModel.InviaVotoCommand.CanExecute(null));
+        }
+
+        [Fact]
+        public void NotificationsListOpensAReplyToAPostAndDeletesIt()
+        {
+            var id = Inserisci("CM_Notifiche", new
+            {
+                Destinatario = AppHost.InstallationId, Category = "post", TipoEvento = "reply", Data1 = "2", Data2 = "", OriginalUser = "MarcoBianchi",
+                Avatar = "avatar.png", DataOraEvento = new { __type = "Date", iso = DateTime.UtcNow.ToString("o") }, Visualizzata = false, Aperta = false, IsEnabled = true
+            });
+            Notizia();
+            AppHost.Run(() => App.NotizieModel.ApriElencoNotificheCommand.Execute(null));
+            AppHost.Settle();
+            var nm = App.NotificheModel;
+            Assert.Equal(Server.Query("CM_Notifiche", new { Destinatario = AppHost.InstallationId, IsEnabled = true }).Count, nm.NotificheList.Count);
+            Assert.Contains(nm.NotificheList, x => x.Category == "match" && x.Data2 == "900106" && x.Descrizione1 == AppResources.replicacommentopartita);
+            var nuova = nm.NotificheList[0];
+            Assert.Equal(id, nuova.ObjectId);
+            Assert.Equal(AppResources.replicatoaltuopost, nuova.Descrizione1);
+
+            AppHost.Run(() => nm.VisualizzaNotificaCommand.Execute(nuova));
+            AppHost.Settle();
+            Assert.Equal("2", App.PostViewModel.SinglePostList[0].PostId);
+            Assert.True((bool)Server.Query("CM_Notifiche", new { objectId = id })[0]["Visualizzata"]);
+
+            int prima = nm.NotificheList.Count;
+            AppHost.Run(() => nm.EliminaNotificaCommand.Execute(nuova));
+            AppHost.Settle();
+            Assert.Equal(prima - 1, nm.NotificheList.Count);
+            Assert.DoesNotContain(nm.NotificheList, x => x.ObjectId == id);
+            Assert.False((bool)Server.Query("CM_Notifiche", new { objectId = id })[0]["IsEnabled"]);
         }
     }
 }
