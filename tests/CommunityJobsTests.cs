@@ -28,13 +28,29 @@ namespace ElneRen.Tests
 
         static string Nuovo(string testo) => testo + " " + Guid.NewGuid().ToString("N").Substring(0, 6);
 
-        /// <summary>The alerts the app shows while work runs, each answered with its button.</summary>
+        /// <summary>
+        /// The alerts the app shows while work runs, each answered with its accept button. The phone
+        /// stand-in marks no page as shown by the platform, so Xamarin.Forms would keep the alerts
+        /// pending: the pages on screen are marked for the while, as a device's renderers do.
+        /// </summary>
         static List<string> Avvisi(Action work)
         {
             var avvisi = new List<string>();
+            var master = (FlyoutPage)App.MainModel.View;
+            var pagine = new List<Page> { master, master.Detail };
+            pagine.AddRange(master.Detail.Navigation.NavigationStack);
             MessagingCenter.Subscribe<Page, AlertArguments>(avvisi, Page.AlertSignalName, (p, a) => { avvisi.Add(a.Message); a.SetResult(true); });
-            try { AppHost.Run(work); AppHost.Settle(); }
-            finally { MessagingCenter.Unsubscribe<Page, AlertArguments>(avvisi, Page.AlertSignalName); }
+            try
+            {
+                AppHost.Run(() => pagine.ForEach(p => p.IsPlatformEnabled = true));
+                AppHost.Run(work);
+                AppHost.Settle();
+            }
+            finally
+            {
+                AppHost.Run(() => pagine.ForEach(p => p.IsPlatformEnabled = false));
+                MessagingCenter.Unsubscribe<Page, AlertArguments>(avvisi, Page.AlertSignalName);
+            }
             return avvisi;
         }
 
@@ -55,6 +71,26 @@ namespace ElneRen.Tests
             request.Headers.Add("X-Parse-Application-Id", (string)config["appId"]);
             request.Headers.Add("X-Parse-Master-Key", (string)config["masterKey"]);
             return (string)JObject.Parse(http.SendAsync(request).Result.Content.ReadAsStringAsync().Result)["objectId"];
+        }
+
+        /// <summary>The events the profile page lists, in its order, from the rows it built.</summary>
+        static List<UserEvent> Eventi()
+        {
+            var eventi = new List<UserEvent>();
+            void Visita(Element e)
+            {
+                if (e.BindingContext is UserEvent u && !eventi.Contains(u)) eventi.Add(u);
+                foreach (var figlio in ((IElementController)e).LogicalChildren) Visita(figlio);
+            }
+            Visita(App.ProfileModel.ProfilePage);
+            return eventi;
+        }
+
+        static List<UserEvent> Profilo(ProfiloEnt profilo)
+        {
+            Notizia();
+            Apri(() => App.MainModel.ProfiloUserCommand.Execute(profilo));
+            return Eventi();
         }
 
         static int Notifiche(string destinatario, string categoria) =>
@@ -240,6 +276,45 @@ namespace ElneRen.Tests
             Assert.Equal(prima - 1, nm.NotificheList.Count);
             Assert.DoesNotContain(nm.NotificheList, x => x.ObjectId == id);
             Assert.False((bool)Server.Query("CM_Notifiche", new { objectId = id })[0]["IsEnabled"]);
+        }
+
+        [Fact]
+        public void ProfileEventsCanBeHiddenAndDeleted()
+        {
+            var eventi = Profilo(null);
+            Assert.Equal(10, eventi.Count);
+            var nascosto = eventi[1];
+            App.ProfileModel.EventoAttuale = nascosto;
+            AppHost.Run(() => App.ProfileModel.CambiaVisibilitaEventoCommand.Execute("private"));
+            AppHost.Settle();
+            Assert.Equal("private", (string)Server.Query("CM_EventiUser", new { objectId = nascosto.ObjectId })[0]["Visibilita"]);
+
+            var eliminato = eventi[0];
+            App.ProfileModel.EventoAttuale = eliminato;
+            var avvisi = Avvisi(() => App.ProfileModel.EliminaEventoCommand.Execute(null));
+            Assert.Contains(AppResources.richiestaeliminaevento, avvisi);
+            Assert.False((bool)Server.Query("CM_EventiUser", new { objectId = eliminato.ObjectId })[0]["IsEnabled"]);
+            AppHost.Run(() => App.ProfileModel.AggiornaDatiCommand.Execute(null));
+            AppHost.Settle();
+            Assert.DoesNotContain(Eventi(), e => e.ObjectId == eliminato.ObjectId);
+            Assert.Contains(Eventi(), e => e.ObjectId == nascosto.ObjectId && e.Visibilita == "private");
+        }
+
+        [Fact]
+        public void ProfileEventsComeTenAPageAndAnotherUserSeesOnlyThePublicOnes()
+        {
+            int totale = Server.Query("CM_EventiUser", new { InstallationId = AppHost.InstallationId, IsEnabled = true }).Count;
+            var eventi = Profilo(null);
+            Assert.Equal(10, eventi.Count);
+            Assert.True(eventi.Zip(eventi.Skip(1), (a, b) => a.DataOraEvento >= b.DataOraEvento).All(x => x));
+            Assert.True(App.ProfileModel.CaricaAltriEventiIsVisible);
+            AppHost.Run(() => App.ProfileModel.CaricaAltriEventiCommand.Execute(null));
+            AppHost.Settle();
+            Assert.Equal(Math.Min(20, totale), Eventi().Count);
+            Assert.Equal(totale >= 20, App.ProfileModel.CaricaAltriEventiIsVisible);
+
+            var marco = Profilo(new ProfiloEnt { InstallationId = Marco, UserName = "MarcoBianchi" });
+            Assert.Equal("newpublictextpost", marco.Single().TipoEvento);
         }
     }
 }

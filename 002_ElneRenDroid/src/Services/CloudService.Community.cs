@@ -267,18 +267,14 @@ namespace ElneRen.Droid.Services
 
         #region Eventi utente
         /// <summary>
-        /// One page of a user's events, newest first; another user's profile shows only the public
-        /// ones still enabled. True when the page is full, so more may follow.
+        /// One page of a user's events still enabled, newest first; another user's profile shows only
+        /// the public ones. True when the page is full, so more may follow.
         /// </summary>
         public async Task<bool> ElencoEventiUser(string deviceId, string tipoEvento, int fromProgr, List<UserEvent> eventiUserList, int numeroMaxEventi, bool init)
         {
-            var where = new JObject { ["InstallationId"] = deviceId };
+            var where = new JObject { ["InstallationId"] = deviceId, ["IsEnabled"] = true };
             if (!string.IsNullOrEmpty(tipoEvento)) where["TipoEvento"] = tipoEvento;
-            if (deviceId != InstallationId)
-            {
-                where["Visibilita"] = new JObject { ["$ne"] = "private" };
-                where["IsEnabled"] = true;
-            }
+            if (deviceId != InstallationId) where["Visibilita"] = new JObject { ["$ne"] = "private" };
             var righe = await LeggiRighe($"eventiuser_{deviceId}_{tipoEvento}_{fromProgr}", init, ClasseEventiUser, where, numeroMaxEventi, "-DataOraEvento", fromProgr);
             if (righe == null) return false;
             int i = 0;
