@@ -316,5 +316,28 @@ namespace ElneRen.Tests
             var marco = Profilo(new ProfiloEnt { InstallationId = Marco, UserName = "MarcoBianchi" });
             Assert.Equal("newpublictextpost", marco.Single().TipoEvento);
         }
+
+        [Fact]
+        public void BlockedWordsAndEmptyTextAreRefusedWithTheirAlertAndNothingIsSaved()
+        {
+            Apri(() => App.MainModel.PostCommand.Execute(""));
+            var m = App.PostViewModel;
+            AppHost.Run(() => m.NuovoPostCommand.Execute(null));
+            AppHost.Settle();
+            var bloccato = Nuovo("Sei un INSULTO");
+            Assert.Equal(new[] { AppResources.testobloccato }, Avvisi(() => { m.NewPostItem.Text = bloccato; m.ConfermaPostCommand.Execute(null); }));
+            Assert.Equal(new[] { AppResources.testovuoto }, Avvisi(() => { m.NewPostItem.Text = ""; m.ConfermaPostCommand.Execute(null); }));
+            Assert.Empty(Server.Query("CM_Post", new { Text = bloccato }));
+
+            var notizia = Notizia();
+            Apri(() => App.MainModel.CommentiCommand.Execute(new CommentiEventArgs { Tipo = "news", Fonte = notizia.Fonte, DataId = notizia.Titolo.Substring(0, 40) }));
+            var c = App.CommentiViewModel;
+            int prima = c.CommentiList.Count;
+            bloccato = Nuovo("che parolaccia");
+            AppHost.Run(() => c.AggiungiCommentoCommand.Execute(null));
+            Assert.Equal(new[] { AppResources.testobloccato }, Avvisi(() => { c.TestoCommento = bloccato; c.ConfermaCommentoCommand.Execute(null); }));
+            Assert.Equal(prima, c.CommentiList.Count);
+            Assert.Empty(Server.Query("CM_Comments", new { TestoCommento = bloccato }));
+        }
     }
 }
