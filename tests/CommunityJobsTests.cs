@@ -93,6 +93,26 @@ namespace ElneRen.Tests
             return Eventi();
         }
 
+        /// <summary>Taps the visible button with this text on the page.</summary>
+        static void Tocca(Element pagina, string testo)
+        {
+            Button trovato = null;
+            void Visita(Element e)
+            {
+                if (e is Button b && b.Text == testo && b.IsVisible) trovato = b;
+                foreach (var figlio in ((IElementController)e).LogicalChildren) Visita(figlio);
+            }
+            Visita(pagina);
+            AppHost.Run(() => ((IButtonController)trovato).SendClicked());
+            AppHost.Settle();
+        }
+
+        static T Trova<T>(Element e) where T : Element
+        {
+            if (e is T t) return t;
+            return ((IElementController)e).LogicalChildren.Select(Trova<T>).FirstOrDefault(x => x != null);
+        }
+
         static int Notifiche(string destinatario, string categoria) =>
             Server.Query("CM_Notifiche", new { Destinatario = destinatario, Category = categoria }).Count;
 
@@ -338,6 +358,54 @@ namespace ElneRen.Tests
             Assert.Equal(new[] { AppResources.testobloccato }, Avvisi(() => { c.TestoCommento = bloccato; c.ConfermaCommentoCommand.Execute(null); }));
             Assert.Equal(prima, c.CommentiList.Count);
             Assert.Empty(Server.Query("CM_Comments", new { TestoCommento = bloccato }));
+        }
+
+        [Fact]
+        public void FirstRunWelcomeWizardEndsWithItsWelcomePost()
+        {
+            AppHost.Settle();
+            int esecuzioni = Global.NumeroEsecuzioni;
+            try
+            {
+                Apri(() => { Global.NumeroEsecuzioni = 1; App.MainModel.AppStart(true); });
+                var w = App.WelcomePageModel;
+                Assert.True(w.Pagina1IsVisible);
+                Tocca(w.View, AppResources.avanti);
+                Tocca(w.View, AppResources.avanti);
+                Tocca(w.View, AppResources.avanti);
+                Assert.True(w.Pagina4IsVisible);
+                Assert.Contains(AppHost.UserName, w.WelcomePost);
+                var testo = Nuovo(w.WelcomePost);
+                w.WelcomePost = testo;
+                Tocca(w.View, AppResources.chiudi);
+                Assert.True(w.FineIntroIsVisible);
+            }
+            finally { Global.NumeroEsecuzioni = esecuzioni; }
+            var post = Server.Query("CM_Post", new { Text = App.WelcomePageModel.WelcomePost });
+            Assert.True((bool)post.Single()["FromWelcome"]);
+            Assert.False((bool)post.Single()["IsReply"]);
+            Assert.Contains("Notizie", AppHost.Settle());
+        }
+
+        [Fact]
+        public void TermsOfUseShowOnTheBoardUntilAccepted()
+        {
+            Apri(() => App.MainModel.PostCommand.Execute(""));
+            var m = App.PostViewModel;
+            Assert.True(m.TermsOfUseIsVisible);
+            Assert.False(m.TermsOfUseAccepted);
+            var termini = Trova<ElneRen.UserControl.TermsOfUseView>(m.View);
+            var link = termini.FindByName<Label>("terminiECondizioniLink");
+            AppHost.Run(() => ((TapGestureRecognizer)link.GestureRecognizers[0]).SendTapped(link));
+            AppHost.Settle();
+            Assert.Contains("TermsOfUse.html", DeviceLog.Last("activity"));
+            AppHost.Run(() => termini.FindByName<Switch>("chkTermsOfUse").IsToggled = true);
+            Assert.True(m.TermsOfUseAccepted);
+            Tocca(termini, termini.FindByName<Button>("btnChiudiTermsOfUse").Text);
+            Assert.False(m.TermsOfUseIsVisible);
+            AppHost.Run(() => m.AggiornaPostListCommand.Execute(null));
+            AppHost.Settle();
+            Assert.False(m.TermsOfUseIsVisible);
         }
     }
 }
