@@ -200,9 +200,9 @@ namespace ElneRen.Tests
             var notizia = Notizia();
             var n = App.NotizieModel;
             var data = notizia.DateTimePubblicazione.ToUniversalTime();
-            Func<int> cuori = () => (int)Server.Query("CM_LikeNotizie", new { SeedId = "like-101" })[0]["NumCuore"];
+            Func<int> cuori = () => (int?)Server.Query("CM_LikeNotizie", new { notizia.Fonte, Data = new { __type = "Date", iso = data.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") } }).SingleOrDefault()?["NumCuore"] ?? 0;
             AppHost.Run(() => n.AggiornaLikeNotizie(notizia.Fonte));
-            int prima = n.LikeEntNotizie.Single(l => l.Data == data).NumCuore;
+            int prima = n.LikeEntNotizie.SingleOrDefault(l => l.Data == data)?.NumCuore ?? 0;
             Assert.Equal(cuori(), prima);
             var tag = "cuore;" + data + ";" + notizia.Fonte;
             AppHost.Run(() => n.AggiungiLikeCommand.Execute(tag));
