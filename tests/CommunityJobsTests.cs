@@ -113,8 +113,14 @@ namespace ElneRen.Tests
             return ((IElementController)e).LogicalChildren.Select(Trova<T>).FirstOrDefault(x => x != null);
         }
 
-        static int Notifiche(string destinatario, string categoria) =>
-            Server.Query("CM_Notifiche", new { Destinatario = destinatario, Category = categoria }).Count;
+        static int Notifiche(string destinatario, string categoria, string tipo = null, string data1 = null, string data2 = null)
+        {
+            var dove = new JObject { ["Destinatario"] = destinatario, ["Category"] = categoria };
+            if (tipo != null) dove["TipoEvento"] = tipo;
+            if (data1 != null) dove["Data1"] = data1;
+            if (data2 != null) dove["Data2"] = data2;
+            return Server.Query("CM_Notifiche", dove).Count;
+        }
 
         [Fact]
         public void PostsBoardListThreadNewPostWithImageReplyAndReport()
@@ -131,13 +137,14 @@ namespace ElneRen.Tests
             Assert.True(m.SinglePostList.Count >= 3);
             Assert.False(m.SinglePostList[0].IsReply);
 
-            int notifiche = Notifiche(Marco, "post");
+            Func<int> notifiche = () => Server.Query("CM_Notifiche", new { Destinatario = Marco, Category = "post", Data1 = "1" }).Count;
+            int prima = notifiche();
             AppHost.Run(() => m.ReplicaPostCommand.Execute(null));
             var risposta = Nuovo("Risposta di prova");
             AppHost.Run(() => { m.NewPostItem.Text = risposta; m.ConfermaPostCommand.Execute(null); });
             AppHost.Settle();
             Assert.NotEmpty(Server.Query("CM_Post", new { PostId = "1", Text = risposta, IsReply = true }));
-            Assert.Equal(notifiche + 1, Notifiche(Marco, "post"));
+            Assert.Equal(prima + 1, notifiche());
 
             Apri(() => App.MainModel.PostCommand.Execute(""));
             AppHost.Run(() => m.NuovoPostCommand.Execute(null));
@@ -406,6 +413,39 @@ namespace ElneRen.Tests
             AppHost.Run(() => m.AggiornaPostListCommand.Execute(null));
             AppHost.Settle();
             Assert.False(m.TermsOfUseIsVisible);
+        }
+
+        [Fact]
+        public void AReplyNotifiesOnlyTheRepliedUserWithWhatOpensTheItem()
+        {
+            const string Giulia = "5a55a0e1-0000-4000-8000-000000000003";
+            Apri(() => App.MainModel.LiveScoreCommand.Execute(""));
+            App.LiveScoreListModel.PartitaId = "900106";
+            AppHost.Run(() => App.LiveScoreListModel.VisualizzaDettaglioLiveScoreCommand.Execute(""));
+            AppHost.Settle();
+            var d = App.LiveScoreDetailModel;
+            AppHost.Run(() => d.AggiungiCommentoCommand.Execute(null));
+            AppHost.Settle();
+            int aGiulia = Notifiche(Giulia, "match", "reply", "Sassuolo - Inter", "900106"), aMarco = Notifiche(Marco, "match");
+            var testo = Nuovo("Hai ragione");
+            AppHost.Run(() => d.AggiungiReplicaCommand.Execute(2));
+            AppHost.Run(() => { d.TestoCommento = testo; d.ConfermaCommentoCommand.Execute(null); });
+            AppHost.Settle();
+            Assert.Equal(aGiulia + 1, Notifiche(Giulia, "match", "reply", "Sassuolo - Inter", "900106"));
+            Assert.Equal(aMarco, Notifiche(Marco, "match"));
+            var risposta = Server.Query("CM_Comments", new { TestoCommento = testo }).Single();
+            Assert.Equal(2, (int)risposta["Id"]);
+            Assert.True((bool)risposta["IsReply"]);
+
+            var notizia = Notizia();
+            var dataId = notizia.Titolo.Substring(0, 40);
+            Apri(() => App.MainModel.CommentiCommand.Execute(new CommentiEventArgs { Tipo = "news", Fonte = notizia.Fonte, DataId = dataId }));
+            var c = App.CommentiViewModel;
+            int prima = Notifiche(Marco, "news", "reply", notizia.Fonte, dataId);
+            AppHost.Run(() => c.AggiungiReplicaCommand.Execute(c.CommentiList.First(x => x.InstallationId == Marco && !x.IsReply)));
+            AppHost.Run(() => { c.TestoCommento = Nuovo("D'accordo"); c.ConfermaCommentoCommand.Execute(null); });
+            AppHost.Settle();
+            Assert.Equal(prima + 1, Notifiche(Marco, "news", "reply", notizia.Fonte, dataId));
         }
     }
 }
