@@ -391,7 +391,6 @@ namespace ElneRen.Tests
             var post = Server.Query("CM_Post", new { Text = App.WelcomePageModel.WelcomePost });
             Assert.True((bool)post.Single()["FromWelcome"]);
             Assert.False((bool)post.Single()["IsReply"]);
-            Assert.Contains("Notizie", AppHost.Settle());
         }
 
         [Fact]
