@@ -16,9 +16,12 @@ using Xunit;
 namespace ElneRen.Tests
 {
     // Posts, comments, likes, polls, notifications, profile events and the welcome post, as the app reaches them.
-    public class CommunityJobsTests
+    public class CommunityJobsTests : IDisposable
     {
         const string Marco = "5a55a0e1-0000-4000-8000-000000000002";
+
+        /// <summary>Each test leaves the phone on the team's news, where the app starts, for the tests that follow.</summary>
+        public void Dispose() => Apri(() => App.MainModel.NotizieSquadraCommand.Execute(""));
 
         static string Apri(Action menu)
         {
@@ -61,17 +64,23 @@ namespace ElneRen.Tests
             return App.NotizieModel.NotizieList.First(x => x.Titolo.StartsWith("Sassuolo, vittoria convincente"));
         }
 
-        /// <summary>A row another user's app leaves on the server (here written with the master key).</summary>
-        static string Inserisci(string className, object row)
+        static JObject Parse(HttpMethod metodo, string indirizzo, object row = null)
         {
             var config = JObject.Parse(File.ReadAllText(Path.Combine(Repo.Root, "stubs", "server", "config.json")));
             using var http = new HttpClient();
-            var request = new HttpRequestMessage(HttpMethod.Post, $"{config["serverURL"]}/classes/{className}")
-            { Content = new StringContent(JObject.FromObject(row).ToString(), Encoding.UTF8, "application/json") };
+            var request = new HttpRequestMessage(metodo, $"{config["serverURL"]}/classes/{indirizzo}");
+            if (row != null) request.Content = new StringContent(JObject.FromObject(row).ToString(), Encoding.UTF8, "application/json");
             request.Headers.Add("X-Parse-Application-Id", (string)config["appId"]);
             request.Headers.Add("X-Parse-Master-Key", (string)config["masterKey"]);
-            return (string)JObject.Parse(http.SendAsync(request).Result.Content.ReadAsStringAsync().Result)["objectId"];
+            return JObject.Parse(http.SendAsync(request).Result.Content.ReadAsStringAsync().Result);
         }
+
+        /// <summary>A row another user's app leaves on the server (here written with the master key).</summary>
+        static string Inserisci(string className, object row) => (string)Parse(HttpMethod.Post, className, row)["objectId"];
+
+        /// <summary>How many rows match, however many runs have added.</summary>
+        static int Conta(string className, object where) =>
+            (int)Parse(HttpMethod.Get, $"{className}?count=1&limit=0&where={Uri.EscapeDataString(JObject.FromObject(where).ToString())}")["count"];
 
         /// <summary>The events the profile page lists, in its order, from the rows it built.</summary>
         static List<UserEvent> Eventi()
@@ -119,7 +128,7 @@ namespace ElneRen.Tests
             if (tipo != null) dove["TipoEvento"] = tipo;
             if (data1 != null) dove["Data1"] = data1;
             if (data2 != null) dove["Data2"] = data2;
-            return Server.Query("CM_Notifiche", dove).Count;
+            return Conta("CM_Notifiche", dove);
         }
 
         [Fact]
@@ -129,15 +138,16 @@ namespace ElneRen.Tests
             var m = App.PostViewModel;
             var ids = m.PostList.Select(p => int.Parse(p.PostId)).ToList();
             Assert.Equal(ids.OrderByDescending(i => i), ids);
-            Assert.Contains(1, ids);
-            Assert.Contains("Forza Sassuolo", page);
+            Assert.InRange(ids.Count, 3, 10);
+            Assert.DoesNotContain(m.PostList, p => p.IsReply);
+            Assert.Contains(m.PostList[0].Text, page);
 
             AppHost.Run(() => m.DettaglioPostCommand.Execute("1"));
             AppHost.Settle();
             Assert.True(m.SinglePostList.Count >= 3);
             Assert.False(m.SinglePostList[0].IsReply);
 
-            Func<int> notifiche = () => Server.Query("CM_Notifiche", new { Destinatario = Marco, Category = "post", Data1 = "1" }).Count;
+            Func<int> notifiche = () => Notifiche(Marco, "post", null, "1");
             int prima = notifiche();
             AppHost.Run(() => m.ReplicaPostCommand.Execute(null));
             var risposta = Nuovo("Risposta di prova");
@@ -286,7 +296,7 @@ namespace ElneRen.Tests
             AppHost.Run(() => App.NotizieModel.ApriElencoNotificheCommand.Execute(null));
             AppHost.Settle();
             var nm = App.NotificheModel;
-            Assert.Equal(Server.Query("CM_Notifiche", new { Destinatario = AppHost.InstallationId, IsEnabled = true }).Count, nm.NotificheList.Count);
+            Assert.Equal(Conta("CM_Notifiche", new { Destinatario = AppHost.InstallationId, IsEnabled = true }), nm.NotificheList.Count);
             Assert.Contains(nm.NotificheList, x => x.Category == "match" && x.Data2 == "900106" && x.Descrizione1 == AppResources.replicacommentopartita);
             var nuova = nm.NotificheList[0];
             Assert.Equal(id, nuova.ObjectId);
@@ -330,7 +340,7 @@ namespace ElneRen.Tests
         [Fact]
         public void ProfileEventsComeTenAPageAndAnotherUserSeesOnlyThePublicOnes()
         {
-            int totale = Server.Query("CM_EventiUser", new { InstallationId = AppHost.InstallationId, IsEnabled = true }).Count;
+            int totale = Conta("CM_EventiUser", new { InstallationId = AppHost.InstallationId, IsEnabled = true });
             var eventi = Profilo(null);
             Assert.Equal(10, eventi.Count);
             Assert.True(eventi.Zip(eventi.Skip(1), (a, b) => a.DataOraEvento >= b.DataOraEvento).All(x => x));
