@@ -195,6 +195,10 @@ namespace ElneRen.Tests
             Assert.Equal(prima + 1, c.CommentiList.Count);
             Assert.Equal(testo, c.CommentiList[0].TestoCommento);
             Assert.Equal(aMarco + 1, Notifiche(Marco, "news"));
+            c.CommentoAttuale = c.CommentiList[0];
+            AppHost.Run(() => c.SegnalaCommentoCommand.Execute(null));
+            AppHost.Settle();
+            Assert.True((bool)Server.Query("CM_Comments", new { objectId = c.CommentoAttuale.ObjectId })[0]["Segnalato"]);
 
             Apri(() => App.MainModel.LiveScoreCommand.Execute(""));
             App.LiveScoreListModel.PartitaId = "900106";
