@@ -162,6 +162,28 @@ namespace Stubs.Android
 			return false;
 		}
 
+		static readonly Queue<Xamarin.Forms.Internals.AlertArguments> alerts = new Queue<Xamarin.Forms.Internals.AlertArguments> ();
+
+		/// <summary>An alert dialog comes on screen; it stays until <see cref="AnswerAlert"/> taps a button.</summary>
+		public static void ShowAlert (Xamarin.Forms.Internals.AlertArguments alert)
+		{
+			DeviceLog.Record ("alert", alert.Title + ": " + alert.Message);
+			alerts.Enqueue (alert);
+		}
+
+		/// <summary>Taps the accept (true) or cancel button of the oldest alert on screen; false when none is open.</summary>
+		public static bool AnswerAlert (bool accept)
+		{
+			while (alerts.Count > 0) {
+				var alert = alerts.Dequeue ();
+				if (alert.Result.Task.IsCompleted)
+					continue;
+				alert.SetResult (accept);
+				return true;
+			}
+			return false;
+		}
+
 		/// <summary>The visible page as text: title, each visible text, list rows.</summary>
 		public static string PrintPage () => Xamarin.Forms.Platform.Android.Platform.PrintPage ();
 

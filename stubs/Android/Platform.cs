@@ -47,8 +47,10 @@ namespace Xamarin.Forms.Platform.Android
 			var pages = VisiblePages ();
 			foreach (var gone in shown.Except (pages).Reverse ())
 				Try (gone.SendDisappearing);
-			foreach (var come in pages.Except (shown))
+			foreach (var come in pages.Except (shown)) {
+				come.IsPlatformEnabled = true;
 				Try (come.SendAppearing);
+			}
 			shown = pages;
 			if (pages.Count == 0)
 				return;

@@ -53,6 +53,7 @@ namespace Xamarin.Forms
 			Device.SetIdiom (TargetIdiom.Phone);
 			DependencyService.Register<ISystemResourcesProvider, ResourcesProvider> ();
 			Registrar.RegisterAll (new [] { typeof (ExportRendererAttribute), typeof (ExportCellAttribute), typeof (ExportImageSourceHandlerAttribute), typeof (ExportFontAttribute) });
+			MessagingCenter.Subscribe<Page, AlertArguments> (Context, Page.AlertSignalName, (page, alert) => Stubs.Android.AppLauncher.ShowAlert (alert));
 			IsInitialized = true;
 		}
 	}
