@@ -57,6 +57,19 @@ namespace ElneRen.Tests
             return avvisi;
         }
 
+        /// <summary>The comments of the live match 900106, opened from the live-score list.</summary>
+        static ElneRen.ViewModel.LiveScoreDetailModel CommentiPartitaLive()
+        {
+            Apri(() => App.MainModel.LiveScoreCommand.Execute(""));
+            App.LiveScoreListModel.PartitaId = "900106";
+            AppHost.Run(() => App.LiveScoreListModel.VisualizzaDettaglioLiveScoreCommand.Execute(""));
+            AppHost.Settle();
+            var d = App.LiveScoreDetailModel;
+            AppHost.Run(() => d.AggiungiCommentoCommand.Execute(null));
+            AppHost.Settle();
+            return d;
+        }
+
         /// <summary>The team's news page, and the seeded item on it that has likes and comments.</summary>
         static NotiziaEnt Notizia()
         {
@@ -200,13 +213,7 @@ namespace ElneRen.Tests
             AppHost.Settle();
             Assert.True((bool)Server.Query("CM_Comments", new { objectId = c.CommentoAttuale.ObjectId })[0]["Segnalato"]);
 
-            Apri(() => App.MainModel.LiveScoreCommand.Execute(""));
-            App.LiveScoreListModel.PartitaId = "900106";
-            AppHost.Run(() => App.LiveScoreListModel.VisualizzaDettaglioLiveScoreCommand.Execute(""));
-            AppHost.Settle();
-            var d = App.LiveScoreDetailModel;
-            AppHost.Run(() => d.AggiungiCommentoCommand.Execute(null));
-            AppHost.Settle();
+            var d = CommentiPartitaLive();
             Assert.Contains(d.CommentiList, x => x.TestoCommento == "Che gol! Forza neroverdi!");
             testo = Nuovo("Forza ragazzi");
             AppHost.Run(() => { d.TestoCommento = testo; d.ConfermaCommentoCommand.Execute(null); });
@@ -432,13 +439,7 @@ namespace ElneRen.Tests
         public void AReplyNotifiesOnlyTheRepliedUserWithWhatOpensTheItem()
         {
             const string Giulia = "5a55a0e1-0000-4000-8000-000000000003";
-            Apri(() => App.MainModel.LiveScoreCommand.Execute(""));
-            App.LiveScoreListModel.PartitaId = "900106";
-            AppHost.Run(() => App.LiveScoreListModel.VisualizzaDettaglioLiveScoreCommand.Execute(""));
-            AppHost.Settle();
-            var d = App.LiveScoreDetailModel;
-            AppHost.Run(() => d.AggiungiCommentoCommand.Execute(null));
-            AppHost.Settle();
+            var d = CommentiPartitaLive();
             int aGiulia = Notifiche(Giulia, "match", "reply", "Sassuolo - Inter", "900106"), aMarco = Notifiche(Marco, "match");
             var testo = Nuovo("Hai ragione");
             AppHost.Run(() => d.AggiungiReplicaCommand.Execute(2));
