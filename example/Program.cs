@@ -10,6 +10,7 @@ CrossSettings.Current.AddOrUpdateValue("YouTubeApiUrl", "http://127.0.0.1:1338/y
 CrossSettings.Current.AddOrUpdateValue("TwitterApiUrl", "http://127.0.0.1:1338/twitter/");
 CrossSettings.Current.AddOrUpdateValue("GoogleUserInfoUrl", "http://127.0.0.1:1338/google/oauth2/v2/userinfo");
 
+Java.Util.Locale.SetDefault(new Java.Util.Locale("it", "IT"));  // an Italian phone
 AppLauncher.Launch<MainActivity>();
 bool settled = AppLauncher.PumpUntilSettled(TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(90));
 

@@ -42,6 +42,7 @@ namespace ElneRen.Tests
             s.AddOrUpdateValue("InstallationId", InstallationId);
             s.AddOrUpdateValue("UserName", UserName);
             s.AddOrUpdateValue("NumeroEsecuzioni", 5);
+            Java.Util.Locale.SetDefault(new Java.Util.Locale("it", "IT"));
 
             MainActivity launched = null;
             Exception error = null;

@@ -102,7 +102,7 @@ namespace ElneRen.Tests
             var dopo = m.RosaSquadraList.First(x => x.PlayerId == g.PlayerId);
             Assert.Equal(voto, dopo.TuoVoto);
             Assert.Equal(voti.Average(), dopo.MediaVoto.Value, 3);
-            Assert.Contains(g.Nome + "\n" + g.Ruolo + "\n" + voti.Average().ToString("0.0", CultureInfo.InvariantCulture), page);
+            Assert.Contains(g.Nome + "\n" + g.Ruolo + "\n" + voti.Average().ToString("0.0", new CultureInfo("it-IT")), page);
         }
 
         [Fact]
@@ -192,8 +192,8 @@ namespace ElneRen.Tests
             var m = App.StagioneModel;
             Assert.Equal(new[] { 900109, 900110, 900111, 900112 }, m.Odds.Keys.OrderBy(k => k));
             var n = m.NextMatchesList.Where(x => x.MatchId > 0).ToDictionary(x => x.MatchId);
-            Assert.Equal(("Snai", "1.95", "3.4", "3.9"), (n[900110].Bookmaker, n[900110].HomeOdds, n[900110].DrawOdds, n[900110].AwayOdds));
-            Assert.Equal("2.45", n[900111].HomeOdds);
+            Assert.Equal(("Snai", "1,95", "3,4", "3,9"), (n[900110].Bookmaker, n[900110].HomeOdds, n[900110].DrawOdds, n[900110].AwayOdds));
+            Assert.Equal("2,45", n[900111].HomeOdds);
             Assert.True(string.IsNullOrEmpty(n[900113].HomeOdds));
         }
     }

@@ -233,15 +233,21 @@ namespace ElneRen.Tests
             Assert.Contains(App.NotizieModel.FontiList[0].NomeNews, news);
         }
 
-        // J30: the menu's official site entry shows the favourite team's site in the app.
+        // J5, J30: the news article and the menu's official site load in the page's web view, and their busy state ends.
         [Fact]
-        public void OfficialSiteShowsTheTeamsHomePage()
+        public void TheArticleAndTheOfficialSiteLoadTheirPages()
         {
+            Open(() => App.MainModel.NotizieSquadraCommand.Execute("Sassuolo News"));
+            var article = Open(() => App.NotizieModel.ApriDettaglioNotiziaCommand.Execute(App.NotizieModel.NotizieList.First()));
+            Assert.Contains("Partita dominata dal primo minuto", article);
+            Assert.False(App.NotizieModel.BusyRunning);
+
             Open(() => App.MainModel.NotizieSquadraCommand.Execute(""));
-            Assert.Contains("Sito ufficiale", Open(() => App.MainModel.SitoUfficialeCommand.Execute("")));
-            var site = Assert.IsType<SitoUfficialePage>(Shown);
-            Assert.False(string.IsNullOrEmpty(Global.SquadraPreferita.HomePageUrl));
-            Assert.Equal(Global.SquadraPreferita.HomePageUrl, OnMain(() => ((UrlWebViewSource)Find<WebView>(site).Source).Url));
+            var site = Open(() => App.MainModel.SitoUfficialeCommand.Execute(""));
+            Assert.IsType<SitoUfficialePage>(Shown);
+            Assert.Contains("Sassuolo - Sito ufficiale", site);
+            Assert.Contains("Sassuolo, vittoria convincente al Mapei Stadium", site);
+            Assert.False(App.SitoUfficialeModel.BusyRunning);
         }
     }
 }

@@ -2,6 +2,7 @@
 // activity results), and the device log in which the platform stand-ins record what the device shows or does.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -89,6 +90,10 @@ namespace Stubs.Android
 		public static T Launch<T> (string appDir = null, Intent intent = null) where T : Activity, new()
 		{
 			Looper.PrepareMainLooper ();
+			// The system language reaches the app as the process culture, as Android's runtime sets it at start.
+			var culture = new CultureInfo (Java.Util.Locale.Default.ToLanguageTag ());
+			CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = culture;
+			CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = culture;
 			AppDir = appDir ?? AppDir;
 			Manifest = AppManifest.Load (AppDir);
 			DataDir ??= Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.LocalApplicationData), "android-host", Manifest.Package);

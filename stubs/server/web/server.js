@@ -1,4 +1,4 @@
-// Stands in for the outside web services the app reads: the news RSS feeds (and their article pages and images),
+// Stands in for the outside web services the app reads: the news RSS feeds (and their article pages and images), a team's official site,
 // the YouTube Data API v3 (search, videos), the Twitter API (app-only token, user timeline) and Google's OAuth
 // userinfo. Every answer is built from the data files in ./data, read on each request. Node built-ins only.
 // Usage: node server.js [port]   (default 1338, on 127.0.0.1)
@@ -55,6 +55,17 @@ function article(res, base, feedName, id) {
   if (!i) return send(res, 404, 'text/plain', 'not found');
   send(res, 200, 'text/html; charset=utf-8', `<!DOCTYPE html><html><head><meta charset="utf-8"><title>${html(i.title)}</title></head>` +
     `<body><h1>${html(i.title)}</h1>${i.image ? `<img src="${base}/img/${i.image}.png">` : ''}<p>${html(i.body)}</p></body></html>`);
+}
+
+// ---- A team's official site: /site/<team>, its newest headlines from the feeds ----
+function site(res, team) {
+  const items = fs.readdirSync(path.join(DATA, 'feeds')).flatMap((f) => load(path.join('feeds', f)).items)
+    .filter((i) => (i.teams || []).some((t) => t.toLowerCase() === team.toLowerCase()))
+    .sort((a, b) => time(b.published) - time(a.published));
+  if (!items.length) return send(res, 404, 'text/plain', 'not found');
+  const name = items[0].teams.find((t) => t.toLowerCase() === team.toLowerCase());
+  send(res, 200, 'text/html; charset=utf-8', `<!DOCTYPE html><html><head><meta charset="utf-8"><title>${html(name)} - Sito ufficiale</title></head>` +
+    `<body><h1>${html(name)}</h1><ul>${items.slice(0, 5).map((i) => `<li>${html(i.title)}</li>`).join('')}</ul></body></html>`);
 }
 
 // ---- YouTube Data API v3 ----
@@ -175,6 +186,7 @@ http.createServer((req, res) => {
       if (p.some((s) => !/^[\w.-]+$/.test(s) || s.startsWith('.'))) return send(res, 404, 'text/plain', 'not found');
       if (req.method === 'GET' && p[0] === 'rss' && p.length >= 2) return rss(res, base, p[1], p[2]);
       if (req.method === 'GET' && p[0] === 'news' && p.length === 3) return article(res, base, p[1], p[2]);
+      if (req.method === 'GET' && p[0] === 'site' && p.length === 2) return site(res, p[1]);
       if (req.method === 'GET' && p[0] === 'img' && p.length === 2)
         return send(res, 200, 'image/png', fs.readFileSync(path.join(DATA, 'img', p[1])));
       if (route === 'GET youtube/v3/search' || route === 'GET youtube/v3/videos') return youtube(res, base, p[2], url.searchParams);
