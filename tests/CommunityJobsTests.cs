@@ -31,30 +31,13 @@ namespace ElneRen.Tests
 
         static string Nuovo(string testo) => testo + " " + Guid.NewGuid().ToString("N").Substring(0, 6);
 
-        /// <summary>
-        /// The alerts the app shows while work runs, each answered with its accept button. The phone
-        /// stand-in marks no page as shown by the platform, so Xamarin.Forms would keep the alerts
-        /// pending: the pages on screen are marked for the while, as a device's renderers do.
-        /// </summary>
+        /// <summary>The messages of the alerts the app shows while work runs, each answered on the phone with its accept button.</summary>
         static List<string> Avvisi(Action work)
         {
-            var avvisi = new List<string>();
-            var master = (FlyoutPage)App.MainModel.View;
-            var pagine = new List<Page> { master, master.Detail };
-            pagine.AddRange(master.Detail.Navigation.NavigationStack);
-            MessagingCenter.Subscribe<Page, AlertArguments>(avvisi, Page.AlertSignalName, (p, a) => { avvisi.Add(a.Message); a.SetResult(true); });
-            try
-            {
-                AppHost.Run(() => pagine.ForEach(p => p.IsPlatformEnabled = true));
-                AppHost.Run(work);
-                AppHost.Settle();
-            }
-            finally
-            {
-                AppHost.Run(() => pagine.ForEach(p => p.IsPlatformEnabled = false));
-                MessagingCenter.Unsubscribe<Page, AlertArguments>(avvisi, Page.AlertSignalName);
-            }
-            return avvisi;
+            int prima = DeviceLog.Entries("alert").Count;
+            AppHost.Run(work);
+            do AppHost.Settle(); while (AppHost.Run(() => System.Threading.Tasks.Task.FromResult(AppLauncher.AnswerAlert(true))));
+            return DeviceLog.Entries("alert").Skip(prima).Select(a => a.Substring(a.IndexOf(": ", "alert: ".Length) + 2)).ToList();
         }
 
         /// <summary>The comments of the live match 900106, opened from the live-score list.</summary>

@@ -18,17 +18,14 @@ namespace Android.Content
 		protected Context () { }
 		protected Context (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 
-		public Context ApplicationContext => Android.App.Application.Context;
 		public string PackageName => AppLauncher.Manifest.Package;
 		public PM.PackageManager PackageManager { get; } = new PM.PackageManager ();
 		public Res.AssetManager Assets { get; } = new Res.AssetManager ();
 		public ContentResolver ContentResolver { get; } = new ContentResolver ();
 		public Java.IO.File FilesDir => AppLauncher.DataFolder ("files");
-		public Java.IO.File CacheDir => AppLauncher.DataFolder ("cache");
 
 		public Java.Lang.Object GetSystemService (string name) => AppLauncher.SystemService (name);
-		public void SendBroadcast (Intent intent) => AppLauncher.SendBroadcast (this, intent);
-		public void RegisterReceiver (BroadcastReceiver receiver, IntentFilter filter) => AppLauncher.RegisterReceiver (receiver, filter);
+		public void SendBroadcast (Intent intent) => AppLauncher.SendBroadcast (intent);
 		public void StartService (Intent service) => AppLauncher.StartService (service);
 		public virtual void StartActivity (Intent intent) => AppLauncher.StartActivity (intent, -1);
 	}
@@ -40,7 +37,7 @@ namespace Android.Content
 	}
 
 	[Flags]
-	public enum ActivityFlags { NewTask = 0x10000000, ClearTop = 0x4000000, GrantReadUriPermission = 1 }
+	public enum ActivityFlags { NewTask = 0x10000000 }
 
 	[Register ("android/content/Intent", DoNotGenerateAcw = true)]
 	public class Intent : Java.Lang.Object, IParcelable
@@ -49,7 +46,6 @@ namespace Android.Content
 		public const string ActionView = "android.intent.action.VIEW";
 		public const string ActionSend = "android.intent.action.SEND";
 		public const string ActionGetContent = "android.intent.action.GET_CONTENT";
-		public const string ActionPick = "android.intent.action.PICK";
 		public const string ActionChooser = "android.intent.action.CHOOSER";
 		public const string ExtraText = "android.intent.extra.TEXT";
 		public const string ExtraSubject = "android.intent.extra.SUBJECT";
@@ -69,19 +65,13 @@ namespace Android.Content
 		public string Type { get; set; }
 		public Type Component { get; set; }
 		public ActivityFlags Flags { get; set; }
-		public IReadOnlyDictionary<string, object> Extras => extras;
 
 		public Intent SetAction (string action) { Action = action; return this; }
 		public Intent SetData (Android.Net.Uri data) { Data = data; return this; }
 		public Intent SetType (string type) { Type = type; return this; }
-		public Intent SetFlags (ActivityFlags flags) { Flags = flags; return this; }
 		public Intent AddFlags (ActivityFlags flags) { Flags |= flags; return this; }
 		public Intent PutExtra (string name, string value) { extras [name] = value; return this; }
-		public Intent PutExtra (string name, int value) { extras [name] = value; return this; }
-		public Intent PutExtra (string name, bool value) { extras [name] = value; return this; }
 		public Intent PutExtra (string name, IParcelable value) { extras [name] = value; return this; }
-		public string GetStringExtra (string name) => extras.TryGetValue (name, out var v) ? v as string : null;
-		public int GetIntExtra (string name, int defaultValue) => extras.TryGetValue (name, out var v) && v is int i ? i : defaultValue;
 
 		public static Intent CreateChooser (Intent target, string title)
 			=> new Intent (ActionChooser).PutExtra (ExtraIntent, target).PutExtra (ExtraTitle, title);
@@ -98,17 +88,9 @@ namespace Android.Content
 		}
 	}
 
-	public class IntentFilter : Java.Lang.Object
-	{
-		public IntentFilter (string action) { Actions.Add (action); }
-		public List<string> Actions { get; } = new List<string> ();
-		public void AddAction (string action) => Actions.Add (action);
-	}
-
 	[Register ("android/content/BroadcastReceiver", DoNotGenerateAcw = true)]
 	public abstract class BroadcastReceiver : Java.Lang.Object
 	{
-		public BroadcastReceiver () { }
 		protected BroadcastReceiver (IntPtr javaReference, JniHandleOwnership transfer) : base (javaReference, transfer) { }
 		public abstract void OnReceive (Context context, Intent intent);
 	}
@@ -126,30 +108,22 @@ namespace Android.Content.Res
 	public class AssetManager : Java.Lang.Object
 	{
 		public Stream Open (string fileName) => File.OpenRead (Path.Combine (AppLauncher.AppDir, "Assets", fileName));
-		public string[] List (string path)
-		{
-			var dir = Path.Combine (AppLauncher.AppDir, "Assets", path);
-			return Directory.Exists (dir) ? Array.ConvertAll (Directory.GetFileSystemEntries (dir), Path.GetFileName) : new string [0];
-		}
 	}
 }
 
 namespace Android.Content.PM
 {
 	[Flags]
-	public enum PackageInfoFlags { Activities = 1, MetaData = 128 }
+	public enum PackageInfoFlags { }
 
 	[Flags]
-	public enum ConfigChanges { Locale = 4, KeyboardHidden = 32, Orientation = 128, ScreenLayout = 256, UiMode = 512, ScreenSize = 1024, SmallestScreenSize = 2048 }
+	public enum ConfigChanges { Orientation = 128, ScreenSize = 1024 }
 
-	public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, Sensor = 4 }
+	public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
 
 	public class PackageInfo : Java.Lang.Object
 	{
-		public string PackageName { get; internal set; }
 		public int VersionCode { get; internal set; }
-		public long LongVersionCode => VersionCode;
-		public string VersionName { get; internal set; }
 	}
 
 	/// <summary>Answers from the head's AndroidManifest.xml.</summary>
@@ -160,7 +134,7 @@ namespace Android.Content.PM
 			var m = AppLauncher.Manifest;
 			if (packageName != m.Package)
 				throw new NameNotFoundException (packageName);
-			return new PackageInfo { PackageName = m.Package, VersionCode = m.VersionCode, VersionName = m.VersionName };
+			return new PackageInfo { VersionCode = m.VersionCode };
 		}
 
 		public class NameNotFoundException : Java.Lang.Exception
@@ -178,8 +152,6 @@ namespace Android.Net
 		Uri (string value) { this.value = value; }
 		public static Uri Parse (string uriString) => new Uri (uriString);
 		public static Uri FromFile (Java.IO.File file) => new Uri ("file://" + file.AbsolutePath);
-		public string Scheme => value.Contains (":") ? value.Substring (0, value.IndexOf (':')) : null;
-		public string Path => value.Contains ("://") ? new System.Uri (value).AbsolutePath : value;
 		public override string ToString () => value;
 	}
 }

@@ -37,9 +37,7 @@ namespace Android.Graphics
 		{
 			internal readonly SKEncodedImageFormat Format;
 			CompressFormat (SKEncodedImageFormat f) { Format = f; }
-			public static readonly CompressFormat Jpeg = new CompressFormat (SKEncodedImageFormat.Jpeg);
 			public static readonly CompressFormat Png = new CompressFormat (SKEncodedImageFormat.Png);
-			public static readonly CompressFormat Webp = new CompressFormat (SKEncodedImageFormat.Webp);
 		}
 	}
 
@@ -47,8 +45,6 @@ namespace Android.Graphics
 	public static class BitmapFactory
 	{
 		public static Bitmap DecodeStream (Stream stream) => Bitmap.From (SKBitmap.Decode (stream));
-		public static Bitmap DecodeByteArray (byte[] data, int offset, int length) => Bitmap.From (SKBitmap.Decode (new ReadOnlySpan<byte> (data, offset, length)));
-		public static Bitmap DecodeFile (string pathName) => Bitmap.From (SKBitmap.Decode (pathName));
 	}
 }
 
@@ -68,7 +64,6 @@ namespace Android.Media
 		public bool IsPlaying { get; private set; }
 
 		public void SetDataSource (string path) => source = path;
-		public void SetDataSource (Context context, Android.Net.Uri uri) => source = uri.ToString ();
 
 		public void Prepare ()
 		{
@@ -93,7 +88,7 @@ namespace Android.Media
 				}
 				main.Post (() => {
 					if (ok) Prepared?.Invoke (this, EventArgs.Empty);
-					else Error?.Invoke (this, new ErrorEventArgs { What = MediaError.Unknown });
+					else Error?.Invoke (this, new ErrorEventArgs ());
 				});
 			});
 		}
@@ -129,17 +124,10 @@ namespace Android.Media
 				return TimeSpan.Zero;
 			}
 		}
-		public void Pause () { IsPlaying = false; DeviceLog.Record ("media", "pause " + source); }
 		public void Stop () { if (IsPlaying) DeviceLog.Record ("media", "stop " + source); IsPlaying = false; }
 		public void Reset () { Stop (); source = null; }
 		public void Release () => Reset ();
 
-		public class ErrorEventArgs : EventArgs
-		{
-			public MediaError What { get; set; }
-			public bool Handled { get; set; }
-		}
+		public class ErrorEventArgs : EventArgs { }
 	}
-
-	public enum MediaError { Unknown = 1, ServerDied = 100 }
 }

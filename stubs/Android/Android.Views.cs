@@ -21,10 +21,7 @@ namespace Android.Views
 		public class LayoutParams : Java.Lang.Object
 		{
 			public const int MatchParent = -1;
-			public const int WrapContent = -2;
-			public LayoutParams (int width, int height) { Width = width; Height = height; }
-			public int Width { get; set; }
-			public int Height { get; set; }
+			public LayoutParams (int width, int height) { }
 		}
 
 		public class MarginLayoutParams : LayoutParams
@@ -34,7 +31,7 @@ namespace Android.Views
 	}
 
 	[Flags]
-	public enum WindowManagerFlags { KeepScreenOn = 128, Fullscreen = 1024, ForceNotFullscreen = 2048 }
+	public enum WindowManagerFlags { Fullscreen = 1024, ForceNotFullscreen = 2048 }
 
 	/// <summary>The activity's window; flag changes go to the device log.</summary>
 	public class Window : Java.Lang.Object
@@ -76,8 +73,6 @@ namespace Android.Util
 	public static class Log
 	{
 		static int Write (string level, string tag, string msg) { DeviceLog.Record ("log", level + "/" + tag + ": " + msg); return 0; }
-		public static int Debug (string tag, string msg) => Write ("D", tag, msg);
-		public static int Info (string tag, string msg) => Write ("I", tag, msg);
 		public static int Warn (string tag, string msg) => Write ("W", tag, msg);
 		public static int Error (string tag, string msg) => Write ("E", tag, msg);
 	}

@@ -17,13 +17,10 @@ namespace Stubs.Android
 	{
 		static readonly List<KeyValuePair<string, string>> entries = new List<KeyValuePair<string, string>> ();
 
-		public static event Action<string, string> Recorded;
-
 		public static void Record (string kind, string text)
 		{
 			lock (entries)
 				entries.Add (new KeyValuePair<string, string> (kind, text));
-			Recorded?.Invoke (kind, text);
 		}
 
 		/// <summary>The entries of one kind (all kinds when null), each as "kind: text".</summary>
@@ -42,13 +39,12 @@ namespace Stubs.Android
 		public static void Clear () { lock (entries) entries.Clear (); }
 	}
 
-	/// <summary>The head's AndroidManifest.xml: package, versionCode, versionName.</summary>
+	/// <summary>The head's AndroidManifest.xml: package, versionCode.</summary>
 	public sealed class AppManifest
 	{
 		static readonly XNamespace android = "http://schemas.android.com/apk/res/android";
 		public string Package { get; private set; } = "app";
 		public int VersionCode { get; private set; } = 1;
-		public string VersionName { get; private set; } = "1.0";
 
 		internal static AppManifest Load (string appDir)
 		{
@@ -59,7 +55,6 @@ namespace Stubs.Android
 			return new AppManifest {
 				Package = (string) root.Attribute ("package") ?? "app",
 				VersionCode = int.TryParse ((string) root.Attribute (android + "versionCode"), out var v) ? v : 1,
-				VersionName = (string) root.Attribute (android + "versionName") ?? "1.0",
 			};
 		}
 	}
@@ -72,7 +67,6 @@ namespace Stubs.Android
 
 		static readonly Dictionary<string, Java.Lang.Object> systemServices = new Dictionary<string, Java.Lang.Object> ();
 		static readonly Dictionary<Type, Service> running = new Dictionary<Type, Service> ();
-		static readonly List<KeyValuePair<BroadcastReceiver, IntentFilter>> receivers = new List<KeyValuePair<BroadcastReceiver, IntentFilter>> ();
 		static readonly List<Task> background = new List<Task> ();
 		static int pendingRequest = -1, startId;
 
@@ -113,13 +107,10 @@ namespace Stubs.Android
 		/// <summary>A new intent reaches the running activity (e.g. a notification tap).</summary>
 		public static void NewIntent (Intent intent) { Activity.Intent = intent; Activity.NewIntent (intent); }
 
-		/// <summary>The user turns the phone: the screen changes unless the activity holds an orientation.</summary>
-		public static void Rotate (Xamarin.Forms.Internals.DeviceOrientation orientation) => SetOrientation (orientation, false);
-
-		internal static void SetOrientation (Xamarin.Forms.Internals.DeviceOrientation orientation, bool byLock)
+		internal static void SetOrientation (Xamarin.Forms.Internals.DeviceOrientation orientation)
 		{
 			var info = Xamarin.Forms.Device.Info;
-			if (!byLock && Activity?.RequestedOrientation != global::Android.Content.PM.ScreenOrientation.Unspecified || info.CurrentOrientation == orientation)
+			if (info.CurrentOrientation == orientation)
 				return;
 			info.CurrentOrientation = orientation;
 			DeviceLog.Record ("orientation", orientation.ToString ());
@@ -243,38 +234,8 @@ namespace Stubs.Android
 		/// <summary>Background work of services (IntentService) that settling waits for.</summary>
 		internal static void AddBackgroundWork (Task t) { lock (background) background.Add (t); }
 
-		/// <summary>Pumps the main loop until the services' background work is done; true when it finished in time.</summary>
-		public static bool WaitForServices (TimeSpan timeout)
-		{
-			var end = DateTime.UtcNow + timeout;
-			while (true) {
-				lock (background) {
-					background.RemoveAll (t => t.IsCompleted);
-					if (background.Count == 0)
-						return true;
-				}
-				if (DateTime.UtcNow >= end)
-					return false;
-				Pump (TimeSpan.FromMilliseconds (20));
-			}
-		}
-
-		public static void RegisterReceiver (BroadcastReceiver receiver, IntentFilter filter)
-		{
-			lock (receivers)
-				receivers.Add (new KeyValuePair<BroadcastReceiver, IntentFilter> (receiver, filter));
-		}
-
-		/// <summary>Records the broadcast and delivers it, on the main thread, to the receivers registered for its action.</summary>
-		public static void SendBroadcast (Context context, Intent intent)
-		{
-			DeviceLog.Record ("broadcast", intent.ToString ());
-			List<BroadcastReceiver> targets;
-			lock (receivers)
-				targets = receivers.Where (r => r.Value.Actions.Contains (intent.Action)).Select (r => r.Key).ToList ();
-			foreach (var r in targets)
-				new Handler (Looper.MainLooper).Post (() => r.OnReceive (context, intent));
-		}
+		/// <summary>Records the broadcast; the app registers no receiver for it.</summary>
+		public static void SendBroadcast (Intent intent) => DeviceLog.Record ("broadcast", intent.ToString ());
 
 		/// <summary>Records an activity the app asks for (share sheet, browser, picker). One started
 		/// for a result waits until <see cref="CompleteActivity"/> or <see cref="PickImage"/>.</summary>

@@ -1,7 +1,6 @@
-// Stand-in for Java.Lang, Java.IO, Java.Util, Java.Security, Javax.Net.Ssl and Org.Apache.Http.Conn.Ssl
+// Stand-in for Java.Lang, Java.IO, Java.Security, Javax.Net.Ssl and Org.Apache.Http.Conn.Ssl
 // (Mono.Android): peers get a handle in the JNIEnv table, so GetObject finds them again.
 using System;
-using System.Globalization;
 using Android.Runtime;
 using Java.Interop;
 
@@ -51,7 +50,6 @@ namespace Java.Lang
 	[Register ("java/lang/Throwable", DoNotGenerateAcw = true)]
 	public class Throwable : System.Exception, IJavaObject
 	{
-		public Throwable () { Handle = JNIEnv.Bind (JNIEnv.NewObject ("java/lang/Throwable"), this); }
 		public Throwable (string message) : base (message) { Handle = JNIEnv.Bind (JNIEnv.NewObject ("java/lang/Throwable"), this); }
 		public IntPtr Handle { get; }
 		public void Dispose () => JNIEnv.Unbind (Handle);
@@ -60,7 +58,6 @@ namespace Java.Lang
 	[Register ("java/lang/Exception", DoNotGenerateAcw = true)]
 	public class Exception : Throwable
 	{
-		public Exception () { }
 		public Exception (string message) : base (message) { }
 	}
 
@@ -82,20 +79,10 @@ namespace Java.Lang
 	}
 
 	[Register ("java/lang/StringBuffer", DoNotGenerateAcw = true)]
-	public sealed class StringBuffer : Object
-	{
-		readonly System.Text.StringBuilder sb;
-		public StringBuffer (string s) { sb = new System.Text.StringBuilder (s); }
-		public override string ToString () => sb.ToString ();
-	}
+	public sealed class StringBuffer : Object { }
 
 	[Register ("java/lang/StringBuilder", DoNotGenerateAcw = true)]
-	public sealed class StringBuilder : Object
-	{
-		readonly System.Text.StringBuilder sb;
-		public StringBuilder (string s) { sb = new System.Text.StringBuilder (s); }
-		public override string ToString () => sb.ToString ();
-	}
+	public sealed class StringBuilder : Object { }
 }
 
 namespace Java.IO
@@ -115,32 +102,6 @@ namespace Java.IO
 		public string Path { get; }
 		public string AbsolutePath => System.IO.Path.GetFullPath (Path);
 		public override string ToString () => Path;
-	}
-}
-
-namespace Java.Util
-{
-	/// <summary>The device locale: the process culture unless the host sets another.</summary>
-	[Register ("java/util/Locale", DoNotGenerateAcw = true)]
-	public sealed class Locale : Java.Lang.Object
-	{
-		static Locale def;
-		public Locale (string language, string country) { Language = language; Country = country; }
-		public string Language { get; }
-		public string Country { get; }
-		public static Locale Default {
-			get {
-				if (def == null) {
-					var c = CultureInfo.CurrentUICulture;
-					var r = c.Name.Length > 0 && !c.IsNeutralCulture ? new RegionInfo (c.Name).TwoLetterISORegionName : "US";
-					def = c.Name.Length == 0 ? new Locale ("en", "US") : new Locale (c.TwoLetterISOLanguageName, r);
-				}
-				return def;
-			}
-		}
-		public static void SetDefault (Locale locale) => def = locale;
-		public string ToLanguageTag () => Country.Length > 0 ? Language + "-" + Country : Language;
-		public override string ToString () => Country.Length > 0 ? Language + "_" + Country : Language;
 	}
 }
 

@@ -28,7 +28,7 @@ namespace Stubs.Android
 					: global::Android.Content.PM.ScreenOrientation.Portrait;
 				DeviceLog.Record ("orientation", "locked " + activity.RequestedOrientation);
 				if (o != null)
-					AppLauncher.SetOrientation (activity.RequestedOrientation == global::Android.Content.PM.ScreenOrientation.Landscape ? DeviceOrientation.Landscape : DeviceOrientation.Portrait, true);
+					AppLauncher.SetOrientation (activity.RequestedOrientation == global::Android.Content.PM.ScreenOrientation.Landscape ? DeviceOrientation.Landscape : DeviceOrientation.Portrait);
 			};
 		}
 

@@ -16,10 +16,6 @@ namespace Xamarin.Forms.Platform.Android
 		static List<Page> shown = new List<Page> ();
 		const int MaxRows = 50;
 
-		/// <summary>The renderer Android made for an element on screen, if it has a registered one.</summary>
-		public static IVisualElementRenderer GetRenderer (VisualElement element)
-			=> renderers.TryGetValue (element, out var r) ? r : null;
-
 		/// <summary>The pages on screen, outermost first (modal pages on top of the main page).</summary>
 		static List<Page> VisiblePages ()
 		{

@@ -22,18 +22,6 @@ namespace Xamarin.Forms
 		public ExportRendererAttribute (Type handler, Type target) : base (handler, target) { }
 	}
 
-	[AttributeUsage (AttributeTargets.Assembly, AllowMultiple = true)]
-	public sealed class ExportCellAttribute : HandlerAttribute
-	{
-		public ExportCellAttribute (Type handler, Type target) : base (handler, target) { }
-	}
-
-	[AttributeUsage (AttributeTargets.Assembly, AllowMultiple = true)]
-	public sealed class ExportImageSourceHandlerAttribute : HandlerAttribute
-	{
-		public ExportImageSourceHandlerAttribute (Type handler, Type target) : base (handler, target) { }
-	}
-
 	public static class Forms
 	{
 		/// <summary>The activity given to Init.</summary>
@@ -52,7 +40,7 @@ namespace Xamarin.Forms
 			Device.Info = new AndroidDeviceInfo ();
 			Device.SetIdiom (TargetIdiom.Phone);
 			DependencyService.Register<ISystemResourcesProvider, ResourcesProvider> ();
-			Registrar.RegisterAll (new [] { typeof (ExportRendererAttribute), typeof (ExportCellAttribute), typeof (ExportImageSourceHandlerAttribute), typeof (ExportFontAttribute) });
+			Registrar.RegisterAll (new [] { typeof (ExportRendererAttribute), typeof (ExportFontAttribute) });
 			MessagingCenter.Subscribe<Page, AlertArguments> (Context, Page.AlertSignalName, (page, alert) => Stubs.Android.AppLauncher.ShowAlert (alert));
 			IsInitialized = true;
 		}
@@ -67,10 +55,6 @@ namespace Xamarin.Forms.Platform.Android
 	{
 		Application application;
 		bool started, stopped;
-
-		/// <summary>Layout resource ids the head's template sets; the stand-in keeps them only.</summary>
-		public static int TabLayoutResource { get; set; }
-		public static int ToolbarResource { get; set; }
 
 		protected void LoadApplication (Application app)
 		{
@@ -118,8 +102,7 @@ namespace Xamarin.Forms.Platform.Android
 
 	public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
 	{
-		public ElementChangedEventArgs (TElement oldElement, TElement newElement) { OldElement = oldElement; NewElement = newElement; }
-		public TElement OldElement { get; }
+		public ElementChangedEventArgs (TElement newElement) { NewElement = newElement; }
 		public TElement NewElement { get; }
 	}
 
@@ -133,8 +116,6 @@ namespace Xamarin.Forms.Platform.Android
 		public TNativeView Control { get; private set; }
 		VisualElement IVisualElementRenderer.Element => Element;
 
-		public event EventHandler<ElementChangedEventArgs<TView>> ElementChanged;
-
 		public void SetElement (VisualElement element)
 		{
 			var old = Element;
@@ -143,12 +124,12 @@ namespace Xamarin.Forms.Platform.Android
 			Element = (TView) element;
 			if (Element != null)
 				Element.PropertyChanged += OnElementPropertyChanged;
-			OnElementChanged (new ElementChangedEventArgs<TView> (old, Element));
+			OnElementChanged (new ElementChangedEventArgs<TView> (Element));
 		}
 
 		protected void SetNativeControl (TNativeView control) => Control = control;
 
-		protected virtual void OnElementChanged (ElementChangedEventArgs<TView> e) => ElementChanged?.Invoke (this, e);
+		protected virtual void OnElementChanged (ElementChangedEventArgs<TView> e) { }
 		protected virtual void OnElementPropertyChanged (object sender, PropertyChangedEventArgs e) { }
 	}
 

@@ -1,7 +1,6 @@
 // Stand-in for the HMS Ads Kit (Com.Galvorio.Hms.Ads, .Banner, .Reward): ads load and report through
 // the listener's callbacks, on the main thread, and show only a blank placeholder, never a real or paid ad.
 using System;
-using System.Collections.Generic;
 using Android.Content;
 using Android.OS;
 using Stubs.Android;
@@ -23,7 +22,7 @@ namespace Com.Galvorio.Hms.Ads
 		/// <summary>The SDK's error codes.</summary>
 		public static class ErrorCode
 		{
-			public const int Inner = 0, InvalidRequest = 1, NetworkError = 2, NoAd = 3;
+			public const int InvalidRequest = 1;
 		}
 
 		public class Builder : Java.Lang.Object
@@ -83,11 +82,10 @@ namespace Com.Galvorio.Hms.Ads.Banner
 	/// <summary>A banner: it loads a blank placeholder of its size and reports load and impression.</summary>
 	public class BannerView : Android.Views.View
 	{
-		public BannerView (Context context) : base (context) { Stubs.Hms.AdHost.Banners.Add (this); }
+		public BannerView (Context context) : base (context) { }
 		public string AdId { get; set; }
 		public BannerAdSize BannerAdSize { get; set; }
 		public AdListener AdListener { get; set; }
-		public bool IsLoaded { get; private set; }
 
 		public void LoadAd (AdParam adParam)
 		{
@@ -97,22 +95,10 @@ namespace Com.Galvorio.Hms.Ads.Banner
 					AdListener?.OnAdFailed (AdParam.ErrorCode.InvalidRequest);
 					return;
 				}
-				IsLoaded = true;
 				DeviceLog.Record ("ad", "banner " + BannerAdSize + " " + id + " (placeholder)");
 				AdListener?.OnAdLoaded ();
 				AdListener?.OnAdImpression ();
 			});
-		}
-
-		/// <summary>The user taps the banner.</summary>
-		public bool PerformClick ()
-		{
-			if (!IsLoaded)
-				return false;
-			DeviceLog.Record ("ad", "banner clicked " + AdId);
-			AdListener?.OnAdClicked ();
-			AdListener?.OnAdOpened ();
-			return true;
 		}
 	}
 }
@@ -120,20 +106,14 @@ namespace Com.Galvorio.Hms.Ads.Banner
 namespace Com.Galvorio.Hms.Ads.Reward
 {
 	/// <summary>A rewarded ad; the app names the namespace but loads none.</summary>
-	public class RewardAd : Java.Lang.Object
-	{
-		public RewardAd (Context context, string adId) { AdId = adId; }
-		public string AdId { get; }
-		public bool IsLoaded => false;
-	}
+	public class RewardAd : Java.Lang.Object { }
 }
 
 namespace Stubs.Hms
 {
-	/// <summary>The user's side of the ads: the banners made so far and the interstitial on screen.</summary>
+	/// <summary>The user's side of the ads: the interstitial on screen.</summary>
 	public static class AdHost
 	{
-		public static List<Com.Galvorio.Hms.Ads.Banner.BannerView> Banners { get; } = new List<Com.Galvorio.Hms.Ads.Banner.BannerView> ();
 		public static Com.Galvorio.Hms.Ads.InterstitialAd Shown { get; internal set; }
 
 		/// <summary>The user taps the interstitial on screen.</summary>
