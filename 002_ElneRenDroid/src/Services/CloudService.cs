@@ -156,12 +156,6 @@ namespace ElneRen.Droid.Services
             return righe?.Select(r => A<T>(r)).ToList();
         }
 
-        /// <summary>The text field "Dati" of the newest row matching where (XML or JSON as the callers parse it).</summary>
-        async Task<string> LeggiDati(string chiave, bool init, string classe, object where)
-        {
-            return await Leggi(chiave, init, async () => (string)(await Query(classe, where, 1, 0, "-updatedAt")).FirstOrDefault()?["Dati"]);
-        }
-
         void Progresso(int progr, int totale, string tag)
         {
             DownloadProgress?.Invoke(this, new DownloadProgressEventArgs { Progr = progr, Totale = totale == 0 ? 1 : totale, Tag = tag });
@@ -552,9 +546,6 @@ namespace ElneRen.Droid.Services
         }
         #endregion
 
-        #region Video
-        #endregion
-
         #region Post, commenti, notifiche
         public async Task<bool> SendPushCommenti(int commentoId, string userReply, bool isReply)
         {
@@ -569,12 +560,6 @@ namespace ElneRen.Droid.Services
             await Crea("CM_EventiUser", userEvent);
             return true;
         }
-        #endregion
-
-        #region Sondaggi
-        #endregion
-
-        #region Like notizie
         #endregion
     }
 }
