@@ -115,6 +115,11 @@ namespace ElneRen
             }
         }
 
+        async System.Threading.Tasks.Task closeApp()
+        {
+            App.CreateService.AndroidServices().AndroidCloseApp();
+        }
+
         void impostaSquadraPreferita_Click(object sender, EventArgs e)
         {
             _model.ImpostaSquadraPreferitaCommand.Execute("");

@@ -42,6 +42,8 @@ namespace ElneRen.Droid.Services
             return Task.CompletedTask;
         }
 
+        public void AndroidCloseApp() => CloseApp();
+
         /// <summary>
         /// Not called by the shared code.
         /// </summary>

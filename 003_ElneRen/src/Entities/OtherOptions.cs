@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Plugin.Settings.Abstractions;
 using Plugin.Settings;
 using Newtonsoft.Json.Linq;
+using ElneRen.Common.Enumerator;
 
 namespace ElneRen.Entities
 {

@@ -1,9 +1,8 @@
+using ElneRen.Common.Enumerator;
 using System.Collections.ObjectModel;
 
 namespace ElneRen.Entities
 {
-    public enum TemiEnum { temachiaro, temascuro, temadefault, temacustom }
-
     /// <summary>
     /// Built themes in insertion order; a theme's position in the list depends on App.MultiTeam.
     /// </summary>

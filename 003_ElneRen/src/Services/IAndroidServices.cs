@@ -11,6 +11,7 @@ namespace ElneRen.Services
         string GetDeviceId();
         int GetAppVersion();
         Task CloseApp();
+        void AndroidCloseApp();
         void ShowAdDialog();
         string CaricaPaginaHtml(string s);
         void ShowToast(string testo, bool longLength = false);

@@ -1,3 +1,4 @@
+using GalaSoft.MvvmLight.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ElneRen.Common;

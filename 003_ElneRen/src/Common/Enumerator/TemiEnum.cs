@@ -1,0 +1,4 @@
+namespace ElneRen.Common.Enumerator
+{
+    public enum TemiEnum { temachiaro, temascuro, temadefault, temacustom }
+}
