@@ -1,4 +1,4 @@
-// Stand-in for Java.Lang, Java.IO, Java.Security, Javax.Net.Ssl and Org.Apache.Http.Conn.Ssl
+// Stand-in for Java.Lang, Java.IO, Java.Util (the system locale), Java.Security, Javax.Net.Ssl and Org.Apache.Http.Conn.Ssl
 // (Mono.Android): peers get a handle in the JNIEnv table, so GetObject finds them again.
 using System;
 using Android.Runtime;
@@ -102,6 +102,21 @@ namespace Java.IO
 		public string Path { get; }
 		public string AbsolutePath => System.IO.Path.GetFullPath (Path);
 		public override string ToString () => Path;
+	}
+}
+
+namespace Java.Util
+{
+	[Register ("java/util/Locale", DoNotGenerateAcw = true)]
+	public sealed class Locale : Java.Lang.Object
+	{
+		readonly string tag;
+		public Locale (string language, string country) { tag = language + "-" + country; }
+		Locale (System.Globalization.CultureInfo culture) { tag = culture.Name; }
+		/// <summary>The device's system locale: the machine's culture until the host sets another.</summary>
+		public static Locale Default { get; private set; } = new Locale (System.Globalization.CultureInfo.CurrentUICulture);
+		public static void SetDefault (Locale locale) => Default = locale;
+		public string ToLanguageTag () => tag;
 	}
 }
 

@@ -142,7 +142,7 @@ namespace Xamarin.Forms.Platform.Android
 			case TextCell c: return string.IsNullOrEmpty (c.Detail) ? c.Text : c.Text + " | " + c.Detail;
 			case SwitchCell s: return s.Text + (s.On ? " [on]" : " [off]");
 			case Switch s: return s.IsToggled ? "[on]" : "[off]";
-			case WebView w: return (GetRenderer (w) as WebViewRenderer)?.PageText;
+			case WebView w: return renderers.TryGetValue (w, out var r) ? (r as WebViewRenderer)?.PageText : null;
 			}
 			return e.GetType ().GetProperty ("Text")?.GetValue (e) as string;
 		}
