@@ -425,7 +425,8 @@ namespace ElneRen.Droid.Services
             int i = 0;
             foreach (var suono in suoniDaScaricare)
             {
-                var riga = (await Query(Tabella("Audio", "CM_Audio"), new { suono.Id }, 1)).FirstOrDefault();
+                // by the fields of its file name: the sound list renumbers Id
+                var riga = (await Query(Tabella("Audio", "CM_Audio"), new { suono.Categoria, suono.NomeSuono, suono.Progr }, 1)).FirstOrDefault();
                 string url = (string)riga?["File"];
                 if (url == null) return false;
                 byte[] dati = await http.GetByteArrayAsync(url);

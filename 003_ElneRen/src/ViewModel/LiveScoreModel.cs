@@ -198,6 +198,9 @@ namespace ElneRen.ViewModel
                 return;
             await Global.AttendiInizizializzazione();
             BusyRunning = true;
+            // The page's own loads (first open, tab switch, refresh) rebuild even unchanged data;
+            // the timer's refresh keeps the rule below.
+            oldDatiMatch = "";
             await UpdateLiveScore_Task();
             BusyRunning = false;
         }
@@ -392,7 +395,7 @@ namespace ElneRen.ViewModel
               Data = a.Element("Date") != null ? ((DateTime)a.Element("Date")).ToString("d") : "",
               Ora = a.Element("Date") != null ? ((DateTime)a.Element("Date")).ToString("t") : "",
 
-              Incontro = a.Element("HomeTeam") + " - " + a.Element("AwayTeam"),
+              Incontro = a.Element("HomeTeam").Value + " - " + a.Element("AwayTeam").Value,
               Serie = a.Element("League") != null ? a.Element("League").Value : "",
               SerieDettaglio = a.Element("DetailLeague") != null ? a.Element("DetailLeague").Value : a.Element("League") != null ? a.Element("League").Value : "",
 
@@ -404,7 +407,7 @@ namespace ElneRen.ViewModel
               SquadraAway = a.Element("AwayTeam") != null ? a.Element("AwayTeam").Value : "",
               SquadraHome_Id = a.Element("HomeTeam_Id") != null ? a.Element("HomeTeam_Id").Value : "",
               SquadraAway_Id = a.Element("AwayTeam_Id") != null ? a.Element("AwayTeam_Id").Value : "",
-              Risultato = a.Element("HomeTeam") + ": " + a.Element("HomeGoals").Value + " " + a.Element("HomeTeam") + ": " + a.Element("AwayGoals").Value,
+              Risultato = a.Element("HomeTeam").Value + ": " + a.Element("HomeGoals").Value + " " + a.Element("AwayTeam").Value + ": " + a.Element("AwayGoals").Value,
               GoalHome = a.Element("HomeGoals") == null || a.Element("HomeGoals").Value == "" ?
                                     0 : (int)a.Element("HomeGoals"),
               GoalAway = a.Element("AwayGoals") == null || a.Element("AwayGoals").Value == "" ?
