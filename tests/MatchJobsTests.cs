@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Linq;
+using ElneRen.Common;
 using ElneRen.Entities;
 using Xunit;
 
@@ -33,6 +34,18 @@ namespace ElneRen.Tests
         }
 
         [Fact]
+        public void ChampionsLeagueShowsItsOwnGroupsTableAndScorers()
+        {
+            Apri(() => App.MainModel.MostraCoppeCommand.Execute("championsleague"));
+            var m = App.StagioneModel;
+            var page = Apri(() => m.AbilitaClassifica());
+            Assert.Equal("championsleague", m.ClassificaSerie.Key);
+            Assert.Equal(new[] { "Gruppo A", "Gruppo B" }, m.GruppiList.Select(g => g.Nome));
+            Assert.Contains("Bayern Monaco", page);
+            Assert.Contains(m.TopScoresList, t => t.Name == "Mbappe");
+        }
+
+        [Fact]
         public void HistoryPageShowsAPastSeasonsTableAndScorers()
         {
             var page = Apri(() => App.MainModel.StoricoStagioniCommand.Execute(""));
@@ -58,6 +71,9 @@ namespace ElneRen.Tests
             Assert.True(App.DettaglioPartitaModel.EventiList.Count > 1);
             Assert.Contains("Bologna", page);
             Assert.Contains("2 - 1", page);
+            page = Apri(() => App.DettaglioPartitaModel.AbilitaFormazioniCommand.Execute(null));
+            Assert.Contains("Muric", page);
+            Assert.Contains("Skorupski", page);
             Apri(() => App.DettaglioPartitaModel.AbilitaBestPlayerCommand.Execute(null));
             var voti = App.DettaglioPartitaModel.VotazioneHomeList.ToDictionary(v => v.Giocatore.Trim(), v => v.NumeroVoti);
             Assert.Equal((2, 1), (voti["Berardi"], voti["Pinamonti"]));
@@ -84,6 +100,27 @@ namespace ElneRen.Tests
             Apri(() => d.AbilitaCronacaPartitaCommand.Execute(""));
             Assert.True(d.CommentaryList.Count > 1);
             Assert.Equal(("67'", "1T"), (d.CommentaryList.First().Minuto, d.CommentaryList.Last().Minuto));
+        }
+
+        // J11: the dashboard's live card opens the combined live page: score, the day's list, the comments, a new comment.
+        [Fact]
+        public void CombinedLivePageShowsTheScoreTheDaysListAndTakesAComment()
+        {
+            var (home, newsAtStart) = (Global.OtherOptionsEnt.HomePage, Impostazioni.VisualizzaNotizieAvvio);
+            AppHost.Run(() => { Global.OtherOptionsEnt.HomePage = true; Impostazioni.VisualizzaNotizieAvvio = false; });
+            Apri(() => App.MainModel.HomePageCommand.Execute(""));
+            var m = App.LiveScoreModel;
+            Assert.Contains("Juventus: 0 Roma: 1", Apri(() => App.HomePageModel.DettaglioLiveCommand.Execute("900107")));
+            var page = Apri(() => m.AbilitaAllLivesCommand.Execute(""));
+            Assert.All(m.ElencoLiveScoreList, p => Assert.Contains(p.SquadraAway, page));
+            Apri(() => m.AbilitaCommentiCommand.Execute(""));
+            Assert.Equal(Server.Query("CM_Comments", new { MatchId = "900107", TipoCommento = "match" }).Count, m.CommentiList.Count);
+            string testo = "Ripresa tutta da giocare " + System.DateTime.Now.Ticks;
+            Apri(() => m.AggiungiCommentoCommand.Execute(null));
+            page = Apri(() => { m.TestoCommento = testo; m.ConfermaCommentoCommand.Execute(null); });
+            AppHost.Run(() => { Global.OtherOptionsEnt.HomePage = home; Impostazioni.VisualizzaNotizieAvvio = newsAtStart; });
+            Assert.Contains(testo, page);
+            Assert.Single(Server.Query("CM_Comments", new { MatchId = "900107", TestoCommento = testo }));
         }
 
         [Fact]

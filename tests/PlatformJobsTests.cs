@@ -12,17 +12,22 @@ namespace ElneRen.Tests
     public class PlatformJobsTests
     {
         [Fact]
-        public void LiveSoundIsPlayedAndSentDuringTheMatch()
+        public async Task LiveSoundIsPlayedAndSentDuringTheMatch()
         {
             AppHost.Settle();
             int inviati = Server.Query("CM_LiveSound", new { UserName = AppHost.UserName }).Count;
-            AppHost.Run(() => App.ImpostazioniModel.ShowLiveSound = true);
-            for (int i = 0; i < 50 && !Impostazioni.ShowLiveSound; i++) AppHost.Settle(200, 5);
-            Assert.True(Impostazioni.ShowLiveSound);
-
             AppHost.Run(() => App.MainModel.LiveScoreCommand.Execute("900106"));
             var pagina = AppHost.Settle();
             Assert.Contains("Inter", pagina);
+            // The live page asks once to turn the fans' sounds on; yes downloads each sound's file.
+            AppHost.Run(() => AppLauncher.AnswerAlert(true));
+            for (int i = 0; i < 50 && !Impostazioni.ShowLiveSound; i++) AppHost.Settle(200, 5);
+            Assert.True(Impostazioni.ShowLiveSound);
+            string cartella = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ElneRen");
+            using var http = new System.Net.Http.HttpClient();
+            foreach (var s in Global.SoundList)
+                Assert.Equal(await http.GetByteArrayAsync((string)Server.Query("CM_Audio", new { s.NomeFile }).Single()["File"]["url"]),
+                    System.IO.File.ReadAllBytes(System.IO.Path.Combine(cartella, s.Categoria + "_" + s.NomeSuono + "_" + s.Progr + ".wav")));
 
             var suono = Global.SoundList.First();
             AppHost.Run(async () =>
