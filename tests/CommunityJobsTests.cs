@@ -203,15 +203,18 @@ namespace ElneRen.Tests
             AppHost.Run(() => { c.TestoCommento = testo; c.ConfermaCommentoCommand.Execute(null); });
             AppHost.Settle();
             Assert.Equal(testo, c.CommentiList[0].TestoCommento);
+            // The comment just written is reported as it stands in the list.
+            c.CommentoAttuale = c.CommentiList[0];
+            AppHost.Run(() => c.SegnalaCommentoCommand.Execute(null));
+            AppHost.Settle();
+            var scritto = Server.Query("CM_Comments", new { TestoCommento = testo }).Single();
+            Assert.True((bool)scritto["Segnalato"]);
+            Assert.Single(Server.Query("CM_Segnalazioni", new { Tipo = "commento", Ref_ObjectId = (string)scritto["objectId"] }));
             AppHost.Run(() => c.VisualizzaCommentiCommand.Execute(null));
             AppHost.Settle();
             Assert.Equal(prima + 1, c.CommentiList.Count);
             Assert.Equal(testo, c.CommentiList[0].TestoCommento);
             Assert.Equal(aMarco + 1, Notifiche(Marco, "news"));
-            c.CommentoAttuale = c.CommentiList[0];
-            AppHost.Run(() => c.SegnalaCommentoCommand.Execute(null));
-            AppHost.Settle();
-            Assert.True((bool)Server.Query("CM_Comments", new { objectId = c.CommentoAttuale.ObjectId })[0]["Segnalato"]);
 
             var d = CommentiPartitaLive();
             Assert.Contains(d.CommentiList, x => x.TestoCommento == "Che gol! Forza neroverdi!");

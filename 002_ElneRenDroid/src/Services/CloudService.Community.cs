@@ -192,7 +192,7 @@ namespace ElneRen.Droid.Services
             var dati = Campi(commento);
             dati["Id"] = id;
             dati["IsReply"] = padre != 0;
-            await Crea(ClasseCommenti, dati);
+            commento.ObjectId = await Crea(ClasseCommenti, dati);
             await EventoUtente(padre != 0 ? "replypublictextcomment" : "newpublictextcomment", commento.TestoCommento,
                 commento.TipoCommento == "news" ? commento.DataId : commento.Match, commento.User_Reply, commento.User_InstallationIdReply);
             return id;

@@ -2273,10 +2273,14 @@ namespace ElneRen.ViewModel
         }
         private void ApriDettaglioNotizia(NotiziaEnt notiziaEnt)
         {
-            DettaglioNotiziaEnt = notiziaEnt;
-            // Contact info is filled in before navigation. The usage record uses the current
-            // source key in lower case.
+            // Contact info is filled in before navigation: the shown source's first, then the
+            // tapped article takes it and becomes the detail entity. The usage record uses the
+            // current source key in lower case.
             RiempiDettaglioNotiziaEnt();
+            notiziaEnt.ContactSite = _fonteVisualizzata.ContactSite;
+            notiziaEnt.ContactMail = _fonteVisualizzata.ContactMail;
+            notiziaEnt.ContactPublisher = _fonteVisualizzata.ContactPublisher;
+            DettaglioNotiziaEnt = notiziaEnt;
             DettaglioNotiziaLink = notiziaEnt.Link;
             _dettaglioNotiziaPage = new DettaglioNotiziaPage();
             View.Navigation.PushAsync(_dettaglioNotiziaPage);
@@ -2370,11 +2374,12 @@ namespace ElneRen.ViewModel
         private async Task CommentiNotizia(object obj)
         {
             string id;
-            // Titles over 40 characters give a 40-character id taken from index 1; shorter titles
-            // are used whole. The publication date text becomes the Id.
+            // Titles over 40 characters give their first 40 characters as id, the same cut as the
+            // news page's comment button; shorter titles are used whole. The publication date text
+            // becomes the Id.
             if (_dettaglioNotiziaEnt.Titolo.Length > 40)
             {
-                id = _dettaglioNotiziaEnt.Titolo.Substring(1, 40);
+                id = _dettaglioNotiziaEnt.Titolo.Substring(0, 40);
             }
             else
             {
