@@ -3,6 +3,7 @@ using ElneRen.Common;
 using ElneRen.Entities;
 using ElneRen.Resx;
 using Plugin.Settings;
+using Xamarin.Forms;
 using Xunit;
 
 namespace ElneRen.Tests
@@ -32,15 +33,35 @@ namespace ElneRen.Tests
         }
 
         [Fact]
-        public void J5_ANewsItemOpensItsDetail()
+        public void J5_ANewsItemOpensItsDetailWithItsCommentsAndSourceInfo()
         {
             News("Sassuolo News");
             var notizia = App.NotizieModel.NotizieList.First();
             AppHost.Run(() => App.NotizieModel.ApriDettaglioNotiziaCommand.Execute(notizia));
-            AppHost.Settle();
+            var page = AppHost.Settle();
+            var dettaglio = (Views.DettaglioNotiziaPage)App.NotizieModel.View.Navigation.NavigationStack.Last();
+            Assert.Same(notizia, App.NotizieModel.DettaglioNotiziaEnt);
+            Assert.Contains("Sassuolo, vittoria convincente al Mapei Stadium", page);
             Assert.Equal("http://127.0.0.1:1338/news/sassuolonews/101", App.NotizieModel.DettaglioNotiziaLink);
-            Assert.IsType<Views.DettaglioNotiziaPage>(App.NotizieModel.View.Navigation.NavigationStack.Last());
-            Assert.Equal("Sassuolo News", App.InfoNotiziaModel.NotiziaEnt.Fonte);
+            Assert.Equal("https://sassuolonews.example", notizia.ContactSite);
+
+            AppHost.Run(() => ((IMenuItemController)dettaglio.ToolbarItems.Single(t => t.Text == AppResources.commenti)).Activate());
+            AppHost.Settle();
+            var c = App.CommentiViewModel;
+            Assert.Contains(c.CommentiList, x => x.TestoCommento == "Grande vittoria, meritata!");
+            var testo = "Dal dettaglio " + System.Guid.NewGuid().ToString("N").Substring(0, 6);
+            AppHost.Run(() => { c.AggiungiCommentoCommand.Execute(null); c.TestoCommento = testo; c.ConfermaCommentoCommand.Execute(null); });
+            AppHost.Settle();
+            Assert.NotEmpty(Server.Query("CM_Comments", new { FonteId = "Sassuolo News", DataId = notizia.Titolo.Substring(0, 40), TestoCommento = testo }));
+            AppHost.Run(() => App.NotizieModel.View.Navigation.PopAsync());
+            AppHost.Settle();
+
+            AppHost.Run(() => ((IMenuItemController)dettaglio.ToolbarItems.Single(t => t.Text == AppResources.infonotizia)).Activate());
+            page = AppHost.Settle();
+            Assert.Equal(notizia.Titolo, App.InfoNotiziaModel.NotiziaEnt.Titolo);
+            Assert.Contains("https://sassuolonews.example", page);
+            Assert.Contains("info@sassuolonews.example", page);
+            AppHost.Run(() => App.NotizieModel.View.Navigation.PopAsync());
             AppHost.Run(() => App.NotizieModel.View.Navigation.PopAsync());
         }
 
@@ -96,18 +117,19 @@ namespace ElneRen.Tests
         }
 
         [Fact]
-        public void AFeedThatCannotBeReadLeavesTheDownloadErrorMessage()
+        public void J24_AnotherTeamsNewsPageListsItsOwnItems()
         {
             AppHost.Settle();
-            var atalanta = Global.SquadreList.Values.First(s => s.Nome == "Atalanta");
+            AppHost.Run(() => App.MainModel.AltreSquadreCommand.Execute(""));
+            AppHost.Settle();
             try
             {
-                AppHost.Run(() => App.MainModel.NotizieAltraSquadraCommand.Execute(atalanta));
+                var bologna = App.ListOfTeamModel.SquadreList.First(s => s.Nome == "Bologna");
+                AppHost.Run(() => App.ListOfTeamModel.VisualizzaNotizieSquadraCommand.Execute(bologna));
                 var page = AppHost.Settle();
-                Assert.Equal("Atalanta News", App.NotizieModel.FonteAttuale);
-                Assert.Empty(App.NotizieModel.NotizieList);
-                Assert.Equal(AppResources.dwnloaderror, App.NotizieModel.StatusBarText);
-                Assert.Contains(AppResources.dwnloaderror, page);
+                Assert.Equal("Bologna News", App.NotizieModel.FonteAttuale);
+                Assert.Contains("Bologna, settimana di lavoro in vista del turno infrasettimanale", page);
+                Assert.DoesNotContain("Il Sassuolo e il record di gol dei suoi attaccanti", page);
             }
             finally
             {
