@@ -29,6 +29,9 @@ namespace ElneRen.Droid
             DependencyService.Register<IGalleryImageService, GalleryImageService>();
             App.SetCreateService(new CreateServices());
             App.SetParseServicesParse(new ParseServices(new CloudService()));
+            // Google Play services count as available only when the device has their package.
+            try { PackageManager.GetPackageInfo("com.google.android.gms", 0); App.IsPlayServiceAvailable = true; }
+            catch (PackageManager.NameNotFoundException) { App.IsPlayServiceAvailable = false; }
 
             var app = new App();
             LoadApplication(app);
