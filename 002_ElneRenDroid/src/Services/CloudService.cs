@@ -288,7 +288,8 @@ namespace ElneRen.Droid.Services
             {
                 ["installationId"] = InstallationId,
                 ["deviceType"] = "android",
-                ["deviceToken"] = Impostazioni.PushToken,
+                // A token refreshed by HMS (MyMessagingService.OnNewToken) replaces the one of the registration.
+                ["deviceToken"] = string.IsNullOrEmpty(App.HMSToken2) ? Impostazioni.PushToken : App.HMSToken2,
                 ["appVersion"] = App.CurrentAppVersion.ToString(),
                 ["channels"] = new JArray(squadra)
             }));
