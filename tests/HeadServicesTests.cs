@@ -94,6 +94,17 @@ namespace ElneRen.Tests
             Assert.Contains("custom: {\"match\":\"900106\"}", scritto.ToString());
         }
 
+        [Fact]
+        public void RefreshedPushTokenReachesTheInstallationOnTheServer()
+        {
+            _ = AppHost.Activity;
+            string token = "token-" + Guid.NewGuid().ToString("N");
+            Stubs.Hms.PushHost.DeliverNewToken(token);
+            string Salvato() => (string)Server.Query("_Installation", new { installationId = AppHost.InstallationId })[0]["deviceToken"];
+            for (int i = 0; i < 50 && Salvato() != token; i++) AppHost.Settle(100, 1);
+            Assert.Equal(token, Salvato());
+        }
+
         static MemoryStream Png(int larghezza, int altezza)
         {
             using var bitmap = new SKBitmap(larghezza, altezza);

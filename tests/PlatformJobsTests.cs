@@ -58,6 +58,53 @@ namespace ElneRen.Tests
         }
 
         [Fact]
+        public void AboutShowsThePrivacyButtonAndATestUserShowsClearsAndSendsTheLog()
+        {
+            AppHost.Settle();
+            string riga = "log di prova " + Guid.NewGuid().ToString("N");
+            Impostazioni.UserName = App.UserForLiveTesting;
+            try
+            {
+                AppHost.Run(() => Global.WriteDebugInformation(riga));
+                // From the news, so that About is built again for this user.
+                AppHost.Run(() => App.MainModel.NotizieSquadraCommand.Execute(""));
+                AppHost.Settle();
+                AppHost.Run(() => App.MainModel.AboutCommand.Execute(""));
+                AppHost.Settle();
+                string Tocca(string testo)
+                {
+                    AppHost.Run(() => ((Xamarin.Forms.IButtonController)Trova(((Xamarin.Forms.FlyoutPage)App.MainModel.View).Detail.Navigation.NavigationStack.Last(), testo)).SendClicked());
+                    return AppHost.Settle();
+                }
+                Tocca(Resx.AppResources.privacypolicy);
+                Assert.Contains(Global.OtherOptionsEnt.PolicyPrivacy, DeviceLog.Last("activity"));
+                Tocca("Log");
+                Assert.DoesNotContain(riga, Tocca("Pulisci log"));
+                Assert.Contains(riga, Tocca("Log precedente"));
+                Assert.DoesNotContain("Pulisci log", Tocca("Invia log"));
+                Assert.Contains(Server.Query(App.funzionalitaApp["Log"].NomeTabella, new { TipoLog = "DebugLogFile", InstallationId = AppHost.InstallationId }),
+                    l => ((string)l["NoteLog"]).Contains(riga));
+            }
+            finally { Impostazioni.UserName = AppHost.UserName; }
+        }
+
+        static Xamarin.Forms.Button Trova(Xamarin.Forms.Element e, string testo) =>
+            e is Xamarin.Forms.Button b && b.Text == testo && b.IsVisible ? b
+            : ((Xamarin.Forms.IElementController)e).LogicalChildren.Select(c => Trova(c, testo)).FirstOrDefault(c => c != null);
+
+        [Fact]
+        public void PagesShowTheHmsPlaceholderBannerWithoutGooglePlayServices()
+        {
+            AppHost.Settle();
+            Assert.False(App.IsPlayServiceAvailable);
+            // Banners show on an Italian phone (this machine's culture is not Italian) when no ad was clicked today.
+            AppHost.Run(() => { App.ShowBanner = true; App.HideBannerForToday = false; App.MainModel.CalendarioCommand.Execute(""); });
+            AppHost.Settle();
+            Assert.Contains(DeviceLog.Entries("ad"), e => e.StartsWith("ad: banner ") && e.EndsWith("(placeholder)"));
+            Assert.False(Impostazioni.AdFreeVersion);
+        }
+
+        [Fact]
         public void InterstitialIsShownAndItsClickHidesTheBannersWithoutFullVersion()
         {
             AppHost.Settle();
