@@ -117,7 +117,7 @@ namespace ElneRen.Tests
         }
 
         [Fact]
-        public void J24_AnotherTeamsNewsPageListsItsOwnItems()
+        public void J24_AnotherTeamsNewsPageListsItsOwnItemsOrTheDownloadError()
         {
             AppHost.Settle();
             AppHost.Run(() => App.MainModel.AltreSquadreCommand.Execute(""));
@@ -130,6 +130,12 @@ namespace ElneRen.Tests
                 Assert.Equal("Bologna News", App.NotizieModel.FonteAttuale);
                 Assert.Contains("Bologna, settimana di lavoro in vista del turno infrasettimanale", page);
                 Assert.DoesNotContain("Il Sassuolo e il record di gol dei suoi attaccanti", page);
+                // A team whose feed has no items for it: the page says the download failed.
+                var atalanta = Global.SquadreList.Values.First(s => s.Nome == "Atalanta");
+                AppHost.Run(() => App.MainModel.NotizieAltraSquadraCommand.Execute(atalanta));
+                page = AppHost.Settle();
+                Assert.Empty(App.NotizieModel.NotizieList);
+                Assert.Contains(AppResources.dwnloaderror, page);
             }
             finally
             {

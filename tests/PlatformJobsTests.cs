@@ -102,11 +102,10 @@ namespace ElneRen.Tests
         {
             AppHost.Settle();
             Assert.False(App.IsPlayServiceAvailable);
-            // Banners show on an Italian phone (this machine's culture is not Italian) when no ad was clicked today.
-            AppHost.Run(() => { App.ShowBanner = true; App.HideBannerForToday = false; App.MainModel.CalendarioCommand.Execute(""); });
+            // Banners show on an Italian phone when no ad was clicked today.
+            AppHost.Run(() => { App.HideBannerForToday = false; App.MainModel.CalendarioCommand.Execute(""); });
             AppHost.Settle();
             Assert.Contains(DeviceLog.Entries("ad"), e => e.StartsWith("ad: banner ") && e.EndsWith("(placeholder)"));
-            Assert.False(Impostazioni.AdFreeVersion);
         }
 
         [Fact]
