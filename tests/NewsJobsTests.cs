@@ -131,8 +131,9 @@ namespace ElneRen.Tests
                 Assert.Contains("Bologna, settimana di lavoro in vista del turno infrasettimanale", page);
                 Assert.DoesNotContain("Il Sassuolo e il record di gol dei suoi attaccanti", page);
                 // A team whose feed has no items for it: the page says the download failed.
-                var atalanta = Global.SquadreList.Values.First(s => s.Nome == "Atalanta");
-                AppHost.Run(() => App.MainModel.NotizieAltraSquadraCommand.Execute(atalanta));
+                AppHost.Run(() => App.MainModel.AltreSquadreCommand.Execute(""));
+                AppHost.Settle();
+                AppHost.Run(() => App.ListOfTeamModel.VisualizzaNotizieSquadraCommand.Execute(App.ListOfTeamModel.SquadreList.First(s => s.Nome == "Atalanta")));
                 page = AppHost.Settle();
                 Assert.Empty(App.NotizieModel.NotizieList);
                 Assert.Contains(AppResources.dwnloaderror, page);
