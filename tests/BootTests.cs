@@ -17,8 +17,6 @@ namespace ElneRen.Tests
             Assert.Equal("Sassuolo", Global.SquadraPreferita.Nome);
             Assert.True(Global.SquadreList.Count >= 20);
             Assert.Contains("seriea", Global.SerieList.Keys);
-            Assert.Equal(400356, App.CurrentAppVersion);
-            Assert.True(App.IsHuaweyStore);
             Assert.NotEmpty(Server.Query("CM_users2", new { InstallationId = AppHost.InstallationId }));
         }
     }

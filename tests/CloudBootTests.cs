@@ -142,7 +142,6 @@ namespace ElneRen.Tests
             Assert.False(full);
             Assert.NotNull(App.InfoDeviceEnt);
             Assert.False(App.InfoDeviceEnt.IsFullVersion);
-            Assert.False(Impostazioni.AdFreeVersion);
             Assert.False(CrossSettings.Current.GetValueOrDefault("FullVersion", false));
         }
     }

@@ -22,14 +22,33 @@ namespace ElneRen.Tests
         [Fact]
         public void J3_TheNewsPageListsTheItemsOfEachFeedOfTheTeam()
         {
+            // Each feed is read by its source's mode (syndication, rss), newest first, its HTML cleaned.
             var page = News("Sassuolo News");
             Assert.Contains("Sassuolo, vittoria convincente al Mapei Stadium", page);
-            Assert.All(App.NotizieModel.NotizieList, n => Assert.Equal("Sassuolo News", n.Fonte));
+            var sindacato = App.NotizieModel.NotizieList;
+            Assert.All(sindacato, n => Assert.Equal("Sassuolo News", n.Fonte));
+            Assert.Equal(4, sindacato.Count);
+            Assert.Equal(sindacato.OrderByDescending(n => n.DateTimePubblicazione), sindacato);
+            Assert.Equal("http://127.0.0.1:1338/news/sassuolonews/101", sindacato[0].Link);
+            Assert.Equal("http://127.0.0.1:1338/img/news-green.png", sindacato[0].ImageLink);
+            Assert.EndsWith("+00:00", sindacato[0].DataPubblicazione);
+            Assert.Equal("I neroverdi vincono 2-0 davanti al proprio pubblico.", sindacato[0].Descrizione);
+            Assert.Equal("Due recuperi importanti per il tecnico.Out ancora un difensore.", sindacato[1].Descrizione);
+            Assert.Equal("La società valuta diversi profili – nessuna trattativa chiusa.", sindacato[2].Descrizione);
+            Assert.Equal("Quinta vittoria di fila per la Primavera neroverde.", sindacato[3].Descrizione);
+
             AppHost.Run(() => App.NotizieModel.VisualizzaNotizieCommand.Execute("Calcio News Sassuolo"));
             page = AppHost.Settle();
             Assert.Contains("Serie A, i risultati della giornata: bene il Sassuolo", page);
             Assert.DoesNotContain("Torino, rinnovo in arrivo per il capitano", page);
-            Assert.All(App.NotizieModel.NotizieList, n => Assert.Equal("Calcio News Sassuolo", n.Fonte));
+            var rss = App.NotizieModel.NotizieList;
+            Assert.All(rss, n => Assert.Equal("Calcio News Sassuolo", n.Fonte));
+            Assert.Equal(new[] { "http://127.0.0.1:1338/news/calcionews/201", "http://127.0.0.1:1338/news/calcionews/202" }, rss.Select(n => n.Link));
+            Assert.Equal("http://127.0.0.1:1338/img/news-blue.png", rss[0].ImageLink);
+            Assert.StartsWith("Sun, 13 Dec 2026 19:05:00", rss[0].DataPubblicazione);
+            Assert.Equal("Tutti i risultati e la classifica aggiornata.", rss[0].Descrizione);
+            // Heading tags go without a space between; "è" becomes "é" as the cleaning writes it.
+            Assert.Equal("Numeri da recordIl reparto offensivo é tra i più prolifici.", rss[1].Descrizione);
         }
 
         [Fact]
@@ -200,35 +219,6 @@ namespace ElneRen.Tests
                 AppHost.Run(() => { Impostazioni.UserName = AppHost.UserName; impostazioni.DisconnettiCommand.Execute(null); });
                 AppHost.Settle();
             }
-        }
-
-        // The feed parsing rules: the syndication reader (Sassuolo News), the RSS "item" reader (Calcio News), and
-        // the HTML cleaning of titles and descriptions.
-        [Fact]
-        public void FeedItemsAreReadByTheirSourcesModeAndCleanedOfHtml()
-        {
-            News("Sassuolo News");
-            var sindacato = App.NotizieModel.NotizieList;
-            Assert.Equal(4, sindacato.Count);
-            Assert.Equal(sindacato.OrderByDescending(n => n.DateTimePubblicazione), sindacato);
-            var n101 = sindacato[0];
-            Assert.Equal("http://127.0.0.1:1338/news/sassuolonews/101", n101.Link);
-            Assert.Equal("http://127.0.0.1:1338/img/news-green.png", n101.ImageLink);
-            Assert.EndsWith("+00:00", n101.DataPubblicazione);
-            Assert.Equal("I neroverdi vincono 2-0 davanti al proprio pubblico.", n101.Descrizione);
-            Assert.Equal("Due recuperi importanti per il tecnico.Out ancora un difensore.", sindacato[1].Descrizione);
-            Assert.Equal("La società valuta diversi profili – nessuna trattativa chiusa.", sindacato[2].Descrizione);
-            Assert.Equal("Quinta vittoria di fila per la Primavera neroverde.", sindacato[3].Descrizione);
-
-            AppHost.Run(() => App.NotizieModel.VisualizzaNotizieCommand.Execute("Calcio News Sassuolo"));
-            AppHost.Settle();
-            var rss = App.NotizieModel.NotizieList;
-            Assert.Equal(new[] { "http://127.0.0.1:1338/news/calcionews/201", "http://127.0.0.1:1338/news/calcionews/202" }, rss.Select(n => n.Link));
-            Assert.Equal("http://127.0.0.1:1338/img/news-blue.png", rss[0].ImageLink);
-            Assert.StartsWith("Sun, 13 Dec 2026 19:05:00", rss[0].DataPubblicazione);
-            Assert.Equal("Tutti i risultati e la classifica aggiornata.", rss[0].Descrizione);
-            // Heading tags go without a space between; "è" becomes "é" as the cleaning writes it.
-            Assert.Equal("Numeri da recordIl reparto offensivo é tra i più prolifici.", rss[1].Descrizione);
         }
     }
 }

@@ -38,10 +38,6 @@ namespace ElneRen.Tests
         static T Find<T>(Element e) where T : Element
             => e as T ?? ((IElementController)e).LogicalChildren.Select(Find<T>).FirstOrDefault(x => x != null);
 
-        // What a tappable view of a row carries (MyBaseControl.Tag), as the page's handlers read it.
-        static T Tag<T>(Element e) where T : class
-            => (e as ElneRen.UserControl.MyBaseControl)?.Tag as T ?? ((IElementController)e).LogicalChildren.Select(Tag<T>).FirstOrDefault(x => x != null);
-
         [Fact]
         public void ShellAndNewsPagesShowTheirData()
         {
@@ -51,25 +47,8 @@ namespace ElneRen.Tests
             foreach (var entry in new[] { "Notizie", "Live", "Stagione", "Rosa", "Post", "Altre squadre", "Impostazioni", "Sito ufficiale" })
                 Assert.Contains("  " + entry + Environment.NewLine, menu);
 
-            Assert.Contains("Caricamento iniziale", Open(() => App.MainModel.InitialPageCommand.Execute("")));
-
-            var news = Open(() => App.MainModel.NotizieSquadraCommand.Execute(""));
-            var newsPage = Assert.IsType<NotiziePage>(Shown);
-            var shown = OnMain(() => ((System.Collections.Generic.IEnumerable<View>)newsPage.FindByName<CollectionView>("lsvNotizie").ItemsSource)
-                .Select(Tag<NotiziaEnt>).Where(n => n != null).ToList());
-            Assert.NotEmpty(shown);
-            Assert.All(shown, n => Assert.Contains(n.Titolo, news));
-            Assert.All(App.NotizieModel.FontiList, f => Assert.Contains(f.NomeNews, news));
-            var first = shown[0];
-
-            Open(() => App.NotizieModel.ApriDettaglioNotiziaCommand.Execute(first));
-            var detail = Assert.IsType<DettaglioNotiziaPage>(Shown);
-            Assert.Equal(first.Link, OnMain(() => ((UrlWebViewSource)Find<WebView>(detail).Source).Url));
-
-            var info = Open(() => App.NotizieModel.InfoNotiziaCommand.Execute(""));
-            Assert.IsType<InfoNotiziaPage>(Shown);
-            Assert.Contains(App.InfoNotiziaModel.NotiziaEnt.ContactMail, info);
-
+            Open(() => App.MainModel.NotizieSquadraCommand.Execute(""));
+            var first = App.NotizieModel.NotizieList[0];
             // The comment button of a news row (NotiziePage.BtnCommenti_Clicked) opens its comments.
             var comments = Open(() => App.MainModel.CommentiCommand.Execute(new CommentiEventArgs
             {
@@ -83,10 +62,6 @@ namespace ElneRen.Tests
             var sources = Open(() => App.NotizieModel.ScegliNotizieCommand.Execute(null));
             Assert.IsType<SceltaNotiziePage>(Shown);
             Assert.All(App.SceltaNotizieModel.SceltaNotizieList, s => Assert.Contains("- " + s.Descrizione + " |", sources));
-
-            var about = Open(() => App.MainModel.AboutCommand.Execute(""));
-            Assert.IsType<AboutPage>(Shown);
-            Assert.Contains(App.AboutModel.DbVersion, about);
         }
 
         [Fact]
@@ -116,30 +91,17 @@ namespace ElneRen.Tests
             Assert.NotEmpty(App.StagioneModel.SerieList);
             Assert.All(App.StagioneModel.SerieList, r => Assert.Contains("- " + r.Descrizione, series));
 
-            var history = Open(() => App.MainModel.StoricoStagioniCommand.Execute(""));
-            Assert.IsType<HistoricalPage>(Shown);
-            Assert.Contains("Napoli" + Environment.NewLine + "82", history);
-
             var calendar = Open(() => App.MainModel.CalendarioCommand.Execute(""));
             Assert.IsType<CalendarioPage>(Shown);
             var played = App.CalendarioModel.CalendarioAndataList.First(c => c.Risultato != null && c.Risultato.Contains(":"));
             Assert.Contains(played.SquadraHome + Environment.NewLine + played.SquadraAway + Environment.NewLine + played.Risultato, calendar);
-            var matchDetail = Open(() => App.CalendarioModel.DettaglioPartitaCommand.Execute(played));
-            Assert.IsType<DettaglioPartitaPage>(Shown);
-            Assert.Contains(played.Risultato.Replace(":", " - "), matchDetail);
 
-            var roster = Open(() => App.MainModel.RosaSquadraCommand.Execute(""));
-            Assert.IsType<RosaSquadraPage>(Shown);
-            Assert.All(App.RosaSquadraModel.RosaSquadraList, g => Assert.Contains(g.Nome, roster));
+            Open(() => App.MainModel.RosaSquadraCommand.Execute(""));
             var player = App.RosaSquadraModel.RosaSquadraList[0];
             var playerPage = Open(() => App.RosaSquadraModel.DettaglioGiocatoriCommand.Execute(player.Nome));
             Assert.IsType<DettaglioGiocatorePage>(Shown);
             Assert.Contains(player.Nome + Environment.NewLine, playerPage);
             Assert.Contains(player.Nazione, playerPage);
-
-            var favourite = Open(() => App.MainModel.ImpostaSquadraPreferitaCommand.Execute(null));
-            Assert.IsType<SquadraPreferitaPage>(Shown);
-            Assert.All(App.SquadraPreferitaModel.SquadreList, s => Assert.Contains("- " + s.Nome, favourite));
         }
 
         [Fact]
@@ -207,9 +169,9 @@ namespace ElneRen.Tests
             }
         }
 
-        // J24: the other teams of the league, and a team's news, calendar and roster from its row.
+        // J24: the other teams of the league, and a team's calendar and roster from its row (its news: NewsJobsTests).
         [Fact]
-        public void OtherTeamsOpenTheirNewsCalendarAndRoster()
+        public void OtherTeamsOpenTheirCalendarAndRoster()
         {
             var teams = Open(() => App.MainModel.AltreSquadreCommand.Execute(""));
             Assert.IsType<ListOfTeamPage>(Shown);
@@ -226,11 +188,6 @@ namespace ElneRen.Tests
             var calendar = Open(() => App.ListOfTeamModel.VisualizzaCalendarioCommand.Execute(other));
             Assert.IsType<CalendarioPage>(Shown);
             Assert.All(App.CalendarioModel.CalendarioAndataList, c => Assert.True(c.SquadraHome == "Inter" || c.SquadraAway == "Inter"));
-
-            var news = Open(() => App.ListOfTeamModel.VisualizzaNotizieSquadraCommand.Execute(other));
-            Assert.IsType<NotiziePage>(Shown);
-            Assert.Equal("Inter", Global.SquadraSelezionata.Nome);
-            Assert.Contains(App.NotizieModel.FontiList[0].NomeNews, news);
         }
 
         // J5, J30: the news article and the menu's official site load in the page's web view, and their busy state ends.

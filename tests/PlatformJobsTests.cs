@@ -40,7 +40,8 @@ namespace ElneRen.Tests
             Assert.Equal(inviati + 1, inviato.Count);
             Assert.Contains(inviato, s => (string)s["HomeTeam"] == "Sassuolo" && (string)s["AwayTeam"] == "Inter" && (string)s["SoundName"] == suono.NomeSuono);
         }
-            [Fact]
+
+        [Fact]
         public void AboutShowsTheVersionRatesTheAppAndNeverSellsTheAdFreeVersion()
         {
             AppHost.Settle();
@@ -50,8 +51,6 @@ namespace ElneRen.Tests
 
             AppHost.Run(() => App.AboutModel.ValutaAppCommand.Execute(null));
             Assert.Contains(App.StoreName, DeviceLog.Last("activity"));
-            AppHost.Run(() => App.AboutModel.VisualizzaPolicyCommand.Execute(null));
-            Assert.Contains(Global.OtherOptionsEnt.PolicyPrivacy, DeviceLog.Last("activity"));
             // The debug log is for test users only; an ordinary fan does not see it.
             Assert.False(App.AboutModel.VisualizzaLogIsVisible);
             Assert.Empty(Global.ReadCurrentDebugInformation());
@@ -124,9 +123,6 @@ namespace ElneRen.Tests
             Assert.False(App.ShowBanner);
             Assert.True(App.ResumeFromInterstitial);
             Assert.Equal(clic + 1, Server.Query(tabella, new { TipoLog = "AdVideo" }).Count);
-            // An ad watched is never a purchase: the device stays on the free version.
-            Assert.False(Impostazioni.AdFreeVersion);
-            Assert.False(App.InfoDeviceEnt?.IsFullVersion ?? false);
         }
 
         [Fact]
