@@ -57,10 +57,6 @@ namespace Android.App
 		internal void Create (Bundle b) => OnCreate (b);
 		internal void Start () => OnStart ();
 		internal void Resume () => OnResume ();
-		internal void Pause () => OnPause ();
-		internal void Stop () => OnStop ();
-		internal void Destroy () => OnDestroy ();
-		internal void NewIntent (Intent i) => OnNewIntent (i);
 		internal void ActivityResult (int code, Result result, Intent data) => OnActivityResult (code, result, data);
 	}
 

@@ -36,8 +36,6 @@ namespace Stubs.Android
 			lock (entries)
 				return entries.LastOrDefault (e => e.Key == kind).Value;
 		}
-
-		public static void Clear () { lock (entries) entries.Clear (); }
 	}
 
 	/// <summary>The head's AndroidManifest.xml: package, versionCode.</summary>
@@ -103,14 +101,10 @@ namespace Stubs.Android
 			return activity;
 		}
 
-		/// <summary>The app goes to the background (OnPause, OnStop).</summary>
-		public static void Pause () { Activity.Pause (); Activity.Stop (); }
 		/// <summary>The app comes back (OnStart, OnResume).</summary>
 		public static void Resume () { Activity.Start (); Activity.Resume (); }
 		/// <summary>The user presses the back button.</summary>
 		public static void Back () => Activity.OnBackPressed ();
-		/// <summary>A new intent reaches the running activity (e.g. a notification tap).</summary>
-		public static void NewIntent (Intent intent) { Activity.Intent = intent; Activity.NewIntent (intent); }
 
 		internal static void SetOrientation (Xamarin.Forms.Internals.DeviceOrientation orientation)
 		{
