@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using ElneRen.Droid;
@@ -86,6 +87,17 @@ namespace ElneRen.Tests
         public static void Run(Func<Task> work, int seconds = 60) => Run(async () => { await work(); return true; }, seconds);
 
         public static void Run(Action work) => Run(() => { work(); return Task.CompletedTask; });
+
+        /// <summary>The first element of type T under e (the first that matches, when a match is given).</summary>
+        public static T Find<T>(Element e, Func<T, bool> match = null) where T : Element
+            => e is T t && (match == null || match(t)) ? t : ((IElementController)e).LogicalChildren.Select(c => Find(c, match)).FirstOrDefault(x => x != null);
+
+        /// <summary>Taps the visible button with this text on the page and gives the settled screen.</summary>
+        public static string Tap(Element page, string text)
+        {
+            Run(() => ((IButtonController)Find<Button>(page, b => b.Text == text && b.IsVisible)).SendClicked());
+            return Settle();
+        }
 
         /// <summary>Lets the main loop run until the screen is quiet, then gives the visible page as text.</summary>
         public static string Settle(int quietMs = 1500, int maxSeconds = 60)

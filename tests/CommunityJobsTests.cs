@@ -98,26 +98,6 @@ namespace ElneRen.Tests
             return Eventi();
         }
 
-        /// <summary>Taps the visible button with this text on the page.</summary>
-        static void Tocca(Element pagina, string testo)
-        {
-            Button trovato = null;
-            void Visita(Element e)
-            {
-                if (e is Button b && b.Text == testo && b.IsVisible) trovato = b;
-                foreach (var figlio in ((IElementController)e).LogicalChildren) Visita(figlio);
-            }
-            Visita(pagina);
-            AppHost.Run(() => ((IButtonController)trovato).SendClicked());
-            AppHost.Settle();
-        }
-
-        static T Trova<T>(Element e) where T : Element
-        {
-            if (e is T t) return t;
-            return ((IElementController)e).LogicalChildren.Select(Trova<T>).FirstOrDefault(x => x != null);
-        }
-
         static int Notifiche(string destinatario, string categoria, string tipo = null, string data1 = null, string data2 = null)
         {
             var dove = new JObject { ["Destinatario"] = destinatario, ["Category"] = categoria };
@@ -384,14 +364,14 @@ namespace ElneRen.Tests
                 Apri(() => { Global.NumeroEsecuzioni = 1; App.MainModel.AppStart(true); });
                 var w = App.WelcomePageModel;
                 Assert.True(w.Pagina1IsVisible);
-                Tocca(w.View, AppResources.avanti);
-                Tocca(w.View, AppResources.avanti);
-                Tocca(w.View, AppResources.avanti);
+                AppHost.Tap(w.View, AppResources.avanti);
+                AppHost.Tap(w.View, AppResources.avanti);
+                AppHost.Tap(w.View, AppResources.avanti);
                 Assert.True(w.Pagina4IsVisible);
                 Assert.Contains(AppHost.UserName, w.WelcomePost);
                 var testo = Nuovo(w.WelcomePost);
                 w.WelcomePost = testo;
-                Tocca(w.View, AppResources.chiudi);
+                AppHost.Tap(w.View, AppResources.chiudi);
                 Assert.True(w.FineIntroIsVisible);
             }
             finally { Global.NumeroEsecuzioni = esecuzioni; }
@@ -407,14 +387,14 @@ namespace ElneRen.Tests
             var m = App.PostViewModel;
             Assert.True(m.TermsOfUseIsVisible);
             Assert.False(m.TermsOfUseAccepted);
-            var termini = Trova<ElneRen.UserControl.TermsOfUseView>(m.View);
+            var termini = AppHost.Find<ElneRen.UserControl.TermsOfUseView>(m.View);
             var link = termini.FindByName<Label>("terminiECondizioniLink");
             AppHost.Run(() => ((TapGestureRecognizer)link.GestureRecognizers[0]).SendTapped(link));
             AppHost.Settle();
             Assert.Contains("TermsOfUse.html", DeviceLog.Last("activity"));
             AppHost.Run(() => termini.FindByName<Switch>("chkTermsOfUse").IsToggled = true);
             Assert.True(m.TermsOfUseAccepted);
-            Tocca(termini, termini.FindByName<Button>("btnChiudiTermsOfUse").Text);
+            AppHost.Tap(termini, termini.FindByName<Button>("btnChiudiTermsOfUse").Text);
             Assert.False(m.TermsOfUseIsVisible);
             AppHost.Run(() => m.AggiornaPostListCommand.Execute(null));
             AppHost.Settle();

@@ -35,9 +35,6 @@ namespace ElneRen.Tests
             return text;
         }
 
-        static T Find<T>(Element e) where T : Element
-            => e as T ?? ((IElementController)e).LogicalChildren.Select(Find<T>).FirstOrDefault(x => x != null);
-
         [Fact]
         public void ShellAndNewsPagesShowTheirData()
         {
@@ -128,7 +125,7 @@ namespace ElneRen.Tests
             Assert.IsType<WelcomePage>(Shown);
             Assert.Contains(App.WelcomePageModel.Intro_1, welcome);
             var welcomePage = Shown;
-            var next = OnMain(() => Find<Grid>(welcomePage).Children.OfType<Grid>().SelectMany(g => g.Children).OfType<Button>().First(b => b.Text == "Avanti"));
+            var next = OnMain(() => AppHost.Find<Grid>(welcomePage).Children.OfType<Grid>().SelectMany(g => g.Children).OfType<Button>().First(b => b.Text == "Avanti"));
             Assert.Contains(AppHost.UserName, Open(() => ((IButtonController)next).SendClicked()));
             AppHost.Run(() => ((Xamarin.Forms.FlyoutPage)App.MainModel.View).Detail.Navigation.PopAsync());
         }

@@ -75,11 +75,7 @@ namespace ElneRen.Tests
                 AppHost.Settle();
                 AppHost.Run(() => App.MainModel.AboutCommand.Execute(""));
                 AppHost.Settle();
-                string Tocca(string testo)
-                {
-                    AppHost.Run(() => ((Xamarin.Forms.IButtonController)Trova(((Xamarin.Forms.FlyoutPage)App.MainModel.View).Detail.Navigation.NavigationStack.Last(), testo)).SendClicked());
-                    return AppHost.Settle();
-                }
+                string Tocca(string testo) => AppHost.Tap(((Xamarin.Forms.FlyoutPage)App.MainModel.View).Detail.Navigation.NavigationStack.Last(), testo);
                 Tocca(Resx.AppResources.privacypolicy);
                 Assert.Contains(Global.OtherOptionsEnt.PolicyPrivacy, DeviceLog.Last("activity"));
                 Tocca("Log");
@@ -91,10 +87,6 @@ namespace ElneRen.Tests
             }
             finally { Impostazioni.UserName = AppHost.UserName; }
         }
-
-        static Xamarin.Forms.Button Trova(Xamarin.Forms.Element e, string testo) =>
-            e is Xamarin.Forms.Button b && b.Text == testo && b.IsVisible ? b
-            : ((Xamarin.Forms.IElementController)e).LogicalChildren.Select(c => Trova(c, testo)).FirstOrDefault(c => c != null);
 
         [Fact]
         public void PagesShowTheHmsPlaceholderBannerWithoutGooglePlayServices()
