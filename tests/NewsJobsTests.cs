@@ -64,6 +64,13 @@ namespace ElneRen.Tests
             Assert.Equal("http://127.0.0.1:1338/news/sassuolonews/101", App.NotizieModel.DettaglioNotiziaLink);
             Assert.Equal("https://sassuolonews.example", notizia.ContactSite);
 
+            AppHost.Run(() => ((IMenuItemController)dettaglio.ToolbarItems.Single(t => t.Text == AppResources.infonotizia)).Activate());
+            page = AppHost.Settle();
+            Assert.Equal(notizia.Titolo, App.InfoNotiziaModel.NotiziaEnt.Titolo);
+            Assert.Contains("https://sassuolonews.example", page);
+            Assert.Contains("info@sassuolonews.example", page);
+            AppHost.Tap(App.NotizieModel.View.Navigation.NavigationStack.Last(), AppResources.chiudi);
+
             AppHost.Run(() => ((IMenuItemController)dettaglio.ToolbarItems.Single(t => t.Text == AppResources.commenti)).Activate());
             AppHost.Settle();
             var c = App.CommentiViewModel;
@@ -76,10 +83,7 @@ namespace ElneRen.Tests
             AppHost.Settle();
 
             AppHost.Run(() => ((IMenuItemController)dettaglio.ToolbarItems.Single(t => t.Text == AppResources.infonotizia)).Activate());
-            page = AppHost.Settle();
-            Assert.Equal(notizia.Titolo, App.InfoNotiziaModel.NotiziaEnt.Titolo);
-            Assert.Contains("https://sassuolonews.example", page);
-            Assert.Contains("info@sassuolonews.example", page);
+            Assert.Contains("info@sassuolonews.example", AppHost.Settle());
             AppHost.Run(() => App.NotizieModel.View.Navigation.PopAsync());
             AppHost.Run(() => App.NotizieModel.View.Navigation.PopAsync());
         }
@@ -176,6 +180,7 @@ namespace ElneRen.Tests
             Assert.Equal(new[] { "ssl00000001", "ssl00000002", "sra00000001", "ssl00000003" },
                 App.StoricoVideoModel.VideoSquadraList.Select(v => v.Url));
             Assert.Contains("Calcio Sassuolo: gli highlights della vittoria", page);
+
         }
 
         [Fact]

@@ -2435,8 +2435,6 @@ namespace ElneRen.ViewModel
             App.InfoNotiziaModel.NotiziaEnt = _dettaglioNotiziaEnt;
             _infoNotiziaPage = new InfoNotiziaPage();
             await View.Navigation.PushAsync(_infoNotiziaPage);
-            // Cleared after navigation, so the next detail starts from a fresh entity.
-            _dettaglioNotiziaEnt = null;
             App.MainModel.IsMasterVisible = false;
         }
         /// <summary>
