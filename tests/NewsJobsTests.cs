@@ -181,6 +181,12 @@ namespace ElneRen.Tests
                 App.StoricoVideoModel.VideoSquadraList.Select(v => v.Url));
             Assert.Contains("Calcio Sassuolo: gli highlights della vittoria", page);
 
+            AppHost.Run(() => App.StoricoVideoModel.MostraVideoCommand.Execute(App.StoricoVideoModel.VideoSquadraList[1]));
+            page = AppHost.Settle();
+            Assert.IsType<Views.DettaglioVideoPage>(App.StoricoVideoModel.View.Navigation.NavigationStack.Last());
+            Assert.Contains("Sassuolo, conferenza stampa del tecnico", page);
+            Assert.False(App.DettaglioVideoModel.BusyRunning);
+            AppHost.Run(() => App.StoricoVideoModel.View.Navigation.PopAsync());
         }
 
         [Fact]

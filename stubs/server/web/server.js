@@ -1,5 +1,5 @@
 // Stands in for the outside web services the app reads: the news RSS feeds (and their article pages and images), a team's official site,
-// the YouTube Data API v3 (search, videos), the Twitter API (app-only token, user timeline) and Google's OAuth
+// the YouTube Data API v3 (search, videos) and its video pages, the Twitter API (app-only token, user timeline) and Google's OAuth
 // userinfo. Every answer is built from the data files in ./data, read on each request. Node built-ins only.
 // Usage: node server.js [port]   (default 1338, on 127.0.0.1)
 'use strict';
@@ -124,6 +124,14 @@ function youtube(res, base, what, q) {
   });
 }
 
+// ---- A video's watch page: /youtube/watch?v=<id>, its title and description ----
+function watch(res, id) {
+  const v = load('youtube.json').videos.find((x) => x.id === id);
+  if (!v) return send(res, 404, 'text/plain', 'not found');
+  send(res, 200, 'text/html; charset=utf-8', `<!DOCTYPE html><html><head><meta charset="utf-8"><title>${html(v.title)}</title></head>` +
+    `<body><h1>${html(v.title)}</h1><p>${html(v.description)}</p></body></html>`);
+}
+
 // ---- Twitter API: app-only bearer token, user timeline ----
 const bearerFor = (app) => crypto.createHash('sha256').update(app.key + ':' + app.secret).digest('base64url');
 
@@ -189,6 +197,7 @@ http.createServer((req, res) => {
       if (req.method === 'GET' && p[0] === 'site' && p.length === 2) return site(res, p[1]);
       if (req.method === 'GET' && p[0] === 'img' && p.length === 2)
         return send(res, 200, 'image/png', fs.readFileSync(path.join(DATA, 'img', p[1])));
+      if (req.method === 'GET' && p.join('/') === 'youtube/watch') return watch(res, url.searchParams.get('v'));
       if (route === 'GET youtube/v3/search' || route === 'GET youtube/v3/videos') return youtube(res, base, p[2], url.searchParams);
       if (route === 'POST twitter/oauth2/token') return twitterToken(req, res, body);
       if (req.method === 'GET' && p.join('/') === 'twitter/1.1/statuses/user_timeline.json') return twitterTimeline(req, res, base, url.searchParams);

@@ -1,5 +1,5 @@
 #!/bin/sh
-# Starts the web stand-ins (server.js: news RSS feeds, YouTube Data API, Twitter API, Google userinfo)
+# Starts the web stand-ins (server.js: news RSS feeds, YouTube Data API and video pages, Twitter API, Google userinfo)
 # at http://127.0.0.1:${WEB_PORT:-1338} unless they already answer, and waits until they do. Safe to run again.
 cd "$(dirname "$0")"
 PORT=${WEB_PORT:-1338}
