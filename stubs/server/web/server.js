@@ -28,6 +28,9 @@ function send(res, status, type, body) {
   res.end(body);
 }
 const json = (res, status, obj) => send(res, status, 'application/json; charset=utf-8', JSON.stringify(obj));
+// An HTML page: its title (escaped here) and its body's markup.
+const page = (res, title, body) => send(res, 200, 'text/html; charset=utf-8',
+  `<!DOCTYPE html><html><head><meta charset="utf-8"><title>${html(title)}</title></head><body>${body}</body></html>`);
 
 // ---- RSS feeds: /rss/<feed>[/<team>] ----
 function rss(res, base, feedName, team) {
@@ -53,8 +56,7 @@ function rss(res, base, feedName, team) {
 function article(res, base, feedName, id) {
   const i = load(path.join('feeds', feedName + '.json')).items.find((x) => x.id === id);
   if (!i) return send(res, 404, 'text/plain', 'not found');
-  send(res, 200, 'text/html; charset=utf-8', `<!DOCTYPE html><html><head><meta charset="utf-8"><title>${html(i.title)}</title></head>` +
-    `<body><h1>${html(i.title)}</h1>${i.image ? `<img src="${base}/img/${i.image}.png">` : ''}<p>${html(i.body)}</p></body></html>`);
+  page(res, i.title, `<h1>${html(i.title)}</h1>${i.image ? `<img src="${base}/img/${i.image}.png">` : ''}<p>${html(i.body)}</p>`);
 }
 
 // ---- A team's official site: /site/<team>, its newest headlines from the feeds ----
@@ -64,8 +66,7 @@ function site(res, team) {
     .sort((a, b) => time(b.published) - time(a.published));
   if (!items.length) return send(res, 404, 'text/plain', 'not found');
   const name = items[0].teams.find((t) => t.toLowerCase() === team.toLowerCase());
-  send(res, 200, 'text/html; charset=utf-8', `<!DOCTYPE html><html><head><meta charset="utf-8"><title>${html(name)} - Sito ufficiale</title></head>` +
-    `<body><h1>${html(name)}</h1><ul>${items.slice(0, 5).map((i) => `<li>${html(i.title)}</li>`).join('')}</ul></body></html>`);
+  page(res, name + ' - Sito ufficiale', `<h1>${html(name)}</h1><ul>${items.slice(0, 5).map((i) => `<li>${html(i.title)}</li>`).join('')}</ul>`);
 }
 
 // ---- YouTube Data API v3 ----
@@ -128,8 +129,7 @@ function youtube(res, base, what, q) {
 function watch(res, id) {
   const v = load('youtube.json').videos.find((x) => x.id === id);
   if (!v) return send(res, 404, 'text/plain', 'not found');
-  send(res, 200, 'text/html; charset=utf-8', `<!DOCTYPE html><html><head><meta charset="utf-8"><title>${html(v.title)}</title></head>` +
-    `<body><h1>${html(v.title)}</h1><p>${html(v.description)}</p></body></html>`);
+  page(res, v.title, `<h1>${html(v.title)}</h1><p>${html(v.description)}</p>`);
 }
 
 // ---- Twitter API: app-only bearer token, user timeline ----
