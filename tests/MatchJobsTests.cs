@@ -152,6 +152,12 @@ namespace ElneRen.Tests
             Assert.True(m.AltriVideoList.Count > 1);
             Apri(() => m.PartiteSquadraCommand.Execute(""));
             Assert.True(m.PartiteSquadraList.Count > 1);
+            // the first match plays its first clip from the web stand-in, with both clips listed
+            var page = Apri(() => m.MostraPartiteCommand.Execute(m.PartiteSquadraList.First()));
+            Assert.Equal(new[] { "Sintesi", "Gol" }, App.DettaglioVideoModel.VideoList.Select(v => v.Base));
+            Assert.Contains(m.PartiteSquadraList.First().Title + ": la sintesi", page);
+            Assert.False(App.DettaglioVideoModel.BusyRunning);
+            Apri(() => m.View.Navigation.PopAsync());
             Apri(() => m.AltrePartiteCommand.Execute(""));
             Assert.True(m.AltrePartiteList.Count > 1);
         }
