@@ -32,11 +32,11 @@ const json = (res, status, obj) => send(res, status, 'application/json; charset=
 const page = (res, title, body) => send(res, 200, 'text/html; charset=utf-8',
   `<!DOCTYPE html><html><head><meta charset="utf-8"><title>${html(title)}</title></head><body>${body}</body></html>`);
 
-// ---- RSS feeds: /rss/<feed>[/<team>] ----
+// ---- RSS feeds: /rss/<feed>[/<team>], the team named in lower case without spaces ("hellasverona") ----
 function rss(res, base, feedName, team) {
   const feed = load(path.join('feeds', feedName + '.json'));
   const items = feed.items
-    .filter((i) => !team || (i.teams || []).some((t) => t.toLowerCase() === team.toLowerCase()))
+    .filter((i) => !team || (i.teams || []).some((t) => t.toLowerCase().replace(/ /g, '') === team.toLowerCase()))
     .sort((a, b) => time(b.published) - time(a.published));
   const out = items.map((i) => {
     const link = `${base}/news/${feedName}/${i.id}`;
