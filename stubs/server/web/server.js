@@ -32,11 +32,14 @@ const json = (res, status, obj) => send(res, status, 'application/json; charset=
 const page = (res, title, body) => send(res, 200, 'text/html; charset=utf-8',
   `<!DOCTYPE html><html><head><meta charset="utf-8"><title>${html(title)}</title></head><body>${body}</body></html>`);
 
-// ---- RSS feeds: /rss/<feed>[/<team>], the team named in lower case without spaces ("hellasverona") ----
+// A team in an address: its name in lower case without spaces ("hellasverona").
+const teamIs = (name, team) => name.toLowerCase().replace(/ /g, '') === team.toLowerCase();
+
+// ---- RSS feeds: /rss/<feed>[/<team>] ----
 function rss(res, base, feedName, team) {
   const feed = load(path.join('feeds', feedName + '.json'));
   const items = feed.items
-    .filter((i) => !team || (i.teams || []).some((t) => t.toLowerCase().replace(/ /g, '') === team.toLowerCase()))
+    .filter((i) => !team || (i.teams || []).some((t) => teamIs(t, team)))
     .sort((a, b) => time(b.published) - time(a.published));
   const out = items.map((i) => {
     const link = `${base}/news/${feedName}/${i.id}`;
@@ -62,10 +65,10 @@ function article(res, base, feedName, id) {
 // ---- A team's official site: /site/<team>, its newest headlines from the feeds ----
 function site(res, team) {
   const items = fs.readdirSync(path.join(DATA, 'feeds')).flatMap((f) => load(path.join('feeds', f)).items)
-    .filter((i) => (i.teams || []).some((t) => t.toLowerCase() === team.toLowerCase()))
+    .filter((i) => (i.teams || []).some((t) => teamIs(t, team)))
     .sort((a, b) => time(b.published) - time(a.published));
   if (!items.length) return send(res, 404, 'text/plain', 'not found');
-  const name = items[0].teams.find((t) => t.toLowerCase() === team.toLowerCase());
+  const name = items[0].teams.find((t) => teamIs(t, team));
   page(res, name + ' - Sito ufficiale', `<h1>${html(name)}</h1><ul>${items.slice(0, 5).map((i) => `<li>${html(i.title)}</li>`).join('')}</ul>`);
 }
 
