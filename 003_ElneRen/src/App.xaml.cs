@@ -1298,8 +1298,11 @@ namespace ElneRen
 
 			// The timer is created after the initial load, so its first ticks see the loaded
 			// globals.
-			startTimer = CreateService.TimerService("starttimer");
-			startTimer.Tick += startTimer_Tick;
+			if (startTimer == null)
+			{
+				startTimer = CreateService.TimerService("starttimer");
+				startTimer.Tick += startTimer_Tick;
+			}
 			// Ticks reuse this single timer until OnSleep stops it.
 			startTimer.Start(500, 1500);
 		}
@@ -1615,7 +1618,7 @@ namespace ElneRen
         {
             // The timer is stopped first so no tick touches page models while the app is in the
             // background.
-            startTimer.Stop();
+            startTimer?.Stop();
 
             ICloudService ParseService = CreateService.CloudService();
             // The offline state is saved only when NumRichiesteCloud is not "low".
