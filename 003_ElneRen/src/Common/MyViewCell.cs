@@ -52,14 +52,16 @@ namespace ElneRen.Common
 			}
 
 			/// <summary>
-			/// BindingContext must be a NotiziaEnt with a non-null Titolo, or the cast or Length
-			/// throws. Height steps by title length: over 75 chars gives 110, 61–75 gives 80, 31–60
+			/// A null BindingContext is ignored; otherwise it must be a NotiziaEnt with a non-null
+			/// Titolo, or the cast or Length throws. Height steps by title length: over 75 chars gives 110, 61–75 gives 80, 31–60
 			/// gives 60, up to 30 gives 40; a 70-char title gets 80.
 			/// </summary>
 			protected override void OnBindingContextChanged()
 			{
 				base.OnBindingContextChanged();
 				var info = (NotiziaEnt)BindingContext;
+				if (info == null)
+					return;
 
 				if (info.Titolo.Length > 75)
 					Height = 110;
