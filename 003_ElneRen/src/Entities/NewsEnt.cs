@@ -33,8 +33,8 @@ namespace ElneRen.Entities
             Paese = paese;
             Squadra = squadra;
             FootballApiTeamID = footballApiTeamID;
-            NewsSquadra = !newsSquadra;
-            Opacity = 85;
+            NewsSquadra = newsSquadra;
+            Opacity = 0.85;
             Encoding = "UTF8";
             Margin = "5,5,0,10";
             BlogReadMode = "syndicate";
