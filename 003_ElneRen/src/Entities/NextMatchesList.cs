@@ -57,8 +57,8 @@ namespace ElneRen.Entities
                                                           AwayTeamId = a.Element("AwayTeam_Id") == null ? "" : a.Element("AwayTeam_Id").Value,
                                                           Location = a.Element("Location") == null ? "" : a.Element("Location").Value,
                                                           DettaglioMatch = ((DateTime)a.Element("Date")).ToString("d MMM HH:mm"),
-                                                          HomeStemma = Global.SquadreList.Where(squadra => squadra.Value.Nome.ToLower() == a.Element("HomeTeam").Value.ToLower()).Select(squadra => squadra.Value.Stemma).FirstOrDefault(),
-                                                          AwayStemma = Global.SquadreList.Where(squadra => squadra.Value.Nome.ToLower() == a.Element("AwayTeam").Value.ToLower()).Select(squadra => squadra.Value.Stemma).FirstOrDefault(),
+                                                          HomeStemma = Global.SquadreList.Where(squadra => a.Element("HomeTeam") != null && squadra.Value.Nome.ToLower() == a.Element("HomeTeam").Value.ToLower()).Select(squadra => squadra.Value.Stemma).FirstOrDefault(),
+                                                          AwayStemma = Global.SquadreList.Where(squadra => a.Element("AwayTeam") != null && squadra.Value.Nome.ToLower() == a.Element("AwayTeam").Value.ToLower()).Select(squadra => squadra.Value.Stemma).FirstOrDefault(),
                                                           Intestazione = false,
                                                       };
 
