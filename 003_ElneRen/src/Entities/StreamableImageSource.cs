@@ -33,10 +33,12 @@ namespace ElneRen.Entities
                 //Needs to be a writing stream (bits read)
                 if (value != null)
                 {
-                    // Uses Length, so the stream must support it. Reading starts from the stream's
-                    // current position.
-                    ImageRaw = new byte[value.Length];
-                    value.Read(ImageRaw, 0, ImageRaw.Length);
+                    // Reading starts from the stream's current position and continues to its end.
+                    using (var copy = new MemoryStream())
+                    {
+                        value.CopyTo(copy);
+                        ImageRaw = copy.ToArray();
+                    }
                     
                     // The factory creates a fresh stream on each call, because an ImageSource may
                     // ask for the stream more than once.
