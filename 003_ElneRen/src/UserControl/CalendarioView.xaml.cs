@@ -18,7 +18,7 @@ namespace ElneRen.UserControl
         /// </summary>
         async private void dettaglioSquadra_Click(object sender, EventArgs e)
         {
-            string s = ((MyBaseControl)sender).Tag.ToString();
+            string s = ((MyBaseControl)sender).Tag?.ToString();
             // An empty name opens no team details.
             if (s != "" && s != null)
             {
