@@ -15,7 +15,7 @@ namespace ElneRen.UserControl.Stagione
 
         async void dettaglioSquadra_Tapped(object sender, EventArgs e)
         {
-            string tagSquadra = ((MyBaseControl)sender).Tag.ToString();
+            string tagSquadra = ((MyBaseControl)sender).Tag?.ToString();
             // An empty tag leaves the selection unchanged and opens nothing.
             if ((tagSquadra != null) && (tagSquadra != ""))
             {
