@@ -17,7 +17,7 @@ namespace ElneRen.UserControl.Storico
             // Tag holds the team name bound from NomeSquadra; a sender that isn't a MyBaseControl
             // makes this cast throw.
             MyBaseControl myBtn = (MyBaseControl)sender;
-            string NomeSquadraToCheck = myBtn.Tag.ToString();
+            string NomeSquadraToCheck = myBtn.Tag?.ToString();
 
             // An empty name skips everything and leaves the current selection unchanged.
             if (NomeSquadraToCheck != null && NomeSquadraToCheck != "")
