@@ -49,9 +49,9 @@ namespace ElneRen.UserControl
 		{
 
 			model = (ModelBase)BindingContext;
-			// Any toggle marks the terms accepted, which enables the OK button because its
-			// IsEnabled is bound to TermsOfUseAccepted.
-			model.TermsOfUseAccepted = true;
+			// The switch state sets whether the terms are accepted, which enables the OK button
+			// because its IsEnabled is bound to TermsOfUseAccepted.
+			model.TermsOfUseAccepted = e.Value;
 			// Persists the switch state so the choice survives restarts.
 			Plugin.Settings.CrossSettings.Current.AddOrUpdateValue("IntroBlogVisualizzato", chkTermsOfUse.IsToggled);
 		}
