@@ -282,6 +282,11 @@ namespace ElneRen.ViewModel
                 return new List<CalendarioEnt>();
             }
 
+            if (_calendario == null || _calendario == "")
+            {
+                return new List<CalendarioEnt>();
+            }
+
             XNamespace defaultNamespace = "http://xmlsoccer.com";
 
             TextReader textReader = new StringReader(_calendario);
