@@ -360,7 +360,17 @@ namespace ElneRen.ViewModel
 						Avatar = Avatar.AvatarLink
 					};
 
-					var objectId = await InserisciCommento(commento);
+					int objectId;
+					try
+					{
+						objectId = await InserisciCommento(commento);
+					}
+					catch (Exception)
+					{
+						BusyRunning = false;
+						_saving = false;
+						return;
+					}
 
 					// A reply takes its parent's Id so the sort below keeps it with the parent. A
 					// top-level comment takes the id returned by the insert, with an empty
@@ -414,14 +424,19 @@ namespace ElneRen.ViewModel
 
 								// These fields are written on the list entries themselves, not on
 								// copies, before each entry is passed as the notification payload.
+								var dataOraInLista = commentoInLista.DataOra;
+								var isReplyInLista = commentoInLista.IsReply;
 								commentoInLista.DataOra = DateTime.Now;
 								commentoInLista.IsReply = false;
 								commentoInLista.FonteId = CommentiEnt.Fonte;
 								commentoInLista.DataId = CommentiEnt.DataId;
 								commentoInLista.MatchId = commento.MatchId;
-								// Not awaited. AggiungiNotifica swallows its own exceptions, so a
-								// failed notification does not stop the loop.
-								AggiungiNotifica(commentoInLista, Avatar.AvatarLink);
+								// Awaited, then the entry's time and reply flag are put back.
+								// AggiungiNotifica swallows its own exceptions, so a failed
+								// notification does not stop the loop.
+								await AggiungiNotifica(commentoInLista, Avatar.AvatarLink);
+								commentoInLista.DataOra = dataOraInLista;
+								commentoInLista.IsReply = isReplyInLista;
 							}
 
 						}
