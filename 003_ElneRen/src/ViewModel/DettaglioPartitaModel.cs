@@ -445,10 +445,10 @@ namespace ElneRen.ViewModel
                 m.GoalHome = goals.Value<string>("home") != null ? int.Parse(goals["home"].ToString()) : 0;
                 m.GoalAway = goals.Value<string>("away") != null ? int.Parse(goals["away"].ToString()) : 0;
                 m.Risultato = m.GoalHome.ToString() + " - " + m.GoalAway.ToString();
-                m.GoalPTHome = score["halftime"]!=null?(int)score["halftime"]["home"]:0;
-                m.GoalPTAway = score["halftime"] != null?(int)score["halftime"]["away"]:0;
+                m.GoalPTHome = score["halftime"]!=null?((int?)score["halftime"]["home"] ?? 0):0;
+                m.GoalPTAway = score["halftime"] != null?((int?)score["halftime"]["away"] ?? 0):0;
                 {
-                    foreach (var ojh in statisticsHome)
+                    foreach (var ojh in statisticsHome ?? new JArray())
                     {
                         // Type labels are compared in lower case. Unknown types are ignored and
                         // the related fields keep their defaults.
@@ -474,7 +474,7 @@ namespace ElneRen.ViewModel
                                 break;
                         }
                     }
-                    foreach (var oja in statisticsAway)
+                    foreach (var oja in statisticsAway ?? new JArray())
                     {
                         switch (oja["type"].ToString().ToLower())
                         {
@@ -1263,7 +1263,7 @@ namespace ElneRen.ViewModel
                     _votazioneAwayList.Add(v);
                 }
             }
-            eventiSostituzioniHomeList = _dettaglioPartita.DettaglioSostitutiHome.ToList();
+            eventiSostituzioniHomeList = _dettaglioPartita.DettaglioSostitutiHome != null ? _dettaglioPartita.DettaglioSostitutiHome.ToList() : null;
             if (eventiSostituzioniHomeList != null && eventiSostituzioniHomeList.Count() > 0)
             {
                 foreach (var p in eventiSostituzioniHomeList)
@@ -1284,7 +1284,7 @@ namespace ElneRen.ViewModel
                 }
             }
 
-            eventiSostituzioniAwayList = _dettaglioPartita.DettaglioSostitutiAway.ToList();
+            eventiSostituzioniAwayList = _dettaglioPartita.DettaglioSostitutiAway != null ? _dettaglioPartita.DettaglioSostitutiAway.ToList() : null;
             if (eventiSostituzioniAwayList != null && eventiSostituzioniAwayList.Count() > 0)
             {
                 foreach (var p in eventiSostituzioniAwayList)
