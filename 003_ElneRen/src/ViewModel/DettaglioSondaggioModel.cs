@@ -130,8 +130,7 @@ namespace ElneRen.ViewModel
                 try
                 {
                     // The first vote only adds. A change removes the old vote and then adds the
-                    // new one. Local counts are adjusted only after both calls return without
-                    // throwing.
+                    // new one. Local state is adjusted after each call returns without throwing.
                     if (oldIndex == -1)
                     {
                         await InviaVoto(sondaggioEnt, newIndex);
@@ -142,8 +141,10 @@ namespace ElneRen.ViewModel
                     else
                     {
                         await RimuoviVoto(sondaggioEnt, oldIndex);
-                        await InviaVoto(sondaggioEnt, newIndex);
                         sondaggioEnt.RisposteList[oldIndex].NumeroVoti--;
+                        CrossSettings.Current.AddOrUpdateValue($"sondaggio_{sondaggioEnt.Id}", -1);
+                        oldIndex = -1;
+                        await InviaVoto(sondaggioEnt, newIndex);
                         sondaggioEnt.RisposteList[newIndex].NumeroVoti++;
                     }
                     sondaggioEnt.TuoVoto = sondaggioEnt.RisposteList.ElementAt(newIndex).Testo;
@@ -161,7 +162,13 @@ namespace ElneRen.ViewModel
                     // the new answer.
                     var action = new Task(async () =>
                     {
-                        await InserisciVotoUser(sondaggioEnt, oldIndex);
+                        try
+                        {
+                            await InserisciVotoUser(sondaggioEnt, oldIndex);
+                        }
+                        catch (Exception)
+                        {
+                        }
                     });
                     action.Start();
 
