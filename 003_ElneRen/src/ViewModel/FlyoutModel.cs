@@ -26,6 +26,8 @@ namespace ElneRen.ViewModel
         /// </summary>
         public void ShowFlyout(TimeSpan time)
         {
+            if (this.timerService != null)
+                this.timerService.Tick -= FlyoutTimerService_Tick;
             this.timerService = App.CreateService.TimerService("Flyout");
             this.timerService.Start(0, (int)time.TotalMilliseconds);
             this.timerService.Tick += FlyoutTimerService_Tick;
