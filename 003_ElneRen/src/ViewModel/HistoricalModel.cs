@@ -98,17 +98,17 @@ namespace ElneRen.ViewModel
             }
 
             CaricaStagioniClassificaList();
-            if (_stagioniClassificaList != null)
+            if (_stagioniClassificaList != null && _stagioniClassificaList.Count > 0)
             {
-                // CaricaStagioniClassificaList always assigns a new collection, so the null check
-                // never skips this. Seasons are inserted at index 0, so First() is the most recent
+                // CaricaStagioniClassificaList always assigns a new collection, so only an empty
+                // list skips this. Seasons are inserted at index 0, so First() is the most recent
                 // season.
                 currentClassifica = _stagioniClassificaList.First();
                 _stagioniClassificaList.First().Opacity = 1;
             }
 
             CaricaStagioniTopScoresList();
-            if (_stagioniTopScoresList != null)
+            if (_stagioniTopScoresList != null && _stagioniTopScoresList.Count > 0)
             {
                 CurrentTopScores = _stagioniTopScoresList.First();
                 _stagioniTopScoresList.First().Opacity = 1;
@@ -157,7 +157,7 @@ namespace ElneRen.ViewModel
         /// "refresh" drops both cached lists and then replays the last view shown. Before any view
         /// has been shown, arg stays "refresh" and matches neither case below.
         /// </summary>
-        private void AggiornaDati(string arg)
+        private async void AggiornaDati(string arg)
         {
             Global.ModuloAttuale = "LiveScoreModel";
             Global.RoutineAttuale = "AggiornaDati - Arg: " + arg;
@@ -175,14 +175,14 @@ namespace ElneRen.ViewModel
             switch (arg)
             {
                 case "classifica":
-                    AbilitaClassifica();
+                    await AbilitaClassifica();
                     break;
                 case "marcatori":
-                    AbilitaMarcatori();
+                    await AbilitaMarcatori();
                     break;
             }
 
-            VisualizzaDati(arg);
+            await VisualizzaDati(arg);
         }
 
         /// <summary>
@@ -764,9 +764,15 @@ namespace ElneRen.ViewModel
                 // The cached table is shown at once, then a fresh copy is fetched off the UI
                 // thread.
                 ElaboraClassifica();
+                GruppoEnt stagioneRichiesta = _currentClassifica;
                 Task.Run(async () =>
                 {
-                    string tmpCl = await ParseServiceClassifica.GetStoricoLeaderBoard(SerieSelezionata.Key, _currentClassifica.Id, false);
+                    string tmpCl = await ParseServiceClassifica.GetStoricoLeaderBoard(SerieSelezionata.Key, stagioneRichiesta.Id, false);
+                    // A season chosen meanwhile has its own load in progress.
+                    if (stagioneRichiesta != _currentClassifica)
+                    {
+                        return;
+                    }
                     // The table is re-rendered only when the fresh copy differs and is non-empty.
                     // An empty download never overwrites a good cached table. BusyRunning is
                     // cleared on every branch.
@@ -774,11 +780,15 @@ namespace ElneRen.ViewModel
                     {
                         if (tmpCl != null && tmpCl != "")
                         {
-                            _classifica = tmpCl;
                             // ElaboraClassifica touches bound properties and the view, so it must
                             // run on the main thread.
                             Device.BeginInvokeOnMainThread(() =>
                             {
+                                if (stagioneRichiesta != _currentClassifica)
+                                {
+                                    return;
+                                }
+                                _classifica = tmpCl;
                                 ElaboraClassifica();
                                 BusyRunning = false;
                             });
@@ -821,18 +831,28 @@ namespace ElneRen.ViewModel
             else
             {
                 MostraMarcatori();
+                GruppoEnt stagioneRichiesta = _currentTopScores;
                 Task.Run(async () =>
                 {
-                    string tmpScores = await ParseServiceTopScores.GetStoricoTopScores(SerieSelezionata.Key, _currentTopScores.Id, false);
+                    string tmpScores = await ParseServiceTopScores.GetStoricoTopScores(SerieSelezionata.Key, stagioneRichiesta.Id, false);
+                    // A season chosen meanwhile has its own load in progress.
+                    if (stagioneRichiesta != _currentTopScores)
+                    {
+                        return;
+                    }
                     if (_topScores != tmpScores)
                     {
                         if (tmpScores != null && tmpScores != "")
                         {
-                            _topScores = tmpScores;
                             // MostraMarcatori rebuilds the view, so it is marshalled to the main
                             // thread.
                             Device.BeginInvokeOnMainThread(() =>
                             {
+                                if (stagioneRichiesta != _currentTopScores)
+                                {
+                                    return;
+                                }
+                                _topScores = tmpScores;
                                 MostraMarcatori();
                                 BusyRunning = false;
                             });
