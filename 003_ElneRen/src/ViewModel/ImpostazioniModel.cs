@@ -826,18 +826,15 @@ namespace ElneRen.ViewModel
             {
                 UserName = "Administrator";
             }
-            else
+            if (App.UserForLiveTesting.ToLower() != UserName.ToLower())  //Per lo user di live test il controllo del nome viene bypassato
             {
-                if (App.UserForLiveTesting.ToLower() != UserName.ToLower())  //Per lo user di live test il controllo del nome viene bypassato
+                bool disponibile = await ParseServiceSettings.ControlloUserNameAsync(UserName);
+                if (disponibile == false)
                 {
-                    bool disponibile = await ParseServiceSettings.ControlloUserNameAsync(UserName);
-                    if (disponibile == false)
-                    {
-                        ris = AppResources.user_esistente;
-                        BusyRunning = false;
-                        await View.DisplayAlert(AppResources.appname.Replace("<team>", App.SquadraApp), ris, "Ok");
-                        return false;
-                    }
+                    ris = AppResources.user_esistente;
+                    BusyRunning = false;
+                    await View.DisplayAlert(AppResources.appname.Replace("<team>", App.SquadraApp), ris, "Ok");
+                    return false;
                 }
             }
             BusyRunning = false;
@@ -1421,6 +1418,7 @@ namespace ElneRen.ViewModel
                 Impostazioni.GoogleLogin = GoogleLogin;
                 CrossSettings.Current.AddOrUpdateValue("userid", Impostazioni.UserId);
                 CrossSettings.Current.AddOrUpdateValue("username", Impostazioni.UserName);
+                CrossSettings.Current.AddOrUpdateValue("UserName", Impostazioni.UserName);
                 CrossSettings.Current.AddOrUpdateValue("googlelogin", true);
                 UserName = Impostazioni.UserName;
 
@@ -1438,6 +1436,8 @@ namespace ElneRen.ViewModel
             var webClient = new WebClient();
             webClient.DownloadDataCompleted += async (s, e) =>
             {
+                if (e.Cancelled || e.Error != null)
+                    return;
                 var ms = new MemoryStream(e.Result);
 
                 await AggiornaAvatar(null, ms);
