@@ -15,7 +15,7 @@ namespace ElneRen.ViewModel
     {
         private Xamarin.Forms.ContentView _notizieView;
 
-        public Xamarin.Forms.View NotizieView { get { entry.BackgroundColor = Xamarin.Forms.Color.Red; return entry; }
+        public Xamarin.Forms.View NotizieView { get { return _notizieView; }
             set { RaisePropertyChanged("NotizieView"); } }
 
         /// <summary>
