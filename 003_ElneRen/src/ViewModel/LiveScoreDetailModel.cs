@@ -750,10 +750,10 @@ namespace ElneRen.ViewModel
                         if (_dettaglioPartitaLive.DettaglioVideoGoalHome != null && _dettaglioPartitaLive.DettaglioVideoGoalHome.Count > 0)
                         {
                             int progrEventoVideoHome = 0;
-                            // This walks every goal event in eventi, home and away alike. It hands
+                            // This walks the home goal events in eventi. It hands
                             // out the ';' entries by position, and each entry is split on ',' into
                             // that goal's video ids.
-                            foreach (Evento e in eventi.Where(e => e.Tipo == (int)TipoEvento.Goal))
+                            foreach (Evento e in eventi.Where(e => e.Tipo == (int)TipoEvento.Goal && e.AwayHome == "A"))
                             {
                                 if (_dettaglioPartitaLive.DettaglioVideoGoalHome.Count() > progrEventoVideoHome)
                                 {
@@ -766,7 +766,7 @@ namespace ElneRen.ViewModel
                         if (_dettaglioPartitaLive.DettaglioVideoGoalAway != null && _dettaglioPartitaLive.DettaglioVideoGoalAway.Count > 0)
                         {
                             int progrEventoVideoAway = 0;
-                            foreach (Evento e in eventi.Where(e => e.Tipo == (int)TipoEvento.Goal))
+                            foreach (Evento e in eventi.Where(e => e.Tipo == (int)TipoEvento.Goal && e.AwayHome == "B"))
                             {
                                 if (_dettaglioPartitaLive.DettaglioVideoGoalAway.Count() > progrEventoVideoAway)
                                 {
@@ -814,6 +814,7 @@ namespace ElneRen.ViewModel
                     eventi.AddRange(from a in _dettaglioPartitaLive.DettaglioCartelliniRossiHome
                                     select new Evento
                                     {
+                                        Guid = Guid.NewGuid().ToString(),
                                         TimingPartita = a.Minuto != null && a.Minuto != "" ? (int.Parse(a.Minuto.Replace("'", "").Replace("0+", "").Replace("5+", "")) < 46 ? EnumTimingPartita.PrimoTempo : EnumTimingPartita.SecondoTempo) : EnumTimingPartita.PartitaFinita,
                                         Minuto = a.Minuto,
                                         MinutoInt = Int32.Parse(a.Minuto.Replace("'", "").Replace("0+", "").Replace("5+", "")),
@@ -829,6 +830,7 @@ namespace ElneRen.ViewModel
                     eventi.AddRange(from a in _dettaglioPartitaLive.DettaglioCartelliniRossiAway
                                     select new Evento
                                     {
+                                        Guid = Guid.NewGuid().ToString(),
                                         TimingPartita = a.Minuto != null && a.Minuto != "" ? (int.Parse(a.Minuto.Replace("'", "").Replace("0+", "").Replace("5+", "")) < 46 ? EnumTimingPartita.PrimoTempo : EnumTimingPartita.SecondoTempo) : EnumTimingPartita.PartitaFinita,
                                         Minuto = a.Minuto,
                                         MinutoInt = Int32.Parse(a.Minuto.Replace("'", "").Replace("0+", "").Replace("5+", "")),
@@ -1303,6 +1305,7 @@ namespace ElneRen.ViewModel
                 // 0 refuses every new alert.
                 if (Global.PushAltrePartite.Count >= (int)Global.MaxPushAltrePartite)
                 {
+                    BusyRunning = false;
                     return;
                 }
 
@@ -1645,7 +1648,17 @@ namespace ElneRen.ViewModel
                     // The server id is used only for a top-level comment. A reply instead takes
                     // its parent's Id below, so the final sort on Id, then Id_Reply, then DataOra
                     // keeps it under the parent.
-                    int commentoId = await InserisciCommento(commento);
+                    int commentoId;
+                    try
+                    {
+                        commentoId = await InserisciCommento(commento);
+                    }
+                    catch (Exception)
+                    {
+                        BusyRunning = false;
+                        _saving = false;
+                        return;
+                    }
 
                     if (_replicaAlCommento != null && _replicaAlCommento.IsReply)
                     {
@@ -2080,9 +2093,17 @@ namespace ElneRen.ViewModel
 
             int progr = 0;
 
-            TextReader reader = new StringReader(_commentary);
-            // An empty or malformed commentary payload throws here and out of the method.
-            xmlDocCalendario = XDocument.Load(reader);
+            // An empty or malformed commentary payload keeps the current list and ends the method.
+            try
+            {
+                TextReader reader = new StringReader(_commentary);
+                xmlDocCalendario = XDocument.Load(reader);
+            }
+            catch (Exception)
+            {
+                BusyRunning = false;
+                return;
+            }
 
 
             // This query is lazy and progr is captured by the lambda. Count() and ElementAt(0)
@@ -2429,9 +2450,8 @@ namespace ElneRen.ViewModel
             get { return showLiveSoundIsVisible; }
             set
             {
-                // Global.SoundSettingEnt is read here before any null test, so it must be set
-                // before this property is assigned.
-                if (Global.SoundSettingEnt.LiveSoundIsEnabled)
+                // Without sound settings the button stays hidden.
+                if (Global.SoundSettingEnt != null && Global.SoundSettingEnt.LiveSoundIsEnabled)
                 {
                     showLiveSoundIsVisible = value;
                 }
@@ -2443,11 +2463,12 @@ namespace ElneRen.ViewModel
                     }
 
                     // This setter runs on every refresh of UpdateLiveScore_Aggiorna. While these
-                    // conditions hold, the activation question is started again each time, without
-                    // being awaited.
-                    if (Global.SoundSettingEnt.NumMinEsecuzioni <= Global.NumeroEsecuzioni && Global.SoundList != null && Global.SoundList.Count() > 0)
+                    // conditions hold and the question has not been asked yet, the activation
+                    // question is started once, without being awaited.
+                    if (Global.SoundSettingEnt != null && Global.SoundSettingEnt.NumMinEsecuzioni <= Global.NumeroEsecuzioni && Global.SoundList != null && Global.SoundList.Count() > 0 && !CrossSettings.Current.GetValueOrDefault("LiveSoundRequest", false))
                     {
                         showLiveSoundIsVisible = false;
+                        CrossSettings.Current.AddOrUpdateValue("LiveSoundRequest", true);
                         ControlloAttivazioneLiveSound();
                     }
                     else
@@ -2853,7 +2874,7 @@ namespace ElneRen.ViewModel
                     foreach (DettaglioEventiYouTube dettaglioVideo in videoList)
                     {
                         // Search results are matched back to events through EventoGuid. Only goal
-                        // events were given a Guid when the timeline was built.
+                        // and red-card events were given a Guid when the timeline was built.
                         Evento evento = eventi.Where(ev => ev.Guid == dettaglioVideo.EventoGuid).FirstOrDefault();
                         if (evento != null)
                         {
