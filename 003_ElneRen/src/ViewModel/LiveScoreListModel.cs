@@ -286,6 +286,8 @@ namespace ElneRen.ViewModel
                 return;
             }
 
+            NessunaPartitaInCorso = false;
+            NessunaPartitaTuaSquadra = false;
             NoAltrePartiteInCorso = false;
 
             // Cleaned before the comparison below, so the stored copy and the new one are compared
@@ -315,7 +317,7 @@ namespace ElneRen.ViewModel
                                      DataCompleta = (livescore.Element("Date") == null ? DateTime.Now : (DateTime)livescore.Element("Date")),
                                      Data = livescore.Element("Date") == null ? "" : ((DateTime)livescore.Element("Date")).ToString("d"),
                                      Ora = livescore.Element("Date") == null ? "" : ((DateTime)livescore.Element("Date")).ToString("t"),
-                                     Incontro = livescore.Element("HomeTeam") + " - " + livescore.Element("AwayTeam"),
+                                     Incontro = livescore.Element("HomeTeam").Value + " - " + livescore.Element("AwayTeam").Value,
                                      Serie = livescore.Element("League") == null ? "" : livescore.Element("League").Value,
                                      SerieDettaglio = livescore.Element("DetailLeague") == null ? (livescore.Element("League") == null ? "" : livescore.Element("League").Value) : livescore.Element("DetailLeague").Value,
                                      Priorita = livescore.Element("Priorita") == null ? 10 : int.Parse(livescore.Element("Priorita").Value),
@@ -325,7 +327,7 @@ namespace ElneRen.ViewModel
                                      SquadraAway = livescore.Element("AwayTeam") == null ? "": livescore.Element("AwayTeam").Value,
                                      SquadraHome_Id = livescore.Element("HomeTeam_Id") == null ? "" : livescore.Element("HomeTeam_Id").Value,
                                      SquadraAway_Id = livescore.Element("AwayTeam_Id") == null ? "" : livescore.Element("AwayTeam_Id").Value,
-                                     Risultato = livescore.Element("HomeTeam") + ": " + livescore.Element("HomeGoals").Value + " " + livescore.Element("HomeTeam") + ": " + livescore.Element("AwayGoals").Value,                                     
+                                     Risultato = livescore.Element("HomeTeam").Value + ": " + livescore.Element("HomeGoals").Value + " " + livescore.Element("AwayTeam").Value + ": " + livescore.Element("AwayGoals").Value,                                     
                                      GoalHome = (livescore.Element("HomeGoals") == null || livescore.Element("HomeGoals").Value == "" ? 0 : (int)livescore.Element("HomeGoals")),
                                      GoalAway = (livescore.Element("AwayGoals") == null || livescore.Element("AwayGoals").Value == "" ? 0 : (int)livescore.Element("AwayGoals")),
                                      Commentary = (livescore.Element("Commentary") == null ? false : (livescore.Element("Commentary").Value.ToLower() == "yes" ? true : false)),                                    
