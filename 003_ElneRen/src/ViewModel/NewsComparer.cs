@@ -20,7 +20,7 @@ namespace ElneRen.ViewModel
 		{
 			if (obj == null) return 0;
 
-			var id = obj.Key.GetHashCode();
+			var id = obj.Key == null ? 0 : obj.Key.GetHashCode();
 
 			var hRef = obj.Key == null ? 0 : obj.Key.GetHashCode();
 
