@@ -218,13 +218,8 @@ namespace ElneRen.ViewModel
             // Aggiornamento della toolbar con il numero di notifiche aggiornato
             App.NotizieModel.View.CreaToolbar(numeroNonVisualizzate);
 
-            // Zero unread turns the empty message on even while read items are still listed. This
-            // method never turns the message off; only ElencoNotifiche sets it from the list
-            // count.
-            if( numeroNonVisualizzate == 0)
-            {
-                this.NessunaNotificaIsVisible = true;
-            }
+            // The empty message follows the list count, whether the items are read or not.
+            this.NessunaNotificaIsVisible = (this.notificheList.Count == 0);
         }
 
         public AsyncCommand<NotificheEnt> VisualizzaNotificaCommand { get; private set; }
