@@ -528,34 +528,43 @@ namespace ElneRen.ViewModel
                                     streamData = StringToStream(chiavePerCache);
                                 }
                                 notiziaList = GetBlogList(streamData, null, news);
+                                if (notiziaList != null)
+                                {
+                                    _notizieList.AddRange(notiziaList);
+                                }
                                 // Runs detached and is never awaited. Only a download that differs
                                 // from the cached text overwrites both caches, appends the parsed
                                 // items and rebuilds the view. An identical download changes
                                 // nothing.
+                                string urlCache = _url;
                                 var task = new Task(async () =>
                                 {
-                                    if (await Global.InternetIsAvailable())
+                                    try
                                     {
-                                        var client = new System.Net.Http.HttpClient();
-                                        streamData = await client.GetStreamAsync(_url);
-                                        string stringaCacheNuova = StreamToString(streamData);
-                                        if (stringaCacheEsistente != stringaCacheNuova)
+                                        if (await Global.InternetIsAvailable())
                                         {
-                                            CrossSettings.Current.AddOrUpdateValue(key, stringaCacheNuova);
-                                            // Remove then Add keeps one entry per URL; Remove on a
-                                            // missing key does nothing.
-                                            notizieCacheDict.Remove(_url);
-                                            notizieCacheDict.Add(_url, stringaCacheNuova);
-                                            notiziaList = GetBlogList(streamData, null, news);
-                                            if (notiziaList != null)
+                                            var client = new System.Net.Http.HttpClient();
+                                            Stream streamNuovo = await client.GetStreamAsync(urlCache);
+                                            string stringaCacheNuova = StreamToString(streamNuovo);
+                                            if (stringaCacheEsistente != stringaCacheNuova)
                                             {
-                                                _notizieList.AddRange(notiziaList);
+                                                CrossSettings.Current.AddOrUpdateValue(key, stringaCacheNuova);
+                                                // Remove then Add keeps one entry per URL; Remove on a
+                                                // missing key does nothing.
+                                                notizieCacheDict.Remove(urlCache);
+                                                notizieCacheDict.Add(urlCache, stringaCacheNuova);
+                                                List<NotiziaEnt> notiziaListNuova = GetBlogList(streamNuovo, null, news);
+                                                if (notiziaListNuova != null)
+                                                {
+                                                    _notizieList.AddRange(notiziaListNuova);
+                                                }
+                                                // True because this runs off the UI thread, so the
+                                                // rebuild has to be marshalled to the main thread.
+                                                AggiornaViewNotizie(true);
                                             }
-                                            // True because this runs off the UI thread, so the
-                                            // rebuild has to be marshalled to the main thread.
-                                            AggiornaViewNotizie(true);
                                         }
                                     }
+                                    catch (Exception) { }
                                 });
                                 task.Start();
                                 continue;
@@ -826,25 +835,30 @@ namespace ElneRen.ViewModel
                                 }
                                 notiziaList = App.CreateService.TwitterServices().ElencoTweetsToList(stringaCacheEsistente, _url);
                                 _notizieList.AddRange(notiziaList);
+                                string urlCache = _url;
                                 var task = new Task(async () =>
                                 {
-                                    if (await Global.InternetIsAvailable())
+                                    try
                                     {
-                                        App.CreateService.TwitterServices().GetAccessToken(Global.SquadraSelezionata.Twitter.ConsumerApi, Global.SquadraSelezionata.Twitter.ConsumerKey);                                                                                                                        
-                                        string stringaCacheNuova = await App.CreateService.TwitterServices().ElencoTweets(tweetService);
-                                        if (stringaCacheEsistente != stringaCacheNuova)
+                                        if (await Global.InternetIsAvailable())
                                         {
-                                            CrossSettings.Current.AddOrUpdateValue(key, stringaCacheNuova);
-                                            notizieCacheDict.Remove(_url);
-                                            notizieCacheDict.Add(_url, stringaCacheNuova);                                           
-                                            notiziaList = App.CreateService.TwitterServices().ElencoTweetsToList(stringaCacheNuova,_url);
-                                            if (notiziaList != null)
+                                            App.CreateService.TwitterServices().GetAccessToken(Global.SquadraSelezionata.Twitter.ConsumerApi, Global.SquadraSelezionata.Twitter.ConsumerKey);                                                                                                                        
+                                            string stringaCacheNuova = await App.CreateService.TwitterServices().ElencoTweets(tweetService);
+                                            if (stringaCacheEsistente != stringaCacheNuova)
                                             {
-                                                _notizieList.AddRange(notiziaList);
+                                                CrossSettings.Current.AddOrUpdateValue(key, stringaCacheNuova);
+                                                notizieCacheDict.Remove(urlCache);
+                                                notizieCacheDict.Add(urlCache, stringaCacheNuova);                                           
+                                                List<NotiziaEnt> notiziaListNuova = App.CreateService.TwitterServices().ElencoTweetsToList(stringaCacheNuova, urlCache);
+                                                if (notiziaListNuova != null)
+                                                {
+                                                    _notizieList.AddRange(notiziaListNuova);
+                                                }
+                                                AggiornaViewNotizie(true);
                                             }
-                                            AggiornaViewNotizie(true);
                                         }
                                     }
+                                    catch (Exception) { }
                                 });
                                 task.Start();
                                 continue;
@@ -942,23 +956,27 @@ namespace ElneRen.ViewModel
                             streamData = StringToStream(stringaCacheEsistente);
                             var task = new Task(async () =>
                             {
-                                if (await Global.InternetIsAvailable())
+                                try
                                 {
-                                    var client = new System.Net.Http.HttpClient();
-                                    streamData = await client.GetStreamAsync(_url);
-                                    string stringaCacheNuova = StreamToString(streamData);
-                                    if (stringaCacheEsistente != stringaCacheNuova)
+                                    if (await Global.InternetIsAvailable())
                                     {
-                                        notizieCacheDict.Remove(_url);
-                                        notizieCacheDict.Add(_url, stringaCacheNuova);
-                                        notiziaList = GetBlogList(streamData, null, news);
-                                        if (notiziaList != null)
+                                        var client = new System.Net.Http.HttpClient();
+                                        streamData = await client.GetStreamAsync(_url);
+                                        string stringaCacheNuova = StreamToString(streamData);
+                                        if (stringaCacheEsistente != stringaCacheNuova)
                                         {
-                                            _notizieList.AddRange(notiziaList);
+                                            notizieCacheDict.Remove(_url);
+                                            notizieCacheDict.Add(_url, stringaCacheNuova);
+                                            notiziaList = GetBlogList(streamData, null, news);
+                                            if (notiziaList != null)
+                                            {
+                                                _notizieList.AddRange(notiziaList);
+                                            }
+                                            AggiornaViewNotizie(true);
                                         }
-                                        AggiornaViewNotizie(true);
                                     }
                                 }
+                                catch (Exception) { }
                             });
                             task.Start();
                         }
@@ -1041,23 +1059,27 @@ namespace ElneRen.ViewModel
                             streamData = StringToStream(stringaCacheEsistente);
                             var task = new Task(async () =>
                             {
-                                if (await Global.InternetIsAvailable())
+                                try
                                 {
-                                    var client = new System.Net.Http.HttpClient();
-                                    streamData = await client.GetStreamAsync(_url);
-                                    string stringaCacheNuova = StreamToString(streamData);
-                                    if (stringaCacheEsistente != stringaCacheNuova)
+                                    if (await Global.InternetIsAvailable())
                                     {
-                                        notizieCacheDict.Remove(_url);
-                                        notizieCacheDict.Add(_url, stringaCacheNuova);
-                                        notiziaList = GetBlogList(streamData, null, news);
-                                        if (notiziaList != null)
+                                        var client = new System.Net.Http.HttpClient();
+                                        streamData = await client.GetStreamAsync(_url);
+                                        string stringaCacheNuova = StreamToString(streamData);
+                                        if (stringaCacheEsistente != stringaCacheNuova)
                                         {
-                                            _notizieList.AddRange(notiziaList);
+                                            notizieCacheDict.Remove(_url);
+                                            notizieCacheDict.Add(_url, stringaCacheNuova);
+                                            notiziaList = GetBlogList(streamData, null, news);
+                                            if (notiziaList != null)
+                                            {
+                                                _notizieList.AddRange(notiziaList);
+                                            }
+                                            AggiornaViewNotizie(true);
                                         }
-                                        AggiornaViewNotizie(true);
                                     }
                                 }
+                                catch (Exception) { }
                             });
                             task.Start();
                         }
@@ -1172,7 +1194,7 @@ namespace ElneRen.ViewModel
                 if (_fontiNotizieIsVisible != value)
                 {
                     _fontiNotizieIsVisible = value;
-                    RaisePropertyChanged("FontoNotizieIsVisible");
+                    RaisePropertyChanged("FontiNotizieIsVisible");
                 }
             }
         }
@@ -2016,6 +2038,11 @@ namespace ElneRen.ViewModel
                 }
             }
             string tipoAzioneYourLike = "new";
+            if (likeEntNotizie == null)
+            {
+                aggiungiLikeInCorso = false;
+                return;
+            }
             // Needs likeEntNotizie to have been loaded by AggiornaLikeNotizie.
             LikeEnt likeEnt = likeEntNotizie.Where(l => l.Data.CompareTo(dtLike) == 0).FirstOrDefault();
             // The user's first reaction to this article: count it, creating the total when the
@@ -2377,7 +2404,7 @@ namespace ElneRen.ViewModel
             // Titles over 40 characters give their first 40 characters as id, the same cut as the
             // news page's comment button; shorter titles are used whole. The publication date text
             // becomes the Id.
-            if (_dettaglioNotiziaEnt.Titolo.Length > 40)
+            if ((_dettaglioNotiziaEnt.Titolo ?? "").Length > 40)
             {
                 id = _dettaglioNotiziaEnt.Titolo.Substring(0, 40);
             }
@@ -2555,7 +2582,7 @@ namespace ElneRen.ViewModel
                 }
                 RaisePropertyChanged("CurrentMatchPosition");
             }
-            else
+            else if (nextMatchesList != null)
             {
                 if (currentNextMatchesPosition < nextMatchesList.Count() - 1)
                 {
