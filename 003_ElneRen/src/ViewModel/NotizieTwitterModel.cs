@@ -352,6 +352,8 @@ namespace ElneRen.ViewModel
             }
 
             caricamentoNotizieInCorso = true;
+            try
+            {
             Global.RoutineAttuale = "CaricaNotizie";
             Global.NoteRoutineAttuale = "[5]" + " Url:  " + _url;
 
@@ -444,13 +446,17 @@ namespace ElneRen.ViewModel
                                     st = notizia;
                                     streamData = StringToStream(notizia);
                                 }
-                                notiziaList = GetBlogList(streamData, null, cd);
+                                notiziaList = App.CreateService.TwitterServices().ElencoTweetsToList(st, _url);
+                                if (notiziaList != null)
+                                {
+                                    _notizieList.AddRange(notiziaList);
+                                }
                                 // Cached content is used at once, and the feed is fetched again in
-                                // a task that is started and not awaited. Because the lambda is
-                                // async, the task completes at its first await, and exceptions
-                                // inside it are not observed here. Settings, memory cache and list
+                                // a task that is started and not awaited. The task completes when
+                                // the async work ends, and exceptions inside it stay in the task
+                                // and are not observed here. Settings, memory cache and list
                                 // are updated only when the response differs from the cached text.
-                                new Task(async () =>
+                                Task.Run(async () =>
                                 {
                                     if (await Global.InternetIsAvailable())
                                     {
@@ -463,9 +469,9 @@ namespace ElneRen.ViewModel
                                             // Remove returns false without throwing when the key
                                             // is absent, so Remove plus Add either replaces or
                                             // inserts the entry.
-                                            notizieCacheDict.Remove(_url);
-                                            notizieCacheDict.Add(_url, result);
-                                            notiziaList = App.CreateService.TwitterServices().ElencoTweetsToList(result, _url);
+                                            notizieCacheDict.Remove(cd.Url);
+                                            notizieCacheDict.Add(cd.Url, result);
+                                            notiziaList = App.CreateService.TwitterServices().ElencoTweetsToList(result, cd.Url);
                                             if (notiziaList != null)
                                             {
                                                 _notizieList.AddRange(notiziaList);
@@ -473,7 +479,7 @@ namespace ElneRen.ViewModel
                                             AggiornaViewNotizie();
                                         }
                                     }
-                                }).Start();
+                                });
                                 // Skips the foreground download below, so a cached source adds no
                                 // network wait to this loop.
                                 continue;
@@ -540,8 +546,12 @@ namespace ElneRen.ViewModel
                 FontiNotizieIsVisible = true;
             }
 
+            }
+            finally
+            {
             caricamentoNotizieInCorso = false;
             DownloadProgressVisible = false;
+            }
         }
 
         private void AggiornaViewNotizie()
@@ -637,18 +647,18 @@ namespace ElneRen.ViewModel
                             var st = notizieCacheDict[_url];
                             streamData = StringToStream(st);
 
-                            new Task(async () =>
+                            Task.Run(async () =>
                             {
                                 if (await Global.InternetIsAvailable())
                                 {
                                     HttpClient hc = new HttpClient();
-                                    var stream = await hc.GetStreamAsync(_url);
+                                    var stream = await hc.GetStreamAsync(cd.Url);
                                     streamData = stream;
                                     var result = StreamToString(streamData);
                                     if (st != result)
                                     {
-                                        notizieCacheDict.Remove(_url);
-                                        notizieCacheDict.Add(_url, result);
+                                        notizieCacheDict.Remove(cd.Url);
+                                        notizieCacheDict.Add(cd.Url, result);
                                         notiziaList = GetBlogList(streamData, null, cd);
                                         if (notiziaList != null)
                                         {
@@ -657,7 +667,7 @@ namespace ElneRen.ViewModel
                                         AggiornaViewNotizie();
                                     }
                                 }
-                            }).Start();
+                            });
                         }
                         else
                         {
