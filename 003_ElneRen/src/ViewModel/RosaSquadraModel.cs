@@ -71,7 +71,18 @@ namespace ElneRen.ViewModel
             // Players must be loaded first, because the rating read takes RosaSquadraList as
             // input.
             await GetGiocatori(SquadraDaVisualizzare);
+            if (RosaSquadraList == null)
+            {
+                BusyRunning = false;
+                return;
+            }
             await GetVotiGiocatori(SquadraDaVisualizzare, forzaLettura);
+            if (RosaSquadraList == null)
+            {
+                ProblemaRicezioneDati(true);
+                BusyRunning = false;
+                return;
+            }
             // Assigning a fresh copy gives the bindings a new list instance before the page is
             // rebuilt.
             RosaSquadraList = RosaSquadraList.ToList();
