@@ -323,7 +323,7 @@ namespace ElneRen.ViewModel
 
                 SceltaNotizieList = SceltaNotizieList.ToList();
 
-                _sceltaNotizieOldList = _sceltaNotizieList.ToList();
+                _sceltaNotizieOldList = _sceltaNotizieList.Select(n => new SceltaNotiziaEnt { Descrizione = n.Descrizione, Url = n.Url, IsEnabled = n.IsEnabled, Selezionato = n.Selezionato, Priorita = n.Priorita, Encoding = n.Encoding }).ToList();
                 App.NotizieModel.RileggiNotizie = true;
             }
         }
@@ -351,7 +351,7 @@ namespace ElneRen.ViewModel
             for (var i = 0; i < _sceltaNotizieList.Count; i++)
             {
                 var nuova = _sceltaNotizieList.ElementAt(i);
-                var vecchia = _sceltaNotizieOldList.ElementAt(i);
+                var vecchia = _sceltaNotizieOldList.ElementAtOrDefault(i);
                 if (nuova==null || vecchia==null)
                 {
                     return true;
