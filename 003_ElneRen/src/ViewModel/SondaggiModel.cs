@@ -188,6 +188,7 @@ namespace ElneRen.ViewModel
             }
             catch (Exception)
             {
+                pageNumber -= 1;
                 ProblemaRicezioneDati(true);
             }
 
