@@ -133,8 +133,12 @@ namespace ElneRen.ViewModel
 
         private async void SettaSquadraPreferita()
         {            
+            if (SquadraPreferita == null)
+                return;
+
             // Saved by Nome, the key Inizializza uses to find it again.
             CrossSettings.Current.AddOrUpdateValue("SquadraPreferita", SquadraPreferita.Nome);            
+            SquadraPreferitaOld = SquadraPreferita;
            
             RaisePropertyChanged("SettaSquadraPreferitaIsVisible");
             RaisePropertyChanged("RimuoviSquadraPreferitaIsVisible");
