@@ -1149,7 +1149,7 @@ namespace ElneRen.ViewModel
                         // are read directly for the crest lookup, so a missing one throws, the
                         // catch below swallows it, and that series adds nothing.
                         var matches = xmlNextMatches.Descendants("Match").OrderBy(a => ((DateTime)a.Element("Date"))).Where(a => a != null && a.Element("League") != null
-                            && (a.Element("Time") == null || a.Element("Time").ToString().ToLower().IndexOf("finished") == -1 || a.Element("Time").ToString().ToLower().IndexOf("cancelled") == -1 || a.Element("Time").ToString().ToLower().IndexOf("postponed") == -1 || a.Element("Time").ToString().ToLower().IndexOf("abandoned") == -1)).Select(a => new NextMatchEnt
+                            && (a.Element("Time") == null || a.Element("Time").ToString().ToLower().IndexOf("finished") == -1 && a.Element("Time").ToString().ToLower().IndexOf("cancelled") == -1 && a.Element("Time").ToString().ToLower().IndexOf("postponed") == -1 && a.Element("Time").ToString().ToLower().IndexOf("abandoned") == -1)).Select(a => new NextMatchEnt
                         {
                             Data = (DateTime)a.Element("Date"),
                             MatchId = a.Element("Id") == null ? 0 : (int)a.Element("Id"),
@@ -2337,20 +2337,18 @@ namespace ElneRen.ViewModel
             else
             {
                 MostraGiornata();
+                var giornataMostrata = giornataInfoEnt;
                 var tmp = Task.Run(async () =>
                 {
                     var giornataListPressoTask = await ParseServiceGiornata.GetUltimaGiornata(serie, false);
                     cloudBusy = false;
                     // The background result replaces the cached round only when it has data that
-                    // differs. It is redrawn only if the round index no longer matches the one
-                    // last rendered.
-                    if (giornataListPressoTask != null && giornataListPressoTask.Data != "" && giornataInfoEnt.Data != giornataListPressoTask.Data)
+                    // differs, and only if the shown round has not been replaced meanwhile; it is
+                    // then redrawn.
+                    if (giornataInfoEnt == giornataMostrata && giornataListPressoTask != null && giornataListPressoTask.Data != "" && giornataInfoEnt.Data != giornataListPressoTask.Data)
                     {
                         giornataInfoEnt = giornataListPressoTask;
-                        if (_numeroGiornataVisualizzataIndex != _numeroGiornataIndex)
-                        {
-                            MostraGiornata();
-                        }
+                        MostraGiornata();
                     }
                 });
             }
