@@ -652,8 +652,11 @@ namespace ElneRen.ViewModel
                     }
                     if (_videos != null)
                     {
-                        _partiteSquadraList = _videos;
-                        RaisePropertyChanged("PartiteSquadraList");
+                        Device.BeginInvokeOnMainThread(() =>
+                        {
+                            _partiteSquadraList = _videos;
+                            RaisePropertyChanged("PartiteSquadraList");
+                        });
                     }
                 });
 
@@ -714,8 +717,11 @@ namespace ElneRen.ViewModel
                     }
                     if (_videos != null)
                     {
-                        _altrePartiteList = _videos;
-                        RaisePropertyChanged("AltrePartiteList");
+                        Device.BeginInvokeOnMainThread(() =>
+                        {
+                            _altrePartiteList = _videos;
+                            RaisePropertyChanged("AltrePartiteList");
+                        });
                     }
                 });
 
@@ -730,7 +736,7 @@ namespace ElneRen.ViewModel
         }
         public async void MostraPartite(ElneRen.Entities.Video match)
         {
-            if (match != null)
+            if (match != null && !string.IsNullOrEmpty(match.Url))
             {
                 List<Video> deserialized = new List<ElneRen.Entities.Video>();
                 // Url holds ';'-separated entries, each "base*url". For example, "A*x;B*y" gives
