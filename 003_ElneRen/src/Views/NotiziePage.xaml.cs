@@ -253,9 +253,9 @@ namespace ElneRen.Views
                 if ((v.Titolo == null || !v.Titolo.ToLower().StartsWith("seguici sui social!")))
                 {
                     // Evito di inserire notizie duplicate
-                    if (!titoliGiàElencati.Contains(v.Titolo.ToLower()))
+                    if (!titoliGiàElencati.Contains((v.Titolo ?? "").ToLower()))
                     {
-                        titoliGiàElencati.Add(v.Titolo.ToLower());
+                        titoliGiàElencati.Add((v.Titolo ?? "").ToLower());
 
                         bool bInserisciFakeAd = false;
                         if (App.ShowBanner && !Impostazioni.AdFreeVersion && !App.HideBannerForToday
@@ -581,7 +581,7 @@ namespace ElneRen.Views
                 // The 40-character cut must match the one in CreaItemCommentoListView and
                 // CreaItemCommentoScrollView. Comments are looked up by DataId equal to this
                 // truncated title plus Fonte.
-                if (ent.Titolo.Length > 40)
+                if ((ent.Titolo ?? "").Length > 40)
                 {
                     title = ent.Titolo.Substring(0, 40);
                 }
@@ -651,7 +651,6 @@ namespace ElneRen.Views
 
             lblCounter.SetBinding(Label.TextProperty, txtLikeBinding);
             lblCounter.GestureRecognizers.Add(tgr);
-            slLike.Children.Add(sl);
             slLike.Children.Add(lblCounter);
         }
 
@@ -682,7 +681,7 @@ namespace ElneRen.Views
                     {
                         var notiziaEnt = (NotiziaEnt)g.Tag;
                         var title = "";
-                        if (notiziaEnt.Titolo.Length > 40)
+                        if ((notiziaEnt.Titolo ?? "").Length > 40)
                         {
                             title = notiziaEnt.Titolo.Substring(0, 40);
                         }
@@ -746,7 +745,7 @@ namespace ElneRen.Views
                 {
                     var notiziaEnt = (NotiziaEnt)g.Tag;
                     var title = "";
-                    if (notiziaEnt.Titolo.Length > 40)
+                    if ((notiziaEnt.Titolo ?? "").Length > 40)
                     {
                         title = notiziaEnt.Titolo.Substring(0, 40);
                     }
