@@ -26,6 +26,7 @@ namespace ElneRen.Views
     private UserEvent userEvent;
     private ProfilePage _profiloPage;
     private ImpostazioniPage _impostazioniPage;
+    private ProfiloEnt _profiloMostrato;
     public ProfilePage()
     {
       // ResourceDictionary.Add throws on a key already present, so the check lets a second
@@ -53,6 +54,13 @@ namespace ElneRen.Views
     }
     private void ProfilePage_Appearing( object sender, EventArgs e )
     {
+      if ( model.ProfilePage != this && _profiloMostrato != null )
+      {
+        model.ProfilePage = this;
+        model.View = this;
+        model.Inizializza(_profiloMostrato.InstallationId);
+        model.VisualizzaProfiloCommand.Execute(_profiloMostrato);
+      }
       if ( Impostazioni.InstallationId == model.ProfiloEnt.InstallationId )
       {
         Title = AppResources.profilouser;
@@ -438,6 +446,7 @@ namespace ElneRen.Views
       // nothing.
       if ( userEvent != null && userEvent.Ref_InstallationId != null && userEvent.Ref_InstallationId != "" )
       {
+        _profiloMostrato = model.ProfiloEnt;
         _profiloPage = new ProfilePage();
         await Navigation.PushAsync(_profiloPage);
 
