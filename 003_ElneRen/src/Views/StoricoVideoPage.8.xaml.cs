@@ -263,7 +263,7 @@ namespace ElneRen.Views
         {
             try
             {
-                var button = (Grid)sender;
+                var button = (BindableObject)sender;
                 var buttonTag = (myMatchStats_Dto)button.BindingContext;
 
                 if (buttonTag != null)
