@@ -814,8 +814,8 @@ namespace ElneRen.ViewModel
                         from a in _dettaglioPartitaLive.DettaglioGoalHome
                         select new Evento()
                         {
-                            // Only goals get a Guid. CercaEventiVideo uses it to attach search
-                            // results to the event.
+                            // Goals and red cards get a Guid. CercaEventiVideo uses it to attach
+                            // search results to the event.
                             Guid = System.Guid.NewGuid().ToString(),
 
                             
@@ -865,7 +865,7 @@ namespace ElneRen.ViewModel
 
                         // Each feed entry is a comma-separated list of ids. Entries are given by
                         // position to the goal events in the order they sit in eventi.
-                        foreach(Evento e in eventi.Where(e => e.Tipo == 0))
+                        foreach(Evento e in eventi.Where(e => e.Tipo == 0 && e.AwayHome == "A"))
                         {
                             if (_dettaglioPartitaLive.DettaglioVideoGoalHome.Count() > indice)
                             {
@@ -880,7 +880,7 @@ namespace ElneRen.ViewModel
                     if (_dettaglioPartitaLive.DettaglioVideoGoalAway != null && _dettaglioPartitaLive.DettaglioVideoGoalAway.Count > 0)
                     {
                         int indice = 0;
-                        foreach (Evento e in eventi.Where(e => e.Tipo == 0))
+                        foreach (Evento e in eventi.Where(e => e.Tipo == 0 && e.AwayHome == "B"))
                         {
                             if (_dettaglioPartitaLive.DettaglioVideoGoalAway.Count() > indice)
                             {
@@ -941,6 +941,7 @@ namespace ElneRen.ViewModel
                         from a in _dettaglioPartitaLive.DettaglioCartelliniRossiHome
                         select new Evento()
                         {
+                            Guid = System.Guid.NewGuid().ToString(),
                             TimingPartita = (a.Minuto != null && a.Minuto != "") ? 
                                             (int.Parse(a.Minuto.Replace("\'", "").Replace("0+", "").Replace("5+", "")) < 46 ?
                                             EnumTimingPartita.PrimoTempo : EnumTimingPartita.SecondoTempo) : EnumTimingPartita.None,
@@ -962,6 +963,7 @@ namespace ElneRen.ViewModel
                         from a in _dettaglioPartitaLive.DettaglioCartelliniRossiAway
                         select new Evento()
                         {
+                            Guid = System.Guid.NewGuid().ToString(),
                             TimingPartita = (a.Minuto != null && a.Minuto != "") ? 
                                             (int.Parse(a.Minuto.Replace("\'", "").Replace("0+", "").Replace("5+", "")) < 46 ?
                                             EnumTimingPartita.PrimoTempo : EnumTimingPartita.SecondoTempo) : EnumTimingPartita.None,
@@ -1554,7 +1556,7 @@ namespace ElneRen.ViewModel
             }
             else
             {
-                if (Global.PushAltrePartite.Count >= Global.MaxPushAltrePartite) return;
+                if (Global.PushAltrePartite.Count >= Global.MaxPushAltrePartite) { BusyRunning = false; return; }
                 _pushMatch.NotifichePush = true;
                 if (!Global.PushAltrePartite.ContainsKey("id-match-" + _pushMatch.Id))
                 {
@@ -1882,7 +1884,17 @@ namespace ElneRen.ViewModel
                 
                 // The returned id is used only for a top-level comment; a reply takes its parent's
                 // Id.
-                int risultato = await InserisciCommento(commento);
+                int risultato;
+                try
+                {
+                    risultato = await InserisciCommento(commento);
+                }
+                catch (Exception)
+                {
+                    BusyRunning = false;
+                    _saving = false;
+                    return;
+                }
 
                 
                 if (_replicaAlCommento != null && _replicaAlCommento.IsReply)
@@ -2378,8 +2390,17 @@ namespace ElneRen.ViewModel
             int progr = 0;
 
             XNamespace xmlNameSpace = "http://xmlsoccer.com";
-            TextReader reader = new StringReader(_commentary);
-            xmlDocCalendario = XDocument.Load(reader);
+            // An empty or malformed commentary payload keeps the current list and ends the method.
+            try
+            {
+                TextReader reader = new StringReader(_commentary);
+                xmlDocCalendario = XDocument.Load(reader);
+            }
+            catch (Exception)
+            {
+                BusyRunning = false;
+                return;
+            }
 
 
             // Cronaca rows are split on "[TR]" and each row at its first "[TD]", whose 4
@@ -2742,9 +2763,10 @@ namespace ElneRen.ViewModel
                         showLiveSoundIsVisible = false;
                     }
                     else if (Global.SoundSettingEnt.NumMinEsecuzioni <= Global.NumeroEsecuzioni &&
-                        Global.SoundList != null && Global.SoundList.Count() > 0)
+                        Global.SoundList != null && Global.SoundList.Count() > 0 && !CrossSettings.Current.GetValueOrDefault("LiveSoundRequest", false))
                     {
                         showLiveSoundIsVisible = false;
+                        CrossSettings.Current.AddOrUpdateValue("LiveSoundRequest", true);
                         ControlloAttivazioneLiveSound();
                     }
                     else
