@@ -126,7 +126,7 @@ namespace ElneRen.Views
 
         private void dettaglioSquadra_Tapped(object sender, System.EventArgs e)
         {
-            string squadra = ((MyBaseControl)sender).Tag.ToString();
+            string squadra = ((MyBaseControl)sender).Tag?.ToString();
             if (squadra != null && squadra != "")
             {
                 // The team is selected by name before the command runs, because the command reads
