@@ -544,6 +544,8 @@ namespace ElneRen.ViewModel
 
         public void ShowFlyout(TimeSpan time)
         {
+            if (timerService != null)
+                timerService.Tick -= FlyoutTimerService_Tick;
             timerService = App.CreateService.TimerService("Flyout");
             timerService.Start(0, (int)time.TotalMilliseconds);
             timerService.Tick += FlyoutTimerService_Tick;
