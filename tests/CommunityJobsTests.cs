@@ -290,6 +290,23 @@ namespace ElneRen.Tests
             Assert.Equal(prima - 1, nm.NotificheList.Count);
             Assert.DoesNotContain(nm.NotificheList, x => x.ObjectId == id);
             Assert.False((bool)Server.Query("CM_Notifiche", new { objectId = id })[0]["IsEnabled"]);
+
+            // With no unread one left, the read ones stay listed and the empty message stays hidden.
+            var nonLette = nm.NotificheList.Where(x => !x.Visualizzata).ToList();
+            try
+            {
+                foreach (var n in nonLette)
+                {
+                    AppHost.Run(() => nm.EliminaNotificaCommand.Execute(n));
+                    AppHost.Settle();
+                }
+                Assert.NotEmpty(nm.NotificheList);
+                Assert.False(nm.NessunaNotificaIsVisible);
+            }
+            finally
+            {
+                foreach (var n in nonLette) Parse(HttpMethod.Put, "CM_Notifiche/" + n.ObjectId, new { IsEnabled = true });
+            }
         }
 
         [Fact]
@@ -394,6 +411,9 @@ namespace ElneRen.Tests
             Assert.Contains("TermsOfUse.html", DeviceLog.Last("activity"));
             AppHost.Run(() => termini.FindByName<Switch>("chkTermsOfUse").IsToggled = true);
             Assert.True(m.TermsOfUseAccepted);
+            AppHost.Run(() => termini.FindByName<Switch>("chkTermsOfUse").IsToggled = false);
+            Assert.False(m.TermsOfUseAccepted);
+            AppHost.Run(() => termini.FindByName<Switch>("chkTermsOfUse").IsToggled = true);
             AppHost.Tap(termini, termini.FindByName<Button>("btnChiudiTermsOfUse").Text);
             Assert.False(m.TermsOfUseIsVisible);
             AppHost.Run(() => m.AggiornaPostListCommand.Execute(null));

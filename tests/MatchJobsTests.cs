@@ -26,6 +26,8 @@ namespace ElneRen.Tests
             Assert.Equal(20, m.ClassificaList.Count);
             Assert.True(m.TopScoresList.Count > 1);
             Assert.True(m.NextMatchesList.Count(n => n.MatchId > 0) > 1);
+            // Napoli - Atalanta is today's and finished: it is no longer a next match.
+            Assert.DoesNotContain(m.NextMatchesList, n => n.MatchId == 900108);
             Assert.Equal("06", m.NumeroGiornata);
             Assert.Equal(4, m.GiornataList.Count);
             Assert.True(m.Odds.Count > 1);

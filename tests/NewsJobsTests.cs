@@ -217,6 +217,8 @@ namespace ElneRen.Tests
                 Assert.True(impostazioni.GoogleLogin);
                 Assert.False(impostazioni.UserNameEnabled);
                 Assert.Equal("108000000000000000001", CrossSettings.Current.GetValueOrDefault("userid", ""));
+                // The name is kept where the next start reads it.
+                Assert.Equal("Mario Rossi", CrossSettings.Current.GetValueOrDefault("UserName", ""));
                 AppHost.Run(() => impostazioni.DisconnettiCommand.Execute(null));
                 AppHost.Settle();
                 Assert.False(impostazioni.GoogleLogin);
@@ -228,6 +230,7 @@ namespace ElneRen.Tests
             {
                 // The device's own name again, as the user would type it back.
                 AppHost.Run(() => { Impostazioni.UserName = AppHost.UserName; impostazioni.DisconnettiCommand.Execute(null); });
+                CrossSettings.Current.AddOrUpdateValue("UserName", AppHost.UserName);
                 AppHost.Settle();
             }
         }

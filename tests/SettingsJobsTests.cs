@@ -72,6 +72,9 @@ namespace ElneRen.Tests
         public void PickingTheFavouriteTeamMovesThePushChannel()
         {
             AppHost.Settle();
+            // With no favourite saved, Setta shows with nothing selected; tapping it keeps the team.
+            var crashes = Stubs.Android.DeviceLog.Entries("crash").Count;
+            CrossSettings.Current.Remove("SquadraPreferita");
             AppHost.Run(() => App.MainModel.ImpostaSquadraPreferitaCommand.Execute(null));
             var page = AppHost.Settle();
             var model = App.SquadraPreferitaModel;
@@ -79,8 +82,15 @@ namespace ElneRen.Tests
             Assert.Contains(altra.Nome, page);
             try
             {
+                Assert.True(model.SettaSquadraPreferitaIsVisible);
+                AppHost.Run(() => model.SettaSquadraPreferitaCommand.Execute(null));
+                AppHost.Settle();
+                Assert.Empty(Stubs.Android.DeviceLog.Entries("crash").Skip(crashes));
+                Assert.Equal("Sassuolo", Global.SquadraPreferita.Nome);
+
                 AppHost.Run(() => { model.SquadraPreferita = altra; model.SettaSquadraPreferitaCommand.Execute(null); });
                 Assert.Equal(altra.Nome, Global.SquadraPreferita.Nome);
+                Assert.True(model.RimuoviSquadraPreferitaIsVisible);
                 Assert.Equal(altra.Nome, Canale());
             }
             finally
