@@ -104,7 +104,7 @@ namespace ElneRen.Tests
             Assert.Equal(("67'", "1T"), (d.CommentaryList.First().Minuto, d.CommentaryList.Last().Minuto));
         }
 
-        // J11: the dashboard's live card opens the combined live page: score, the day's list, the comments, a new comment.
+        // The dashboard's live card opens the combined live page: score, the day's list, the comments, a new comment.
         [Fact]
         public void CombinedLivePageShowsTheScoreTheDaysListAndTakesAComment()
         {

@@ -20,7 +20,7 @@ namespace ElneRen.Tests
         }
 
         [Fact]
-        public void J3_TheNewsPageListsTheItemsOfEachFeedOfTheTeam()
+        public void TheNewsPageListsTheItemsOfEachFeedOfTheTeam()
         {
             // Each feed is read by its source's mode (syndication, rss), newest first, its HTML cleaned.
             var page = News("Sassuolo News");
@@ -52,7 +52,7 @@ namespace ElneRen.Tests
         }
 
         [Fact]
-        public void J5_ANewsItemOpensItsDetailWithItsCommentsAndSourceInfo()
+        public void ANewsItemOpensItsDetailWithItsCommentsAndSourceInfo()
         {
             News("Sassuolo News");
             var notizia = App.NotizieModel.NotizieList.First();
@@ -89,7 +89,7 @@ namespace ElneRen.Tests
         }
 
         [Fact]
-        public void J8_ChoosingTheSourcesGroupsTheFeedsAndSetsTheirNotifications()
+        public void ChoosingTheSourcesGroupsTheFeedsAndSetsTheirNotifications()
         {
             News("Sassuolo News");
             AppHost.Run(() => App.NotizieModel.ScegliNotizieCommand.Execute(null));
@@ -125,7 +125,7 @@ namespace ElneRen.Tests
         }
 
         [Fact]
-        public void J4_TheTwitterModeListsTheTweetsOfTheTeamsSources()
+        public void TheTwitterModeListsTheTweetsOfTheTeamsSources()
         {
             AppHost.Settle();
             AppHost.Run(() => App.MainModel.NotizieTwitterSquadraCommand.Execute(""));
@@ -140,7 +140,7 @@ namespace ElneRen.Tests
         }
 
         [Fact]
-        public void J24_AnotherTeamsNewsPageListsItsOwnItemsOrTheDownloadError()
+        public void AnotherTeamsNewsPageListsItsOwnItemsOrTheDownloadError()
         {
             AppHost.Settle();
             AppHost.Run(() => App.MainModel.AltreSquadreCommand.Execute(""));
@@ -170,7 +170,7 @@ namespace ElneRen.Tests
         }
 
         [Fact]
-        public void J16_TheTeamsVideoListComesFromYouTube()
+        public void TheTeamsVideoListComesFromYouTube()
         {
             AppHost.Settle();
             AppHost.Run(() => App.MainModel.MostraVideoCommand.Execute(""));
@@ -190,7 +190,7 @@ namespace ElneRen.Tests
         }
 
         [Fact]
-        public void J10_TheLiveMatchsGoalsGetTheirVideosFromYouTube()
+        public void TheLiveMatchsGoalsGetTheirVideosFromYouTube()
         {
             AppHost.Settle();
             AppHost.Run(() => App.MainModel.LiveScore_task("900106"));
@@ -205,7 +205,7 @@ namespace ElneRen.Tests
         }
 
         [Fact]
-        public void J28_LoginWithGoogleShowsTheUsersNameAndDisconnectEndsIt()
+        public void LoginWithGoogleShowsTheUsersNameAndDisconnectEndsIt()
         {
             AppHost.Settle();
             var impostazioni = App.ImpostazioniModel;

@@ -10,8 +10,8 @@ using Xunit;
 
 namespace ElneRen.Tests
 {
-    // The pages of issues 8-10 as the app opens them (menu commands, App.<X>Page, the view models' own pushes):
-    // each is built from its XAML with the app resources and shows its model's data; and the jobs J1, J24, J30.
+    // The pages as the app opens them (menu commands, App.<X>Page, the view models' own pushes):
+    // each is built from its XAML with the app resources and shows its model's data; and the jobs of the home dashboard, the other teams and the web views.
     public class PagesTests : IDisposable
     {
         // Each test leaves the app on the team's news, the screen it starts on.
@@ -130,7 +130,7 @@ namespace ElneRen.Tests
             AppHost.Run(() => ((Xamarin.Forms.FlyoutPage)App.MainModel.View).Detail.Navigation.PopAsync());
         }
 
-        // J1: with the home option on and news not at start, the menu's home entry opens the dashboard of every section.
+        // With the home option on and news not at start, the menu's home entry opens the dashboard of every section.
         [Fact]
         public void HomeDashboardShowsEverySection()
         {
@@ -166,7 +166,7 @@ namespace ElneRen.Tests
             }
         }
 
-        // J24: the other teams of the league, and a team's calendar and roster from its row (its news: NewsJobsTests).
+        // The other teams of the league, and a team's calendar and roster from its row (its news: NewsJobsTests).
         [Fact]
         public void OtherTeamsOpenTheirCalendarAndRoster()
         {
@@ -187,7 +187,7 @@ namespace ElneRen.Tests
             Assert.All(App.CalendarioModel.CalendarioAndataList, c => Assert.True(c.SquadraHome == "Inter" || c.SquadraAway == "Inter"));
         }
 
-        // J5, J30: the news article and the menu's official site load in the page's web view, and their busy state ends.
+        // The news article and the menu's official site load in the page's web view, and their busy state ends.
         [Fact]
         public void TheArticleAndTheOfficialSiteLoadTheirPages()
         {
