@@ -150,8 +150,6 @@ namespace ElneRen.ViewModel
             });
         }
 
-        private Xamarin.Forms.Entry entry = new Xamarin.Forms.Entry(); 
-
         private void Btn_Clicked(object sender, EventArgs e)
         {
         }
