@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Forms.Platform.Android's Platform (the renderer side): the visible pages get
 // Appearing/Disappearing and a layout, elements with an ExportRenderer-registered renderer get one, and
-// the visible page prints as text.
+// the visible page prints as text; a ScrollView scrolls at once when asked.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,6 +13,7 @@ namespace Xamarin.Forms.Platform.Android
 	public static class Platform
 	{
 		static readonly ConditionalWeakTable<VisualElement, IVisualElementRenderer> renderers = new ConditionalWeakTable<VisualElement, IVisualElementRenderer> ();
+		static readonly ConditionalWeakTable<ScrollView, object> scrolls = new ConditionalWeakTable<ScrollView, object> ();
 		static List<Page> shown = new List<Page> ();
 		const int MaxRows = 50;
 
@@ -83,6 +84,14 @@ namespace Xamarin.Forms.Platform.Android
 			Try (() => r.SetElement (e));
 		}
 
+		/// <summary>A scroll request moves the ScrollView at once and ends its ScrollToAsync, as the platform's scroll does.</summary>
+		static void Scroll (object sender, ScrollToRequestedEventArgs e)
+		{
+			var scroll = (IScrollViewController) sender;
+			scroll.SetScrolledPosition (e.ScrollX, e.ScrollY);
+			scroll.SendScrollFinished ();
+		}
+
 		/// <summary>The visible page as text: its title, tabs and toolbar, each visible text, and list rows.</summary>
 		public static string PrintPage ()
 		{
@@ -111,6 +120,8 @@ namespace Xamarin.Forms.Platform.Android
 					return;
 				if (lines == null)
 					Render (ve);
+				if (lines == null && ve is ScrollView sv && scrolls.TryAdd (sv, null))
+					sv.ScrollToRequested += Scroll;
 			}
 			if (lines != null && !(e is Page)) {
 				var text = TextOf (e);
