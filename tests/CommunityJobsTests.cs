@@ -315,10 +315,18 @@ namespace ElneRen.Tests
             var eventi = Profilo(null);
             Assert.Equal(10, eventi.Count);
             var nascosto = eventi[1];
-            App.ProfileModel.EventoAttuale = nascosto;
+            // The event's "..." opens its options over the list, which dims until they close.
+            var opzioni = AppHost.Find<ElneRen.UserControl.CustomLabel>(App.ProfileModel.ProfilePage, l => l.Text == "..." && l.Tag == nascosto);
+            AppHost.Run(() => ((TapGestureRecognizer)opzioni.GestureRecognizers[0]).SendTapped(opzioni));
+            AppHost.Settle();
+            Assert.Same(nascosto, App.ProfileModel.EventoAttuale);
+            Assert.True(App.ProfileModel.OpzioniEventoIsVisible);
+            Assert.True(App.ProfileModel.ElencoEventiOpacity < 1);
             AppHost.Run(() => App.ProfileModel.CambiaVisibilitaEventoCommand.Execute("private"));
             AppHost.Settle();
             Assert.Equal("private", (string)Server.Query("CM_EventiUser", new { objectId = nascosto.ObjectId })[0]["Visibilita"]);
+            Assert.False(App.ProfileModel.OpzioniEventoIsVisible);
+            Assert.Equal(1, App.ProfileModel.ElencoEventiOpacity);
 
             var eliminato = eventi[0];
             App.ProfileModel.EventoAttuale = eliminato;

@@ -177,21 +177,27 @@ namespace ElneRen.ViewModel
                 {
                     MostraEventiUser(ret);
                     // Not awaited, so ElencoEventi returns and the busy flag clears while this
-                    // refresh is still running.
-                    Task.Run(async () =>
+                    // refresh is still running. It runs on the main thread, so the page and the
+                    // shown list change one step after another with the page's own loads.
+                    List<UserEvent> eventiMostrati = eventiUserList;
+                    Device.InvokeOnMainThreadAsync(async () =>
                     {
                         // Filling a separate list keeps the shown events in place while loading.
                         // They are replaced only when the refresh returns at least one event, so
-                        // an empty or null result never clears them.
+                        // an empty or null result never clears them. The fresh first page takes
+                        // the cached one's place in the same list, so a page loaded meanwhile
+                        // stays after it; a list that a later open or refresh has put in its
+                        // place is left alone.
                         List<UserEvent> eventiUserListTmp = new List<UserEvent>();
                         DownloadProgressVisible = true;
                         eventiCloud.DownloadProgress += eventiUserList_DownloadProgress;
                         ret = await eventiCloud.ElencoEventiUser(installationId, "", 0, eventiUserListTmp, numeroMaxEventiPerPagina, false);
                         eventiCloud.DownloadProgress -= eventiUserList_DownloadProgress;
                         DownloadProgressVisible = false;
-                        if(eventiUserListTmp != null && eventiUserListTmp.Count > 0)
+                        if(eventiUserListTmp != null && eventiUserListTmp.Count > 0 && eventiUserList == eventiMostrati)
                         {
-                            eventiUserList = eventiUserListTmp.ToList();
+                            eventiUserList.RemoveRange(0, System.Math.Min(eventiUserList.Count, numeroMaxEventiPerPagina));
+                            eventiUserList.InsertRange(0, eventiUserListTmp);
                             MostraEventiUser(ret);
                         }
                     });                    
@@ -248,7 +254,7 @@ namespace ElneRen.ViewModel
             set
             {
                 _caricaEventiPostIsVisible = value;
-                RaisePropertyChanged("CaricaAltriPostIsVisible");
+                RaisePropertyChanged(nameof(CaricaAltriEventiIsVisible));
             }
             get
             {
@@ -369,11 +375,11 @@ namespace ElneRen.ViewModel
                 _opzioniEventoIsVisible = value;
                 RaisePropertyChanged(nameof(OpzioniEventoIsVisible));
                 // The list stays enabled either way. Only the opacity and the current event's
-                // checked mark follow the panel state.
+                // checked mark follow the panel state: dimmed while the panel is open.
                 if (!_opzioniEventoIsVisible)
                 {
                     ElencoEventiIsEnabled = true;
-                    ElencoEventiOpacity = 0.7;
+                    ElencoEventiOpacity = 1;
                     if (EventoAttuale != null)
                     {
                         EventoAttuale.IsChecked = false;
@@ -382,7 +388,7 @@ namespace ElneRen.ViewModel
                 else
                 {
                     ElencoEventiIsEnabled = true;
-                    ElencoEventiOpacity = 1;
+                    ElencoEventiOpacity = 0.7;
                     if (EventoAttuale != null)
                     {
                         EventoAttuale.IsChecked = true;
