@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using ElneRen.Common;
 using ElneRen.Entities;
+using Newtonsoft.Json.Linq;
 using Stubs.Android;
 using Xunit;
 
@@ -16,10 +17,36 @@ namespace ElneRen.Tests
         {
             AppHost.Settle();
             int inviati = Server.Query("CM_LiveSound", new { UserName = AppHost.UserName }).Count;
+            // The live page asks once to turn the fans' sounds on; yes downloads each sound's file. When a
+            // file is missing on the server, the download ends and the live page goes on fetching.
+            var audio = (JObject)Server.Query("CM_Audio", new { Progr = 2 }).Single();
+            var (home, newsAtStart) = (Global.OtherOptionsEnt.HomePage, Impostazioni.VisualizzaNotizieAvvio);
+            try
+            {
+                Server.Update("CM_Audio", (string)audio["objectId"], new { File = new { __type = "File", name = "missing.wav" } });
+                AppHost.Run(() => { Global.OtherOptionsEnt.HomePage = true; Impostazioni.VisualizzaNotizieAvvio = false; });
+                AppHost.Run(() => App.MainModel.HomePageCommand.Execute(""));
+                AppHost.Settle();
+                AppHost.Run(() => App.HomePageModel.DettaglioLiveCommand.Execute("900106"));
+                AppHost.Settle();
+                AppHost.Run(() => AppLauncher.AnswerAlert(true));
+                for (int i = 0; i < 10; i++) AppHost.Settle(200, 5);
+                Assert.False(App.LiveScoreModel.BusyRunningDownload);
+                Assert.False(App.LiveScoreModel.DownloadSoundIsVisible);
+                Assert.False(Impostazioni.ShowLiveSound);
+            }
+            finally
+            {
+                Server.Update("CM_Audio", (string)audio["objectId"], new { File = audio["File"] });
+                AppHost.Run(() => { Global.OtherOptionsEnt.HomePage = home; Impostazioni.VisualizzaNotizieAvvio = newsAtStart; });
+            }
+            AppHost.Run(() => App.MainModel.NotizieSquadraCommand.Execute(""));
+            AppHost.Settle();
             AppHost.Run(() => App.MainModel.LiveScoreCommand.Execute("900106"));
             var pagina = AppHost.Settle();
             Assert.Contains("Inter", pagina);
-            // The live page asks once to turn the fans' sounds on; yes downloads each sound's file.
+            // Asked again from the sound button, the download completes.
+            AppHost.Run(() => { _ = App.LiveScoreDetailModel.ShowSoundCommand.Execute(null); });
             AppHost.Run(() => AppLauncher.AnswerAlert(true));
             for (int i = 0; i < 50 && !Impostazioni.ShowLiveSound; i++) AppHost.Settle(200, 5);
             Assert.True(Impostazioni.ShowLiveSound);

@@ -2336,7 +2336,18 @@ namespace ElneRen.ViewModel
                     return;
                 }
 
-                await ParseServiceSound.DownloadLiveSound(new List<SoundEnt> { soundEnt });
+                try
+                {
+                    await ParseServiceSound.DownloadLiveSound(new List<SoundEnt> { soundEnt });
+                }
+                catch (Exception)
+                {
+                    // A file that fails ends the download as a stop does: the progress panel
+                    // hides and live sound stays off.
+                    BusyRunningDownload = false;
+                    DownloadSoundIsVisible = false;
+                    return;
+                }
                 soundIndex += 1;
 
                 // Integer percent of files done. Worked: 3 of 8 gives 37. Count is non-zero

@@ -2628,7 +2628,18 @@ namespace ElneRen.ViewModel
             {
                 if (_fermaDownloadSound)
                     return;
-                await ParseServiceSound.DownloadLiveSound(new List<SoundEnt> { sound });
+                try
+                {
+                    await ParseServiceSound.DownloadLiveSound(new List<SoundEnt> { sound });
+                }
+                catch (Exception)
+                {
+                    // A file that fails ends the download as a stop does: the busy flags clear,
+                    // so GetLiveScore fetches again, and live sound stays off.
+                    BusyRunningDownload = false;
+                    DownloadSoundIsVisible = false;
+                    return;
+                }
                 soundIndex += 1;
 
                 // Integer percentage: 3 of 8 sounds gives 37.
