@@ -33,8 +33,8 @@ namespace ElneRen.ViewModel
 
         /// <summary>
         /// Builds one vertical block per news item: source in brackets, publication date and time,
-        /// title, and an image only when the item has an image link. An empty list gives an empty
-        /// layout.
+        /// title, description, and an image only when the item has an image link. An empty list
+        /// gives an empty layout.
         /// </summary>
         public void CreaNotizie(List<NotiziaEnt> notizieList)
         {
@@ -119,6 +119,7 @@ namespace ElneRen.ViewModel
                 // Column 0, row 2 places the description in the star-sized row, below the two
                 // auto-height rows.
                 gr.Children.Add(lbl2, 0, 2);
+                classS.Children.Add(gr);
                 // A null or empty ImageLink adds no image element to the block.
                 if (notizia.ImageLink != null && notizia.ImageLink != "")
                 {
