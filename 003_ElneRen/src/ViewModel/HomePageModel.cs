@@ -960,7 +960,7 @@ namespace ElneRen.ViewModel
             ContentView content = new Main_NotiziePage();
             homePageViewList.Add(content);
 
-            content = new Main_NotiziePage();
+            content = new Main_Classifica();
             homePageViewList.Add(content);
 
             content = new Main_LiveScore();
