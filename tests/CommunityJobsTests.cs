@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Text;
 using ElneRen.Common;
 using ElneRen.Entities;
 using ElneRen.Resx;
@@ -60,23 +59,12 @@ namespace ElneRen.Tests
             return App.NotizieModel.NotizieList.First(x => x.Titolo.StartsWith("Sassuolo, vittoria convincente"));
         }
 
-        static JObject Parse(HttpMethod metodo, string indirizzo, object row = null)
-        {
-            var config = JObject.Parse(File.ReadAllText(Path.Combine(Repo.Root, "stubs", "server", "config.json")));
-            using var http = new HttpClient();
-            var request = new HttpRequestMessage(metodo, $"{config["serverURL"]}/classes/{indirizzo}");
-            if (row != null) request.Content = new StringContent(JObject.FromObject(row).ToString(), Encoding.UTF8, "application/json");
-            request.Headers.Add("X-Parse-Application-Id", (string)config["appId"]);
-            request.Headers.Add("X-Parse-Master-Key", (string)config["masterKey"]);
-            return JObject.Parse(http.SendAsync(request).Result.Content.ReadAsStringAsync().Result);
-        }
-
         /// <summary>A row another user's app leaves on the server (here written with the master key).</summary>
-        static string Inserisci(string className, object row) => (string)Parse(HttpMethod.Post, className, row)["objectId"];
+        static string Inserisci(string className, object row) => (string)Server.Send(HttpMethod.Post, className, row)["objectId"];
 
         /// <summary>How many rows match, however many runs have added.</summary>
         static int Conta(string className, object where) =>
-            (int)Parse(HttpMethod.Get, $"{className}?count=1&limit=0&where={Uri.EscapeDataString(JObject.FromObject(where).ToString())}")["count"];
+            (int)Server.Send(HttpMethod.Get, $"{className}?count=1&limit=0&where={Uri.EscapeDataString(JObject.FromObject(where).ToString())}")["count"];
 
         /// <summary>The events the profile page lists, in its order, from the rows it built.</summary>
         static List<UserEvent> Eventi()
@@ -305,7 +293,7 @@ namespace ElneRen.Tests
             }
             finally
             {
-                foreach (var n in nonLette) Parse(HttpMethod.Put, "CM_Notifiche/" + n.ObjectId, new { IsEnabled = true });
+                foreach (var n in nonLette) Server.Send(HttpMethod.Put, "CM_Notifiche/" + n.ObjectId, new { IsEnabled = true });
             }
         }
 

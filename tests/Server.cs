@@ -17,7 +17,8 @@ namespace ElneRen.Tests
         /// <summary>Changes a row's fields, as another client of the server would.</summary>
         public static void Update(string className, string objectId, object fields) => Send(HttpMethod.Put, $"{className}/{objectId}", fields);
 
-        static JObject Send(HttpMethod method, string address, object fields = null)
+        /// <summary>One request to the server's classes, e.g. "CM_Post" or "CM_Post/objectId?…"; the answer's JSON.</summary>
+        public static JObject Send(HttpMethod method, string address, object fields = null)
         {
             using var http = new HttpClient();
             var request = new HttpRequestMessage(method, $"{config["serverURL"]}/classes/{address}");
